@@ -1,0 +1,12 @@
+namespace Syriren.Collections
+{
+    /// <summary>
+    /// Key kind a collection can be indexed by.
+    /// </summary>
+    public enum IndexType
+    {
+        IP,
+        ID,
+        UIN
+    }
+}

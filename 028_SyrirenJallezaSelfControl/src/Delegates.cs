@@ -1,0 +1,13 @@
+namespace Syriren.Jalleza.SelfControl {
+  public enum SelectionState {
+    Unselected,
+    Selected,
+  }
+
+  /// <summary>
+  /// Handler signatures for the viewer's folder-change and double-click events.
+  /// </summary>
+  public delegate void ParentFolderChangedEventHandler(object sender, ParentFolderChangedEventArgs e);
+
+  public delegate void ItemDoubleClickEventHandler(object sender, ItemDoubleClickEventArgs e);
+}

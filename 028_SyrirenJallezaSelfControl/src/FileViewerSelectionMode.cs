@@ -1,0 +1,6 @@
+namespace Syriren.Jalleza.SelfControl {
+	/// <summary>
+	/// Extended lets several items be selected at once; Single allows one.
+	/// </summary>
+	public enum FileViewerSelectionMode { Extended, Single };
+}
