@@ -406,6 +406,7 @@ namespace Syriren.Domain.Coree
             if (ret == ErrorCode.SL_SUCCESS)
             {
                 uint _countOfSessions = 0;
+                uint[] _uins = null;
                 PackParser.parse(payload, br =>
                 {//[dwCountOfSessions][{dwUin,[session1,session2,...]}]
                     // session: [index][status][ip][port][staticIp][staticPort]
@@ -414,19 +415,20 @@ namespace Syriren.Domain.Coree
                     if (_countOfSessions > (uint)payload.Length)
                         throw new System.IO.InvalidDataException(
                             "Count of sessions exceeds payload size");
-                    uins = new uint[_countOfSessions];
+                    _uins = new uint[_countOfSessions];
                     uint countOfSessions;
                     // Only each uin is kept; the per-uin session count is read but the session
                     // entries themselves are not parsed.
                     for (int i = 0; i < _countOfSessions; i++)
                     {
                         // uin
-                        PackParser.parse(br, out uins[i]);
+                        PackParser.parse(br, out _uins[i]);
 
                         // Sessions
                         PackParser.parse(br, out countOfSessions);
                     }
                 });
+                uins = _uins;
             }
             return ret;
         }
