@@ -1,0 +1,34 @@
+// Stand-in for the local core-engine service, not the real service: the console program.
+//   CoreService [--data <folder>] [--port <tcp port>] [--http <port>]
+// defaults ./coreservice-data, 4525, 19293; runs until stdin closes or reads "quit".
+using System;
+
+namespace CoreService
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            string data = "coreservice-data";
+            int port = 4525, http = 19293;
+            for (int i = 0; i + 1 < args.Length; i += 2)
+            {
+                switch (args[i])
+                {
+                    case "--data": data = args[i + 1]; break;
+                    case "--port": port = int.Parse(args[i + 1]); break;
+                    case "--http": http = int.Parse(args[i + 1]); break;
+                    default: Console.Error.WriteLine("usage: CoreService [--data <folder>] [--port <tcp port>] [--http <port>]"); return 2;
+                }
+            }
+            if (args.Length % 2 != 0) { Console.Error.WriteLine("usage: CoreService [--data <folder>] [--port <tcp port>] [--http <port>]"); return 2; }
+
+            Server server = new Server { Output = Console.Out };
+            server.Start(data, port, http);
+            string line;
+            while ((line = Console.ReadLine()) != null && line.Trim() != "quit") { }
+            server.Stop();
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,50 @@
+using System.Globalization;
+using Xunit;
+
+namespace Syriren.Tests
+{
+    // The neutral resources of Syriren.Resources.Lang and Syriren.Options.Lang are English; the zh-CN satellites
+    // hold the Chinese texts. Strings.Culture is static, so both cases run in one test per assembly.
+    public class ResourcesLangTests
+    {
+        [Fact]
+        public void ResourcesLang_EnglishNeutral_ChineseSatellite()
+        {
+            var saved = CultureInfo.CurrentUICulture;
+            try
+            {
+                Syriren.Resources.Lang.Strings.Culture = null;
+                CultureInfo.CurrentUICulture = new CultureInfo("en-US");
+                Assert.Equal("Login failed", Syriren.Resources.Lang.Strings.loginFail);
+
+                Syriren.Resources.Lang.Strings.Culture = new CultureInfo("zh-CN");
+                Assert.Equal("登录失败", Syriren.Resources.Lang.Strings.loginFail);
+            }
+            finally
+            {
+                Syriren.Resources.Lang.Strings.Culture = null;
+                CultureInfo.CurrentUICulture = saved;
+            }
+        }
+
+        [Fact]
+        public void OptionsLang_EnglishNeutral_ChineseSatellite()
+        {
+            var saved = CultureInfo.CurrentUICulture;
+            try
+            {
+                Syriren.Options.Lang.Strings.Culture = null;
+                CultureInfo.CurrentUICulture = new CultureInfo("en-US");
+                Assert.Equal("Port mapping", Syriren.Options.Lang.Strings.portsMap);
+
+                Syriren.Options.Lang.Strings.Culture = new CultureInfo("zh-CN");
+                Assert.Equal("端口映射", Syriren.Options.Lang.Strings.portsMap);
+            }
+            finally
+            {
+                Syriren.Options.Lang.Strings.Culture = null;
+                CultureInfo.CurrentUICulture = saved;
+            }
+        }
+    }
+}
