@@ -134,5 +134,50 @@ namespace System.Windows
 
         /// <summary>Forgets the isolated-storage settings held in memory, as a restart of the plug-in does.</summary>
         public static void ReloadIsolatedStorage() { IsolatedStorageSettings.Reset(); }
+
+        // ---- hooks for the host stand-in (stubs/SilverlightHost) ----
+
+        /// <summary>The object registered under a script key (HtmlPage.RegisterScriptableObject), or null.</summary>
+        public static object GetScriptableObject(string scriptKey)
+        {
+            object o;
+            lock (HtmlPage.Scriptables) return HtmlPage.Scriptables.TryGetValue(scriptKey, out o) ? o : null;
+        }
+
+        /// <summary>The user gives an element the focus: GotFocus on it (LostFocus on the one that had it).</summary>
+        public static void Focus(UIElement e)
+        {
+            Run(() =>
+            {
+                UIElement old = _focused;
+                _focused = e;
+                if (old != null && old != e) old.RaiseRouted("LostFocus", new RoutedEventArgs { OriginalSource = old });
+                if (old != e) e.RaiseRouted("GotFocus", new RoutedEventArgs { OriginalSource = e });
+            });
+        }
+
+        private static UIElement _focused;
+
+        /// <summary>Takes the running application down as the plug-in does when the page reloads or removes it:
+        /// Exit is raised, the root visual leaves the live tree, open popups close, the page's scriptable objects
+        /// are forgotten and isolated storage is read again on next use. (DispatcherTimers the old application
+        /// left running are not stopped: the stand-in keeps no list of them.)</summary>
+        public static void Unload()
+        {
+            Run(() =>
+            {
+                Application app = Application.Current;
+                if (app != null)
+                {
+                    try { app.RaiseExit(); } catch (Exception e) { Deployment.RaiseUnhandled(e); }
+                    if (app.RootVisual != null) app.RootVisual.SetLive(false);
+                }
+                foreach (Popup p in OpenPopups) { try { p.IsOpen = false; } catch (Exception e) { Deployment.RaiseUnhandled(e); } }
+                lock (HtmlPage.Scriptables) HtmlPage.Scriptables.Clear();
+                UIElement.Captured = null;
+                _focused = null;
+                IsolatedStorageSettings.Reset();
+            });
+        }
     }
 }
