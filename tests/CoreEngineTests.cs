@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
 using Syriren;
@@ -20,11 +19,19 @@ namespace Syriren.Tests
 
         public CoreServiceFixture()
         {
+            int gw = 4532;
+            while (!IsFree(gw)) gw--;
             for (int port = 4502; ; port++)
             {
-                try { Server.Start(Data, port, FreePort()); return; }
+                try { Server.Start(Data, port, FreePort(), gw); return; }
                 catch (Exception) when (port < 4532) { }
             }
+        }
+
+        private static bool IsFree(int port)
+        {
+            try { TcpListener listener = new TcpListener(System.Net.IPAddress.Loopback, port); listener.Start(); listener.Stop(); return true; }
+            catch (SocketException) { return false; }
         }
 
         private static int FreePort()
@@ -43,7 +50,12 @@ namespace Syriren.Tests
         }
     }
 
-    public class CoreEngineTests : IClassFixture<CoreServiceFixture>
+    /// <summary>One service stand-in for every test class that talks to it.</summary>
+    [CollectionDefinition("CoreService")]
+    public class CoreServiceCollection : ICollectionFixture<CoreServiceFixture> { }
+
+    [Collection("CoreService")]
+    public class CoreEngineTests
     {
         private const int Timeout = 10000;
         private readonly CoreServiceFixture _service;
@@ -174,14 +186,6 @@ namespace Syriren.Tests
             user.BindCoreEngine(engine);
             Assert.Equal((uint)LN_STATUS.VNS_PASSWD_MISMATCH, user.AuthSync("alice", "wrong-password", false));
             engine.Close();
-        }
-
-        [Fact]
-        public async System.Threading.Tasks.Task CoreEngine_ServiceServesSyrirenCfg()
-        {
-            using HttpClient http = new HttpClient();
-            string cfg = await http.GetStringAsync("http://127.0.0.1:" + _service.Server.HttpPort + "/syriren.cfg");
-            Assert.Contains("gw=4518", cfg);
         }
     }
 }

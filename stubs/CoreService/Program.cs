@@ -1,6 +1,6 @@
 // Stand-in for the local core-engine service, not the real service: the console program.
-//   CoreService [--data <folder>] [--port <tcp port>] [--http <port>]
-// defaults ./coreservice-data, 4525, 19293; runs until stdin closes or reads "quit".
+//   CoreService [--data <folder>] [--port <tcp port>] [--http <port>] [--gw <V2v port>]
+// defaults ./coreservice-data, 4525, 19293, the data file's v2vPort (4518); runs until stdin closes or reads "quit".
 using System;
 
 namespace CoreService
@@ -10,7 +10,7 @@ namespace CoreService
         public static int Main(string[] args)
         {
             string data = "coreservice-data";
-            int port = 4525, http = 19293;
+            int port = 4525, http = 19293, gw = -1;
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 switch (args[i])
@@ -18,13 +18,14 @@ namespace CoreService
                     case "--data": data = args[i + 1]; break;
                     case "--port": port = int.Parse(args[i + 1]); break;
                     case "--http": http = int.Parse(args[i + 1]); break;
-                    default: Console.Error.WriteLine("usage: CoreService [--data <folder>] [--port <tcp port>] [--http <port>]"); return 2;
+                    case "--gw": gw = int.Parse(args[i + 1]); break;
+                    default: Console.Error.WriteLine("usage: CoreService [--data <folder>] [--port <tcp port>] [--http <port>] [--gw <V2v port>]"); return 2;
                 }
             }
-            if (args.Length % 2 != 0) { Console.Error.WriteLine("usage: CoreService [--data <folder>] [--port <tcp port>] [--http <port>]"); return 2; }
+            if (args.Length % 2 != 0) { Console.Error.WriteLine("usage: CoreService [--data <folder>] [--port <tcp port>] [--http <port>] [--gw <V2v port>]"); return 2; }
 
             Server server = new Server { Output = Console.Out };
-            server.Start(data, port, http);
+            server.Start(data, port, http, gw);
             string line;
             while ((line = Console.ReadLine()) != null && line.Trim() != "quit") { }
             server.Stop();

@@ -29,15 +29,19 @@ namespace CoreService
         private uint _lastSession;
         private TcpListener _listener;
         private HttpListener _http;
+        private V2vServer _v2v;
 
         public Store Store { get; private set; }
         public int TcpPort { get; private set; }
         public int HttpPort { get; private set; }
+        /// <summary>The V2v port, named by syriren.cfg's gw=.</summary>
+        public int V2vPort { get; private set; }
         /// <summary>Where the service prints what it does (the console for the program); null prints nothing.</summary>
         public TextWriter Output { get; set; }
 
-        /// <summary>Opens the data folder and starts listening; throws when a port cannot be had. httpPort 0: no HTTP.</summary>
-        public void Start(string dataFolder, int tcpPort, int httpPort)
+        /// <summary>Opens the data folder and starts listening; throws when a port cannot be had. httpPort 0: no HTTP.
+        /// v2vPort -1: the data file's.</summary>
+        public void Start(string dataFolder, int tcpPort, int httpPort, int v2vPort = -1)
         {
             Store = new Store(dataFolder);
             _listener = new TcpListener(IPAddress.Loopback, tcpPort);
@@ -53,14 +57,19 @@ namespace CoreService
                 Run("CoreService HTTP", ServeHttp);
             }
             Run("CoreService TCP", Accept);
+            _v2v = new V2vServer(id => { lock (Lock) { Account a = Store.FindId(id); return a == null ? (uint?)null : a.IpValue; } }, Store.Folder);
+            _v2v.Start(v2vPort < 0 ? Store.Data.V2vPort : v2vPort);
+            V2vPort = _v2v.Port;
+            Print("listening on 127.0.0.1:{0} (V2v protocol)", V2vPort);
             Print("listening on 127.0.0.1:{0} (core protocol), data {1}", TcpPort, Store.Folder);
-            if (_http != null) Print("listening on http://127.0.0.1:{0}/ (syriren.cfg gw={1})", HttpPort, Store.Data.V2vPort);
+            if (_http != null) Print("listening on http://127.0.0.1:{0}/ (syriren.cfg gw={1})", HttpPort, V2vPort);
             Event(100001, TcpPort);
         }
 
         public void Stop()
         {
             _listener.Stop();
+            _v2v.Stop();
             if (_http != null) _http.Close();
             Connection[] open;
             lock (_connections) open = _connections.ToArray();
@@ -153,7 +162,7 @@ namespace CoreService
             string path = Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/');
             byte[] body = null;
             if (path == "syriren.cfg")
-                body = Encoding.UTF8.GetBytes(string.Format("[syriren]\r\ncore={0}\r\nhttp={1}\r\ngw={2}\r\n", TcpPort, HttpPort, Store.Data.V2vPort));
+                body = Encoding.UTF8.GetBytes(string.Format("[syriren]\r\ncore={0}\r\nhttp={1}\r\ngw={2}\r\n", TcpPort, HttpPort, V2vPort));
             else if (path == "eventdes/eventdes_cn.txt" || path == "eventdes/eventdes_en.txt" || path == Store.EventLog ||
                      path.StartsWith("log/") && path.IndexOfAny(new[] { '/', '\\' }, 4) < 0 && !path.Contains(".."))
             {
