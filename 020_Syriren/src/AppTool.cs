@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using Syriren.Core.Model;
 using Syriren.UI;
 using System.Collections.ObjectModel;
-using Syriren.Pub.ViewModel;
 
 
 namespace Syriren

@@ -1,8 +1,8 @@
 using System;
 using Syriren.Core;
-using Syriren.Core.VPN;
 using Syriren.Net;
 using System.ComponentModel;
+using Syriren.Log;
 
 namespace Syriren{
     /// <summary>

@@ -6,7 +6,6 @@ using System.Text.RegularExpressions;
 using System.Globalization;
 using Syriren.Log;
 using System.Collections.Generic;
-using SyrirenProxy;
 using System.Reflection;
 using Syriren.Resources.Lang;
 using Syriren.Net;

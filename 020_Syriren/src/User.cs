@@ -10,10 +10,7 @@ using System.Windows.Threading;
 
 using Syriren.Domain.Coree;
 using Syriren.Log;
-using Syriren.Transaction;
 using Syriren.Collections;
-using Syriren.Domain.Base;
-using SyrirenProxy.Login;
 using Syriren.Resources;
 namespace Syriren
 {

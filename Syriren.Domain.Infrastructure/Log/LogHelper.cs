@@ -8,10 +8,12 @@ namespace Syriren.Log
     /// </summary>
     public enum LogType
     {
-        Log = 0, message = Log, Output = Log, Runtime = Log, Loading = Log, FileAndWindow = Log, Event = Log,
+        Log = 0, message = Log, Output = Log, Runtime = Log, Loading = Log, FileAndWindow = Log,
         Error = 1, ERROR = Error, error = Error, Fatal = Error, Failure = Error,
         Warn = 2, WARN = Warn, warn = Warn, Warning = Warn, WARRING = Warn,
-        Info = 3, INFO = Info, Inform = Info, INFORM = Info, Tip = Info, Tips = Info,
+        Info = 3, INFO = Info, Inform = Info, INFORM = Info,
+        Tip = 10, Tips = Tip,
+        Event = 11,
         Success = 4, SUCCESS = Success, Successful = Success,
         Debug = 5, DEBUG = Debug, DBG = Debug,
         DLL = 6, INTERNAL = 7,

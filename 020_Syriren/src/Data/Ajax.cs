@@ -7,7 +7,6 @@ using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using System.Windows.Browser;
 using System.Threading;
-using System.Windows.Controls.Data;
 using System.Windows.Threading;
 using System.Collections.Generic;
 using Syriren.UI;

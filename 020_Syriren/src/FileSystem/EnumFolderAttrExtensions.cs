@@ -1,3 +1,4 @@
+using Syriren.Domain.Coree;
 namespace Syriren.FileSystem
 {
     public static class EnumFolderAttrExtensions

@@ -168,6 +168,14 @@ namespace Syriren.FileSystem
         }
 
         /// <summary>
+        /// A local node with no time (as the V2v.SelfControl copy has it).
+        /// </summary>
+        public FileNode(String name, String path, uint flag)
+            : this(name, path, flag, FileNodeType.LocalFile)
+        {
+        }
+
+        /// <summary>
         /// Passes time 0, so Time stays null.
         /// </summary>
         public FileNode(String name, String path, uint flag, FileNodeType type)

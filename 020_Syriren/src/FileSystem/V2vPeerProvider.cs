@@ -1,6 +1,4 @@
-using V2v2;
 using System.Windows.Controls;
-using V2vData2;
 using Syriren.FileSystem;
 
 namespace Syriren.FileSystem

@@ -192,6 +192,7 @@ namespace Syriren.Log
             if (_logItems.Count < MaxLogCount)
             {
                 _logItems.Add(e);
+                if (_logType != null && _logType == e.Type) _typeItems.Add(e);
 
                 // With no filter the grid is bound to _logItems, so there is no filtered copy to
                 // keep up to date.

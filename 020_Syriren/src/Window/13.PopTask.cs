@@ -116,7 +116,7 @@ namespace Syriren.Window
             if (!Tasks.ContainsKey(pop.Name))
             {
                 Tasks.Add(pop.Name, pop);
-                Infos.Add(pop.Info);
+                Infos.Add(pop.Base);
             }
         }
         /// <summary>
@@ -127,7 +127,7 @@ namespace Syriren.Window
             if (Tasks.ContainsValue(pop))
             {
                 Tasks.Remove(pop.Name);
-                Infos.Remove(pop.Info);
+                Infos.Remove(pop.Base);
             }
         }
         public void ToggleDisplay(Pop pop)

@@ -6,7 +6,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
 using System.Windows.Resources;
 using Syriren.Log;
-using Syriren.Widget;
 namespace Syriren.Window
 {
 	/// <summary>

@@ -8,10 +8,7 @@ using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using Syriren.Win;
 using System.IO.IsolatedStorage;
-using Syriren.ActiveManager;
-using Syriren.V2v2;
 
 namespace Syriren.Window
 {
@@ -20,7 +17,7 @@ namespace Syriren.Window
     /// takes part in shared activation, stacking and taskbar state. All instances share the static
     /// lists and containers below.
     /// </summary>
-    public class Pop : UserControl, IDragTarget
+    public partial class Pop : UserControl, IDragTarget
     {
         /// <summary>
         /// Activation order: the last entry is the most recently activated window. Hidden windows
@@ -109,7 +106,7 @@ namespace Syriren.Window
         private ShortcutInfo _shortcut;
         private String _typeName;
         private AppTool App;
-        private ITemplate MainGrid;
+        public ITemplate MainGrid;
         private double _templateSpan_x;
         private double _templateSpan_y;
 
@@ -535,7 +532,7 @@ namespace Syriren.Window
 
                 }
 
-                MouseEventHelper mouseEventHelper = new MouseEventHelper(MainGrid.Header);
+                MouseEventHelper mouseEventHelper = Mousehelper = new MouseEventHelper(MainGrid.Header);
                 mouseEventHelper.DragDo += new MouseEventHandler(PopHeader_DragDo);
                 mouseEventHelper.DragDone += new MouseEventHandler(PopHeader_DragDone);
 

@@ -1,5 +1,4 @@
 using System.Windows;
-using SyrirenSystem;
 
 namespace Syriren.Window
 {

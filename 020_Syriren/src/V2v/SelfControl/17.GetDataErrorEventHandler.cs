@@ -1,4 +1,3 @@
-using Syriren.Domain.Infrastructure.WcfCallProxy;
 
 namespace Syriren.V2v.SelfControl
 {
