@@ -26,8 +26,8 @@ namespace Syriren
         /// </summary>
         void LoadingModules()
         {
-            new Syriren.Module(ModuleName.MYGRID, null, this.Debug);
-            new Syriren.Module(ModuleName.MYTASKS_CONTAINER, null, this.Debug);
+            new Syriren.Module(ModuleName.TopMenu, null, this.Debug);
+            new Syriren.Module(ModuleName.TaskColumn, null, this.Debug);
             this.XMLLoaded = true;
             (Application.Current.RootVisual as Page).CheckInitSuccess(this);
         }

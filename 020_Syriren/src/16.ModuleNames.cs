@@ -53,6 +53,11 @@ namespace Syriren
         /// <summary>
         /// 访问对端服务 (AccessPeer)
         /// </summary>
-        AccessPeer
+        AccessPeer,
+
+        /// <summary>
+        /// 管理模块(Manage)
+        /// </summary>
+        Manage
     }  
 }

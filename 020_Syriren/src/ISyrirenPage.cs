@@ -40,7 +40,8 @@ namespace Syriren
         Center,
         Close,
         Window,
-        NoWindow
+        NoWindow,
+        StackingWindow
     }
 
     public enum ResizeMode

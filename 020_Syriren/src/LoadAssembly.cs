@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Net;
 using System.Reflection;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Windows.Browser;
 
@@ -207,6 +208,12 @@ namespace Syriren
                 // the type of the result.
                 return new ErrorPage(er.ToString());
             }            
+        }
+
+        /// <summary>A page of a loaded assembly, made with its parameterless constructor (an ErrorPage on failure).</summary>
+        public static UserControl Load(string dllKey, string typeName)
+        {
+            return Load(dllKey, typeName, null) as UserControl;
         }
     }
     /// <summary>

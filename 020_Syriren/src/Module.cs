@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
 
@@ -37,6 +38,35 @@ namespace Syriren
                 IsEnabled = isEnabled;
                 Collection.Add(name, this);
             }
+        }
+
+        public Module(string name, List<string> needDlls, bool isEnabled) : this(name, null, needDlls, isEnabled) { }
+
+        public Module(ModuleName name, List<string> needDlls, bool isEnabled) : this(name.ToString(), needDlls, isEnabled) { }
+
+        /// <summary>
+        /// Loads the module's assemblies (each once), then runs todo. A module that is unknown or not enabled
+        /// shows the program's own message instead.
+        /// </summary>
+        public static void Run(string name, EventHandler todo, bool hasPop)
+        {
+            if (!CheckEnable(name)) { new Pop("No this Module(" + name + ")."); return; }
+            new LoadAssembly(Collection[name].NeedDlls, todo);
+        }
+
+        public static void Run(ModuleName name, EventHandler todo, bool hasPop)
+        {
+            Run(name.ToString(), todo, hasPop);
+        }
+
+        public static bool CheckEnable(string name)
+        {
+            return name != null && Collection.ContainsKey(name) && Collection[name].IsEnabled;
+        }
+
+        public static bool CheckEnable(ModuleName name)
+        {
+            return CheckEnable(name.ToString());
         }
     }
 }

@@ -54,11 +54,11 @@ namespace Syriren.Desktop
             Pop.SetPopsWin(this.SyrirenWins);
             // A disabled module collapses its row to zero height, so it takes no space in the
             // layout.
-            if (Module.CheckEnable(ModuleName.MYGRID))
+            if (Module.CheckEnable(ModuleName.TopMenu))
                 this.MenuTop = new TopMenu(this.TopMenuContainer);
             else
                 this.topMenuRow.Height = new GridLength(0);
-            if (!Module.CheckEnable(ModuleName.MYTASKS_CONTAINER))
+            if (!Module.CheckEnable(ModuleName.TaskColumn))
             {
                 this.taskContentRow.Height = new GridLength(0);
                 this.taskContent.Visibility = Visibility.Collapsed;
@@ -195,7 +195,7 @@ namespace Syriren.Desktop
         {
             // Marks the user offline before completing a pending packet, so that callback already
             // sees the offline state.
-            Cache.myInfo.state = UserStatus.offline;
+            Cache.myInfo.state = UserStatus.UnLogin;
             if (Syriren.Data.Packet.Current != null)
             {
                 Syriren.Data.Packet.Completed(true);

@@ -11,7 +11,7 @@ using Syriren.Window;
 
 namespace Syriren.Desktop
 {
-    public partial class TaskManager : PopTask
+    public partial class TaskManager : ITaskBar
     {
         public TaskManager()
             : base()
@@ -21,7 +21,7 @@ namespace Syriren.Desktop
             // wired only after the control is in the tree.
             this.Loaded += new RoutedEventHandler((e, n) =>
                 {
-                    taskList.ItemsSource = Infos;
+                    taskList.ItemsSource = TasksInfos;
                     UIDo += new EventHandler(PopActive);
                 });
         }
@@ -45,12 +45,12 @@ namespace Syriren.Desktop
             SolidColorBrush gray = new SolidColorBrush(Colors.Gray);
             SolidColorBrush ora = new SolidColorBrush(Colors.Orange);
             // Sender must be a Pop; a null or other sender throws on the next line.
-            Pop pop = sender as Pop;
+            Window.Pop pop = sender as Window.Pop;
             bool isActive = pop.IsActive;
-            pop.Info.Color = isActive ? ora : gray;
+            pop.Base.Color = isActive ? ora : gray;
             // Only the active window changes the selection; inactive windows are just recolored
             // gray.
-            if(isActive)taskList.SelectedIndex = Infos.IndexOf(pop.Info);
+            if(isActive)taskList.SelectedIndex = TasksInfos.IndexOf(pop.Base);
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)

@@ -5,7 +5,7 @@ namespace Syriren.Window
     using System.Windows.Ink;
     using System.Windows.Media.Animation;
 
-    public partial class PopTemplateTest : Template
+    public partial class PopTemplateTest : ITemplate
     {
         public PopTemplateTest()
         {
@@ -32,6 +32,12 @@ namespace Syriren.Window
             this.UIHideDo = this.UIHide;
             this.UIShowDo = this.UIShow;
             this.SizeChangeButton = this._sizeChangB;
+            this.OkButton = this._OkButton;
+            this.CancelButton = this._CancelButton;
+            this.ShortcutButton = this._ShortcutButton;
+            this.Icon = this._icon;
+            this.ActiveHeader = this._activeHeader;
+            this.NoActiveheader = this._noActiveHeader;
         }
     }
 }

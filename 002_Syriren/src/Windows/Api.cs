@@ -61,7 +61,7 @@ namespace Syriren.Windows
             bool isMain = true;
             // Besides the module assembly this list includes the shared control assemblies and the
             // option language assembly with its resources.
-            new Syriren.Module(Syriren.ModuleName.Option,
+            new Syriren.Module(Syriren.ModuleName.PortMap,
             new List<string>() 
             {
                 "System.Windows.Controls.dll",
@@ -70,7 +70,7 @@ namespace Syriren.Windows
                 "Syriren.Options.Lang.resources.dll",
                 "Syriren.Options.dll"
             },isMain);
-            Syriren.Module.Run(Syriren.ModuleName.Option, todo,hasPop);
+            Syriren.Module.Run(Syriren.ModuleName.PortMap, todo,hasPop);
         }
         /// <summary>
         /// 同时只能弹出一个模块,端口转发

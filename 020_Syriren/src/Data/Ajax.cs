@@ -340,6 +340,14 @@ namespace Syriren.Data
             catch { }
             return port;
         }
+
+        /// <summary>
+        /// Asks the page to sign the user out; the packet stays current until the page answers with SL.Call("Logout").
+        /// </summary>
+        public static void Signout(object sender)
+        {
+            new Packet(sender, PacketType.AjaxFunction, true, "SyrirenLogout", null, null);
+        }
         #endregion
     }
 }

@@ -1,7 +1,10 @@
+using System.Windows;
+using System.Windows.Controls;
+
 namespace Syriren.Window
 {
     /// <summary>
-    /// What the older task bar (PopTask, 002's TaskManager) reads on a window: the header's mouse
+    /// What the task bars (the older PopTask; 002's TaskManager) read on a window: the header's mouse
     /// helper, which it disables while the window is inactive, and the active flag, which is the
     /// window's WindowStatus.
     /// </summary>
@@ -9,6 +12,31 @@ namespace Syriren.Window
     {
         /// <summary>The header's drag/double-click helper, made in Create.</summary>
         public MouseEventHelper Mousehelper;
+
+        /// <summary>The desktop's window container; the message pops (Syriren.Pop) show in it too.</summary>
+        public static void SetPopsWin(Grid win)
+        {
+            PopsContainer = win;
+            Syriren.Pop.SetPopsWin(win);
+        }
+
+        /// <summary>The desktop's form: a window with its basic info (name, title, icon, position), flags, parent
+        /// window or page, and look, shown at once.</summary>
+        public Pop(PopBasicInfo info, int type, object parent, ITemplate template, FrameworkElement page)
+            : this(page)
+        {
+            Base = info;
+            SetName(info.Name, info.Title, info.Icon);
+            SetType(type);
+            if (parent != null) SetParent(parent);
+            SetTemplate(template);
+            Show();
+        }
+
+        public Pop(PopBasicInfo info, FrameworkElement page)
+            : this(info, 0, null, null, page)
+        {
+        }
 
         public bool IsActive
         {

@@ -14,7 +14,7 @@ namespace System.Windows
         private static Application _current;
         private UIElement _root;
         private ResourceDictionary _resources = new ResourceDictionary();
-        private readonly SilverlightHost _host = new SilverlightHost();
+        private readonly Interop.SilverlightHost _host = new Interop.SilverlightHost();
 
         public Application() { _current = this; }
 
@@ -32,7 +32,7 @@ namespace System.Windows
         }
 
         public ResourceDictionary Resources { get { return _resources; } set { _resources = value ?? new ResourceDictionary(); } }
-        public SilverlightHost Host { get { return _host; } }
+        public Interop.SilverlightHost Host { get { return _host; } }
         public bool IsRunningOutOfBrowser { get { return false; } }
         public bool HasElevatedPermissions { get { return false; } }
         public bool InstallState { get { return false; } }
@@ -125,53 +125,6 @@ namespace System.Windows
         }
     }
 
-    public sealed class SilverlightHost
-    {
-        private readonly Content _content = new Content();
-        internal Uri SourceValue;
-        internal IDictionary<string, string> InitParamsValue = new Dictionary<string, string>();
-
-        /// <summary>The URI of the XAP (the host stand-in sets it with StandInHost.XapUri).</summary>
-        public Uri Source { get { return SourceValue; } }
-        public Content Content { get { return _content; } }
-        public IDictionary<string, string> InitParams { get { return InitParamsValue; } }
-        public bool IsLoaded { get { return true; } }
-        public string NavigationState { get; set; }
-        public Settings Settings { get { return new Settings(); } }
-        public Media.Color Background { get { return Media.Colors.White; } }
-    }
-
-    public sealed class Settings
-    {
-        public bool EnableFrameRateCounter { get; set; }
-        public bool EnableRedrawRegions { get; set; }
-        public int MaxFrameRate { get; set; }
-        public bool Windowless { get { return false; } }
-    }
-
-    public sealed class Content
-    {
-        private double _w = 1024, _h = 768;
-        private bool _full;
-        public double ActualWidth { get { return _w; } }
-        public double ActualHeight { get { return _h; } }
-        public bool IsFullScreen
-        {
-            get { return _full; }
-            set { if (_full == value) return; _full = value; if (FullScreenChanged != null) FullScreenChanged(this, EventArgs.Empty); }
-        }
-        public double ZoomFactor { get { return 1; } }
-        public event EventHandler Resized;
-        public event EventHandler FullScreenChanged;
-        public event EventHandler Zoomed;
-
-        /// <summary>The plug-in's size changes (the host stand-in calls this).</summary>
-        internal void Resize(double width, double height)
-        {
-            _w = width; _h = height;
-            if (Resized != null) Resized(this, EventArgs.Empty);
-        }
-    }
 
     public class AssemblyPart : DependencyObject
     {
@@ -237,5 +190,56 @@ namespace System.Windows.Resources
         public StreamResourceInfo(Stream stream, string contentType) { Stream = stream; ContentType = contentType; }
         public string ContentType { get; private set; }
         public Stream Stream { get; private set; }
+    }
+}
+
+namespace System.Windows.Interop
+{
+    public sealed class SilverlightHost
+    {
+        private readonly Content _content = new Content();
+        internal Uri SourceValue;
+        internal IDictionary<string, string> InitParamsValue = new Dictionary<string, string>();
+
+        /// <summary>The URI of the XAP (the host stand-in sets it with StandInHost.XapUri).</summary>
+        public Uri Source { get { return SourceValue; } }
+        public Content Content { get { return _content; } }
+        public IDictionary<string, string> InitParams { get { return InitParamsValue; } }
+        public bool IsLoaded { get { return true; } }
+        public string NavigationState { get; set; }
+        public Settings Settings { get { return new Settings(); } }
+        public Media.Color Background { get { return Media.Colors.White; } }
+    }
+
+    public sealed class Settings
+    {
+        public bool EnableFrameRateCounter { get; set; }
+        public bool EnableRedrawRegions { get; set; }
+        public int MaxFrameRate { get; set; }
+        public bool Windowless { get { return false; } }
+    }
+
+    public sealed class Content
+    {
+        private double _w = 1024, _h = 768;
+        private bool _full;
+        public double ActualWidth { get { return _w; } }
+        public double ActualHeight { get { return _h; } }
+        public bool IsFullScreen
+        {
+            get { return _full; }
+            set { if (_full == value) return; _full = value; if (FullScreenChanged != null) FullScreenChanged(this, EventArgs.Empty); }
+        }
+        public double ZoomFactor { get { return 1; } }
+        public event EventHandler Resized;
+        public event EventHandler FullScreenChanged;
+        public event EventHandler Zoomed;
+
+        /// <summary>The plug-in's size changes (the host stand-in calls this).</summary>
+        internal void Resize(double width, double height)
+        {
+            _w = width; _h = height;
+            if (Resized != null) Resized(this, EventArgs.Empty);
+        }
     }
 }
