@@ -43,7 +43,7 @@ namespace Syriren.Options {
             try {
                 // Fetches the port map from the host; any failure, including bad JSON, falls back
                 // to an empty map so the tabs still have all three keys.
-                Packet p = new Packet(this, PacketType.Event, false, "GetPortMap", null, null);
+                Packet p = new Packet(this, PacketType.AjaxFunction, false, "GetPortMap", null, null);
                 portMap = JsonValue.Parse(p.result.ToString());
             } catch {
                 string s = "{\"rulesSet\":[],\"rulesUse\":[],\"sessions\":[]}";

@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using System.Windows;
-using Syriren.Pub;
 using System.Windows.Browser;
 using System.Json;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Syriren.Data;
-using Syriren.Pub;
 using System.Json;
 using System.Collections.ObjectModel;
 using Syriren.Options.Lang;

@@ -288,9 +288,17 @@ namespace SilverlightHost
         }
 
         /// <summary>Lets the UI thread run what is queued (Loaded, Completed, posted work), a few rounds.</summary>
+        /// <summary>Lets the UI work run; until the application has shown its root visual (it may first download
+        /// assemblies), for up to 10 s.</summary>
         public void Settle()
         {
-            for (int i = 0; i < 4; i++) StandInHost.Drain();
+            DateTime end = DateTime.Now.AddSeconds(10);
+            while (true)
+            {
+                for (int i = 0; i < 4; i++) StandInHost.Drain();
+                if (DateTime.Now > end || StandInHost.Run(() => Application.Current != null && Application.Current.RootVisual != null)) return;
+                Thread.Sleep(20);
+            }
         }
 
         public void Stop()
@@ -365,7 +373,9 @@ namespace SilverlightHost
             "  wait <ms>                  let timers run for a while\n" +
             "  page                       the page's state (address, LANG, cookies, page-script calls)\n" +
             "  reload                     reload the page (the plug-in restarts)\n" +
-            "  quit";
+            "  quit\n" +
+            "a <name> may be outer/inner (inner under the element named outer), name#N (the N-th element of that name),\n" +
+            "or an unnamed element's type name as the tree shows it";
 
         /// <summary>Runs one command line and returns what it printed.</summary>
         public string Command(string line)

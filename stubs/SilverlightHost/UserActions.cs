@@ -31,15 +31,21 @@ namespace SilverlightHost
             return l;
         }
 
+        /// <summary>The element named name under top (an unnamed one by its type name, as the tree shows it); "name#N"
+        /// is the N-th of several (from 1).</summary>
         private static UIElement FindUnder(UIElement top, string name)
         {
+            int hash = name.LastIndexOf('#'), nth = 1;
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth)) name = name.Substring(0, hash);
+            else nth = 1;
             Queue<UIElement> q = new Queue<UIElement>();
             q.Enqueue(top);
             while (q.Count > 0)
             {
                 UIElement e = q.Dequeue();
                 FrameworkElement fe = e as FrameworkElement;
-                if (fe != null && fe.Name == name) return e;
+                bool named = fe != null && (fe.Name == name || (string.IsNullOrEmpty(fe.Name) && e.GetType().Name == name));
+                if (named && --nth == 0) return e;
                 Popup p = e as Popup;
                 if (p != null && !p.IsOpen && e != top) continue;
                 foreach (UIElement c in StandInHost.ChildrenOf(e)) q.Enqueue(c);

@@ -254,7 +254,7 @@ namespace System.Windows.Markup
             int dot = name.IndexOf('.');
             if (dot > 0)
             {
-                XNamespace ons = ns.Length == 0 ? e.Name.Namespace : a.Name.Namespace;
+                XNamespace ons = ns.Length == 0 ? e.GetDefaultNamespace() : a.Name.Namespace;
                 Type owner = ResolveType(ctx, ons, name.Substring(0, dot), a);
                 SetAttached(ctx, e, target, owner, name.Substring(dot + 1), a.Value, a);
                 return;
