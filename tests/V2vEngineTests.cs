@@ -53,7 +53,7 @@ namespace Syriren.Tests
         {
             Self engine = new Self();
             uint ret = ConnectAndAuth(engine, "nobody", Syriren.Net.IPAddress.fromString("10.1.1.9"));
-            Assert.Equal(CONSTS.V2V_ERROR_NO_PRIVILEGE, ret);
+            Assert.Equal(Syriren.Domain.V2v2.CONSTS.V2V_ERROR_NO_PRIVILEGE, ret);
             Assert.False(engine.Ready);
             engine.Close();
         }

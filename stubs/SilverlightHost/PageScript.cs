@@ -5,6 +5,7 @@
 //   HideMainSL()        the page hides the plug-in (printed)
 //   LoadingMainSL()     the page reloads the plug-in: the application is stopped and a new one started
 //   SyrirenLogin(u, p)  the page signs in, then calls SL.Call("Login", u) (or SL.Call("Logout", "") when refused)
+//   SyrirenLogout()     the page signs out, then calls SL.Call("Logout", "")
 //   GetPortMap()        the port map JSON {"rulesSet":[..],"rulesUse":[..],"sessions":[{"rule":..,"connections":[..]}]}
 //   SetPortMap(json)    stores a new rulesSet array; true, or false for what cannot be stored
 //   GetV2VPort()        the V2v port (the service stand-in's gw=, default 4518)
@@ -149,6 +150,12 @@ namespace SilverlightHost
                         else _host.CallScriptableLater("SL", "Call", "Logout", "");
                         return ok;
                     }
+            }
+            if (name == "SyrirenLogout")
+            {
+                _host.Record("SyrirenLogout");
+                _host.CallScriptableLater("SL", "Call", "Logout", "");
+                return true;
             }
             object f;
             lock (_vars) _vars.TryGetValue(name, out f);

@@ -148,6 +148,7 @@ namespace Syriren.Tests.Pub
         public void WindowPop_OpensAPageMaximisesAndCloses()
         {
             Grid root = PubApp.LayoutRoot;
+            StandInHost.Run(() => Syriren.Window.Pop.SetPopsWin(root));
             PubTestPage page = StandInHost.Run(() => new PubTestPage());
             Syriren.Window.Pop pop = StandInHost.Run(() =>
             {

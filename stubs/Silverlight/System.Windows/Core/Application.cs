@@ -158,12 +158,24 @@ namespace System.Windows
             catch (Exception e) { throw new BadImageFormatException("Not an assembly.", e); }
             lock (_loaded)
             {
-                Assembly a = FindLoaded(name);
+                Assembly a = FindLoaded(name) ?? FromApplication(name);
                 if (a != null) return a;
                 a = Assembly.Load(bytes);
                 _loaded[name] = a;
                 return a;
             }
+        }
+
+        /// <summary>An assembly the running program itself ships (its trusted assemblies): its code binds to that copy,
+        /// so a download of the same name is not loaded a second time.</summary>
+        private static Assembly FromApplication(string name)
+        {
+            string tpa = AppContext.GetData("TRUSTED_PLATFORM_ASSEMBLIES") as string;
+            if (tpa == null) return null;
+            foreach (string f in tpa.Split(Path.PathSeparator))
+                if (string.Equals(Path.GetFileNameWithoutExtension(f), name, StringComparison.OrdinalIgnoreCase))
+                    return Assembly.Load(new AssemblyName(name));
+            return null;
         }
 
         internal static Assembly FindLoaded(string name)

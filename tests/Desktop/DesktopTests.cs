@@ -1,0 +1,108 @@
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using SilverlightHost;
+using Xunit;
+
+namespace Syriren.Tests.Desktop
+{
+    /// <summary>The desktop (002) from its start, as App starts it in the host stand-in.</summary>
+    public class DesktopTests
+    {
+        [Fact]
+        public void Start_EnablesThePageAndTellsTheHostPage()
+        {
+            string output = HostProcess.Run(HostProcess.NewData(), false, "tree Page");
+            Assert.Contains("page: SLPageLoaded", output);
+            string pageLine = output.Split('\n').First(l => l.TrimStart().StartsWith("- Page"));
+            Assert.DoesNotContain("IsEnabled=False", pageLine);
+            Assert.Contains("winContent Grid", output);
+        }
+
+        [Fact]
+        public void Language_IsSavedAndTheNextStartComesUpInIt()
+        {
+            string data = HostProcess.NewData();
+            string first = HostProcess.Run(data, false, "SL.Call Language CN");
+            Assert.Contains("page: LoadingMainSL", first);
+            Assert.DoesNotContain("Syriren.Resources.Lang.Resources.dll", first);
+
+            // the next start loads the Chinese strings with the language module, and goes back to English
+            string second = HostProcess.Run(data, false, "SL.Call Language EN");
+            Assert.Contains("GET /ClientBin/Syriren.Resources.Lang.Resources.dll 200", second);
+            Assert.Contains("page: LoadingMainSL", second);
+
+            Assert.DoesNotContain("Syriren.Resources.Lang.Resources.dll", HostProcess.Run(data, false));
+        }
+
+        [Fact]
+        public void Modules_AreDownloadedAndLoadedOrShowTheirLoadError()
+        {
+            string output = HostProcess.Run(HostProcess.NewData(), false,
+                "SL.Call PortMap", "wait 1500", "tree winContent", "SL.Call SelfControl", "wait 1500", "tree LoadDllError");
+            foreach (string dll in new[] { "System.Windows.Controls.dll", "System.Windows.Controls.Data.dll", "Syriren.Options.Lang.dll",
+                                           "Syriren.Options.Lang.resources.dll", "Syriren.Options.dll" })
+                Assert.Contains("GET /ClientBin/" + dll + " 200", output);
+            Assert.Contains("- PortMap", output);
+            // SelfControl's assemblies are not built: the program's own load-error pop names the first one
+            Assert.Contains("GET /ClientBin/Syriren.V2v.SelfControl.FileTree.dll 404", output);
+            Assert.Contains("MessageContent TextBlock Text=\"Error:Syriren.V2v.SelfControl.FileTree.dll\"", output);
+        }
+
+        [Fact]
+        public void DesktopMode_MenuOpensAWindowThatTheTaskManagerListsTogglesAndHides()
+        {
+            string output = HostProcess.Run(HostProcess.NewData(), true,
+                "tree TopMenuContainer", "select menus#2 端口映射", "wait 1500", "tree taskList",
+                "click taskList/StackPanel", "tree Syriren.Options.PortMap",
+                "click taskList/StackPanel", "tree Syriren.Options.PortMap",
+                "click TaskManager/Button", "tree Syriren.Options.PortMap");
+            Assert.Contains("menuName TextBlock Text=\"工具\"", output);
+            Assert.Contains("- TextBlock Text=\"Syriren.Options.PortMap\"", output);
+            string[] lines = output.Split('\n');
+            string[] template = lines.Where((l, i) => i > 0 && lines[i - 1].StartsWith("Syriren.Options.PortMap Pop")).ToArray();
+            Assert.Equal(new[] { "  - PopTemplate Visibility=Collapsed", "  - PopTemplate", "  - PopTemplate Visibility=Collapsed" }, template.Select(l => l.TrimEnd()));
+        }
+    }
+
+    /// <summary>What the desktop keeps in the plug-in itself: saved logins, the user's state, and its buttons.</summary>
+    [Collection("SilverlightStandIn")]
+    public class DesktopInProcessTests
+    {
+        [Fact]
+        public void SaveIso_KeepsLoginsOverARestart_Logout_AndTheButtons()
+        {
+            string data = HostProcess.NewData();
+            Assert.NotNull(typeof(Syriren.Desktop.Page));
+            Host host = new Host(HostOptions.Parse(new[] { "--clientbin", Path.Combine(HostProcess.Repo(), "ClientBin"), "--port", "0", "--data", data }), null);
+            host.Start();
+            try
+            {
+                StandInHost.Run(() => Cache.Logins["alice"] = new MyInfo { id = "alice", savePs = true });
+                host.Command("SL.Call SaveIso");
+                host.Command("reload");
+                Assert.True(StandInHost.Run(() => Cache.Logins.ContainsKey("alice") && Cache.Logins["alice"].savePs));
+
+                StandInHost.Run(() => Cache.myInfo.state = UserStatus.Manage);
+                host.Command("SL.Call Logout");
+                Assert.Equal(UserStatus.UnLogin, StandInHost.Run(() => Cache.myInfo.state));
+
+                Syriren.Desktop.Page page = StandInHost.Run(() => (Syriren.Desktop.Page)Application.Current.RootVisual);
+                host.Command("click FullButton");
+                Assert.True(page.IsFullScreen);
+                Assert.Equal("2", StandInHost.Run(() => ((Button)page.FindName("FullButton")).DataContext));
+
+                host.Command("click RefreshButton");
+                host.Command("wait 1500");
+                Grid winContent = StandInHost.Run(() => (Grid)page.FindName("winContent"));
+                Assert.IsType<Syriren.Options.PortMap>(StandInHost.Run(() => winContent.Children.Single()));
+
+                host.Command("click CloseButton");
+                Assert.Equal(0, StandInHost.Run(() => winContent.Children.Count));
+                Assert.Contains("HideMainSL", host.PageCalls);
+            }
+            finally { host.Stop(); }
+        }
+    }
+}
