@@ -101,8 +101,17 @@ namespace System.Windows.Controls
             DataGrid g = (DataGrid)d;
             g.FirstRow = 0;
             g.ScrolledTo = null;
+            System.Collections.Specialized.INotifyCollectionChanged old = e.OldValue as System.Collections.Specialized.INotifyCollectionChanged, now = e.NewValue as System.Collections.Specialized.INotifyCollectionChanged;
+            if (old != null) old.CollectionChanged -= g.ItemsChanged;
+            if (now != null) now.CollectionChanged += g.ItemsChanged;
             if (g.SelectedItem != null && g.IndexOf(g.SelectedItem) < 0) g.SelectedItem = null;
             if (g.AutoGenerateColumns) g.GenerateColumns(e.NewValue as IEnumerable);
+        }
+
+        /// <summary>A selected item that leaves the collection is no longer selected.</summary>
+        private void ItemsChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        {
+            if (SelectedItem != null && IndexOf(SelectedItem) < 0) SelectedItem = null;
         }
 
         private static void OnSelectedItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
