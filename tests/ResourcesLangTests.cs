@@ -3,8 +3,8 @@ using Xunit;
 
 namespace Syriren.Tests
 {
-    // The neutral resources of Syriren.Resources.Lang and Syriren.Options.Lang are English; the zh-CN satellites
-    // hold the Chinese texts. Strings.Culture is static, so both cases run in one test per assembly.
+    // The neutral resources of Syriren.Resources.Lang are English; the zh-CN satellite holds the Chinese texts.
+    // Strings.Culture is static, so both cases run in one test. (Syriren.Options.Lang's texts show in PortMapTests.)
     public class ResourcesLangTests
     {
         [Fact]
@@ -23,26 +23,6 @@ namespace Syriren.Tests
             finally
             {
                 Syriren.Resources.Lang.Strings.Culture = null;
-                CultureInfo.CurrentUICulture = saved;
-            }
-        }
-
-        [Fact]
-        public void OptionsLang_EnglishNeutral_ChineseSatellite()
-        {
-            var saved = CultureInfo.CurrentUICulture;
-            try
-            {
-                Syriren.Options.Lang.Strings.Culture = null;
-                CultureInfo.CurrentUICulture = new CultureInfo("en-US");
-                Assert.Equal("Port mapping", Syriren.Options.Lang.Strings.portsMap);
-
-                Syriren.Options.Lang.Strings.Culture = new CultureInfo("zh-CN");
-                Assert.Equal("端口映射", Syriren.Options.Lang.Strings.portsMap);
-            }
-            finally
-            {
-                Syriren.Options.Lang.Strings.Culture = null;
                 CultureInfo.CurrentUICulture = saved;
             }
         }
