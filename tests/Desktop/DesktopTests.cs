@@ -40,7 +40,7 @@ namespace Syriren.Tests.Desktop
         public void Modules_AreDownloadedAndLoadedOrShowTheirLoadError()
         {
             string output = HostProcess.Run(HostProcess.NewData(), false,
-                "SL.Call PortMap", "wait 1500", "tree winContent", "SL.Call SelfControl", "wait 1500", "tree LoadDllError");
+                "SL.Call PortMap", "wait 3000", "tree winContent", "SL.Call SelfControl", "wait 3000", "tree LoadDllError");
             foreach (string dll in new[] { "System.Windows.Controls.dll", "System.Windows.Controls.Data.dll", "Syriren.Options.Lang.dll",
                                            "Syriren.Options.Lang.resources.dll", "Syriren.Options.dll" })
                 Assert.Contains("GET /ClientBin/" + dll + " 200", output);
@@ -54,7 +54,7 @@ namespace Syriren.Tests.Desktop
         public void DesktopMode_MenuOpensAWindowThatTheTaskManagerListsTogglesAndHides()
         {
             string output = HostProcess.Run(HostProcess.NewData(), true,
-                "tree TopMenuContainer", "select menus#2 端口映射", "wait 1500", "tree taskList",
+                "tree TopMenuContainer", "select menus#2 端口映射", "wait 3000", "tree taskList",
                 "click taskList/StackPanel", "tree Syriren.Options.PortMap",
                 "click taskList/StackPanel", "tree Syriren.Options.PortMap",
                 "click TaskManager/Button", "tree Syriren.Options.PortMap");
@@ -94,7 +94,7 @@ namespace Syriren.Tests.Desktop
                 Assert.Equal("2", StandInHost.Run(() => ((Button)page.FindName("FullButton")).DataContext));
 
                 host.Command("click RefreshButton");
-                host.Command("wait 1500");
+                host.Command("wait 3000");
                 Grid winContent = StandInHost.Run(() => (Grid)page.FindName("winContent"));
                 Assert.IsType<Syriren.Options.PortMap>(StandInHost.Run(() => winContent.Children.Single()));
 

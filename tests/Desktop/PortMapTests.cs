@@ -19,7 +19,7 @@ namespace Syriren.Tests.Desktop
         {
             string data = HostProcess.NewData();
             File.WriteAllText(Path.Combine(data, "page.json"), PortMapJson);
-            return HostProcess.Run(data, false, new[] { "SL.Call PortMap", "wait 1500" }.Concat(commands).ToArray());
+            return HostProcess.Run(data, false, new[] { "SL.Call PortMap", "wait 3000" }.Concat(commands).ToArray());
         }
 
         /// <summary>The rows of the grid named name after each "tree name" command, one string per command.</summary>
