@@ -39,8 +39,10 @@ namespace Syriren.Tests.Desktop
         [Fact]
         public void Modules_AreDownloadedAndLoadedOrShowTheirLoadError()
         {
+            // the load-error pop closes itself after 2 s: look for it a few times
+            string[] lookForThePop = Enumerable.Repeat(new[] { "wait 250", "tree LoadDllError" }, 8).SelectMany(c => c).ToArray();
             string output = HostProcess.Run(HostProcess.NewData(), false,
-                "SL.Call PortMap", "wait 3000", "tree winContent", "SL.Call SelfControl", "wait 3000", "tree LoadDllError");
+                new[] { "SL.Call PortMap", "wait 3000", "tree winContent", "SL.Call SelfControl" }.Concat(lookForThePop).ToArray());
             foreach (string dll in new[] { "System.Windows.Controls.dll", "System.Windows.Controls.Data.dll", "Syriren.Options.Lang.dll",
                                            "Syriren.Options.Lang.resources.dll", "Syriren.Options.dll" })
                 Assert.Contains("GET /ClientBin/" + dll + " 200", output);
