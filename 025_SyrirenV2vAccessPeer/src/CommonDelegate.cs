@@ -1,5 +1,4 @@
 using System;
-using Syriren.Domain.V2v;
 
 namespace Syriren.V2v.AccessPeer
 {

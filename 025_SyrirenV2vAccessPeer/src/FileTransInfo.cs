@@ -14,7 +14,6 @@ namespace Syriren.V2v.AccessPeer
     using System.Windows.Threading;
     using System.Windows.Shapes;
     using Syriren.Log;
-    using Syriren.Logic;
 
     /// <summary>
     /// Bindable row for one transfer in the receive list. Property setters raise PropertyChanged so

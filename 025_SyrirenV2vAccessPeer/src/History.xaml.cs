@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Syriren.Log;
-using Syriren.Options;
 
 namespace Syriren.V2v.AccessPeer
 {

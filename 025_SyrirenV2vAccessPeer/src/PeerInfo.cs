@@ -1,4 +1,3 @@
-using Syriren.Domain.V2v;
 
 namespace Syriren.V2v.AccessPeer
 {

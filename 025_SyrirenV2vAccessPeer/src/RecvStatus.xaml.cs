@@ -12,12 +12,9 @@ namespace Syriren.V2v.AccessPeer
     using Syriren.Domain.Coree;
     using Syriren.Domain.V2v2;
     using Syriren.V2v.Resources;
-    using Syriren.Logic;
     using System.Windows.Data;
     using System.Collections.Generic;
     using Syriren.FileSystem;
-    using Syriren.Schedule;
-    using VtNetwork;
     using System.Globalization;
     using Syriren.Log;
     using System.Linq;

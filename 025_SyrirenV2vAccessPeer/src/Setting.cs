@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO.IsolatedStorage;
 using System.Windows.Browser;
 using Syriren.V2v.Resources;
 
@@ -13,6 +14,21 @@ namespace Syriren.V2v.AccessPeer
 
         public Setting()
         {
+        }
+
+        /// <summary>
+        /// A value kept in the site settings (isolated storage) under its key; default(T) until it is set.
+        /// </summary>
+        public static T Get<T>(SettingKey key)
+        {
+            T value;
+            return IsolatedStorageSettings.SiteSettings.TryGetValue(key.ToString(), out value) ? value : default(T);
+        }
+
+        public static void Set<T>(SettingKey key, T value)
+        {
+            IsolatedStorageSettings.SiteSettings[key.ToString()] = value;
+            IsolatedStorageSettings.SiteSettings.Save();
         }
     }
 

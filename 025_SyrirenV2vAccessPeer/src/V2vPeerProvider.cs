@@ -92,7 +92,7 @@ namespace Syriren.V2v.AccessPeer
 		/// A cached password for the chosen kind is tried first, else the default; cb runs later,
 		/// from the check's completion.
 		/// </summary>
-		public void GetV2vPeerPasswd(string ip, bool privateOrUpload, GetV2vPeerPrivatePasswdCallback cb)
+		public void GetV2vPeerPasswd(string ip, bool privateOrUpload, Syriren.FileSystem.GetV2vPeerPrivatePasswdCallback cb)
 		{
 			if (privateOrUpload && PeerPrivatePasswords.ContainsKey(ip))
 			{
@@ -120,7 +120,7 @@ namespace Syriren.V2v.AccessPeer
 			else
 				return null;
 		}
-		void ValidatePassword(string password,string ipstr, bool privateOrUpload, GetV2vPeerPrivatePasswdCallback cb)
+		void ValidatePassword(string password,string ipstr, bool privateOrUpload, Syriren.FileSystem.GetV2vPeerPrivatePasswdCallback cb)
 		{
 			var peerip = Syriren.Net.IPAddress.fromString(ipstr);
 			var trypm = privateOrUpload ? (byte)4 : (byte)3;

@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Net;
 using Syriren.Domain.Coree;
-using VtNetwork;
 using System.Windows.Threading;
 using Syriren.Log;
 
