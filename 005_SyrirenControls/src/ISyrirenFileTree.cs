@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Syriren.Controls.FileTree;
 using Syriren.FileSystem;
-using Syriren.Pub;
 
 namespace Syriren.Controls
 {

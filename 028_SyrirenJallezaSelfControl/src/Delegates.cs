@@ -1,4 +1,4 @@
-namespace Syriren.Jalleza.SelfControl {
+namespace Syriren.V2v.SelfControl {
   public enum SelectionState {
     Unselected,
     Selected,

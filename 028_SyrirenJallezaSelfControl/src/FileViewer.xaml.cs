@@ -14,7 +14,7 @@ using System.Windows.Media.Animation;
 using Microsoft.Windows.Controls;
 using System.Windows.Threading;
 
-namespace Syriren.Jalleza.SelfControl
+namespace Syriren.V2v.SelfControl
 {
     public partial class FileViewer : UserControl, IMouseWheelClient, IFileViewer
     {
@@ -297,7 +297,7 @@ namespace Syriren.Jalleza.SelfControl
             // goes on to the selection handling below.
             if (doubleClickHelper.ClickCount % 2 == 0)
             {
-                FileNode file = item.Content as FileNode;
+                FileSystem.FileNode file = item.Content as FileSystem.FileNode;
                 if (file != null)
                 {
                     OnItemDoubleClick(new ItemDoubleClickEventArgs(file.Info.Path, file.IsDirectory));
@@ -356,7 +356,7 @@ namespace Syriren.Jalleza.SelfControl
                     // Enter opens an item only when exactly one item is selected.
                     if (_selectedItems.Count == 1)
                     {
-                        FileNode f = _selectedItems[0].Content as FileNode;
+                        FileSystem.FileNode f = _selectedItems[0].Content as FileSystem.FileNode;
                         OnItemDoubleClick(new ItemDoubleClickEventArgs(f.Info.Path, f.IsDirectory));
                     }
                     break;
@@ -471,7 +471,7 @@ namespace Syriren.Jalleza.SelfControl
                 {
                     // Wraps around so that the whole list is checked once, beginning at start.
                     i %= lbFile.Items.Count;
-                    FileNode file = (lbFile.Items[i] as ListBoxItem).Content as FileNode;
+                    FileSystem.FileNode file = (lbFile.Items[i] as ListBoxItem).Content as FileSystem.FileNode;
                     if (file.Name.ToUpper().StartsWith(matchkey))
                     {
                         SelectOneItem(lbFile.Items[i] as ListBoxItem);
@@ -489,26 +489,26 @@ namespace Syriren.Jalleza.SelfControl
             }
         }
 
-        public FileNode CurrentFolder
+        public FileSystem.FileNode CurrentFolder
         {
-            // Never returns null. With no folder set, a new empty FileNode is returned on every
+            // Never returns null. With no folder set, a new empty FileSystem.FileNode is returned on every
             // call.
-            get { if (_currentFolder != null) return _currentFolder; else return new FileNode(); }
+            get { if (_currentFolder != null) return _currentFolder; else return new FileSystem.FileNode(); }
             set { _currentFolder = value; }
         }
 
-        private FileNode _currentFolder = null;
+        private FileSystem.FileNode _currentFolder = null;
 
         #endregion
         #region 文件显示相关
-        public void FillListBox(List<FileNode> fileList, FileNode parentPath, string selectPath)
+        public void FillListBox(List<FileSystem.FileNode> fileList, FileSystem.FileNode parentPath, string selectPath)
         {
             _selectedItems.Clear();
             lbFile.Items.Clear();
             CurrentFolder = parentPath;
             if (fileList != null)
             {
-                foreach (FileNode f in fileList)
+                foreach (FileSystem.FileNode f in fileList)
                 {
                     ListBoxItem item = new ListBoxItem();
                     item.Content = f;
@@ -603,26 +603,26 @@ namespace Syriren.Jalleza.SelfControl
         /// <summary>
         /// 得到选中对象
         /// </summary>
-        public FileNode SelectedFile
+        public FileSystem.FileNode SelectedFile
         {
             get
             {
                 // With several items selected, this returns the first one added, not the first in
                 // list order.
                 if (_selectedItems.Count > 0)
-                    return _selectedItems[0].Content as FileNode;
+                    return _selectedItems[0].Content as FileSystem.FileNode;
                 else return null;
             }
         }
 
-        public List<FileNode> SelectedFiles
+        public List<FileSystem.FileNode> SelectedFiles
         {
             get
             {
-                List<FileNode> list = new List<FileNode>();
+                List<FileSystem.FileNode> list = new List<FileSystem.FileNode>();
                 foreach (var s in _selectedItems)
                 {
-                    list.Add(s.Content as FileNode);
+                    list.Add(s.Content as FileSystem.FileNode);
                 }
                 return list;
             }

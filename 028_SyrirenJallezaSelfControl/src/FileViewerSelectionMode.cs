@@ -1,4 +1,4 @@
-namespace Syriren.Jalleza.SelfControl {
+namespace Syriren.V2v.SelfControl {
 	/// <summary>
 	/// Extended lets several items be selected at once; Single allows one.
 	/// </summary>

@@ -1,4 +1,4 @@
-namespace Syriren.Jalleza.SelfControl {
+namespace Syriren.V2v.SelfControl {
   using System.Collections.Generic;
 
 	/// <summary>
@@ -7,12 +7,12 @@ namespace Syriren.Jalleza.SelfControl {
 	/// </summary>
 	public interface IFileViewer
 	{
-		FileNode SelectedFile { get; }
-		List<FileNode> SelectedFiles { get; }
-		FileNode CurrentFolder { get; set; }
+		FileSystem.FileNode SelectedFile { get; }
+		List<FileSystem.FileNode> SelectedFiles { get; }
+		FileSystem.FileNode CurrentFolder { get; set; }
 		FileViewerSelectionMode SelectionMode { get; set; }
 
-		void FillListBox(List<FileNode> fileList, FileNode parentPath, string selectPath);
+		void FillListBox(List<FileSystem.FileNode> fileList, FileSystem.FileNode parentPath, string selectPath);
 		void SelectAll();
 
 		event ParentFolderChangedEventHandler FolderChanged;

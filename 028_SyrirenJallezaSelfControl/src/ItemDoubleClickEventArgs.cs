@@ -1,6 +1,6 @@
 using System;
 
-namespace Syriren.Jalleza.SelfControl
+namespace Syriren.V2v.SelfControl
 {
     /// <summary>
     /// Reports an item opened by a double click or by Enter. Path is the node's path, and isFolder

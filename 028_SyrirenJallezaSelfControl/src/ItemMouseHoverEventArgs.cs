@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Controls;
 
-namespace Syriren.Jalleza.SelfControl
+namespace Syriren.V2v.SelfControl
 {
     /// <summary>
     /// Raised after the pointer rests on one item for the hover delay. Item is that item's

@@ -1,20 +1,20 @@
 using System;
 
-namespace Syriren.Jalleza.SelfControl
+namespace Syriren.V2v.SelfControl
 {
     /// <summary>
-    /// Path is the folder now shown. It may be an empty FileNode when no folder was given.
+    /// Path is the folder now shown. It may be an empty FileSystem.FileNode when no folder was given.
     /// </summary>
     public class ParentFolderChangedEventArgs : EventArgs
     {
-        private FileNode path;
-        public FileNode Path
+        private FileSystem.FileNode path;
+        public FileSystem.FileNode Path
         {
             get { return path; }
             set { path = value; }
         }
 
-        public ParentFolderChangedEventArgs(FileNode path)
+        public ParentFolderChangedEventArgs(FileSystem.FileNode path)
         {
             this.Path = path;
         }

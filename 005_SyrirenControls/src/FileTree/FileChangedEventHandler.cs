@@ -1,4 +1,3 @@
-using Syriren.Pub;
 
 namespace Syriren.Controls.FileTree
 {

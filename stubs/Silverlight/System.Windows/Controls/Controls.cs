@@ -81,20 +81,36 @@ namespace System.Windows.Controls
     public class ContentControl : Control
     {
         public static readonly DependencyProperty ContentProperty = DependencyProperty.Register("Content", typeof(object), typeof(ContentControl), new PropertyMetadata(OnContentPropertyChanged));
-        public static readonly DependencyProperty ContentTemplateProperty = DependencyProperty.Register("ContentTemplate", typeof(DataTemplate), typeof(ContentControl), null);
+        public static readonly DependencyProperty ContentTemplateProperty = DependencyProperty.Register("ContentTemplate", typeof(DataTemplate), typeof(ContentControl), new PropertyMetadata(OnContentTemplateChanged));
         public object Content { get { return GetValue(ContentProperty); } set { SetValue(ContentProperty, value); } }
         public DataTemplate ContentTemplate { get { return (DataTemplate)GetValue(ContentTemplateProperty); } set { SetValue(ContentTemplateProperty, value); } }
+        /// <summary>The ContentTemplate's content that shows a Content which is no element (its DataContext).</summary>
+        private UIElement _templated;
 
         private static void OnContentPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ContentControl c = (ContentControl)d;
             c.DetachChild(e.OldValue as UIElement);
             c.AttachChild(e.NewValue as UIElement);
+            c.ShowTemplated();
             c.OnContentChanged(e.OldValue, e.NewValue);
         }
 
+        private static void OnContentTemplateChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) { ((ContentControl)d).ShowTemplated(); }
+
+        private void ShowTemplated()
+        {
+            if (_templated != null) { DetachChild(_templated); _templated = null; }
+            if (Content == null || Content is UIElement || ContentTemplate == null) return;
+            FrameworkElement fe = ContentTemplate.LoadContent() as FrameworkElement;
+            if (fe == null) return;
+            fe.DataContext = Content;
+            _templated = fe;
+            AttachChild(fe);
+        }
+
         protected virtual void OnContentChanged(object oldContent, object newContent) { }
-        internal override IEnumerable<UIElement> VisualChildren { get { UIElement u = Content as UIElement; if (u != null) yield return u; } }
+        internal override IEnumerable<UIElement> VisualChildren { get { UIElement u = Content as UIElement ?? _templated; if (u != null) yield return u; } }
     }
 
     [ContentProperty("Content")]
