@@ -14,7 +14,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 using Syriren.Controls;
 using Syriren.Controls.OpenFileDialog;
-using Syriren.Controls.SyrirenChildWindow;
 using Syriren.Domain.V2v2;
 using Syriren.FileSystem;
 using Syriren.Manage.MemberList;

@@ -17,7 +17,6 @@ using System.IO.IsolatedStorage;
 using System.ComponentModel;
 using System.Threading;
 using System.Diagnostics;
-using Syriren.Controls.SyrirenChildWindow;
 
 namespace Syriren.V2v.FileTask
 {
@@ -69,7 +68,7 @@ namespace Syriren.V2v.FileTask
 
         private Syriren.Domain.Coree.ICoreEngine _coreEngine;
 
-        FileSystem.DataProvider _dataHandler = new FileSystem.DataProvider();
+        FileSystem.DataProvider _dataHandler;
         bool _inited = false;
 
 
@@ -86,6 +85,7 @@ namespace Syriren.V2v.FileTask
             this.Ready += MapDriveSetting_Ready;
 
             _coreEngine = SyrirenProxy.Login.GetCoreEngine() as Syriren.Domain.Coree.ICoreEngine;
+            _dataHandler = new FileSystem.DataProvider(_coreEngine);
         }
 
         public new event EventHandler Close;
@@ -124,7 +124,7 @@ namespace Syriren.V2v.FileTask
         {
             if (e.File.IsDirectory)
             {
-                MessageBoxResult result = MessageBox.Show(string.Format(Strings.mapDriveF5, e.File.Name));
+                MessageBoxResult result = MessageBox.Show(string.Format(Strings.mapDriveF5, e.File.Name), Strings.warn, MessageBoxButton.OKCancel);
                 if (result == MessageBoxResult.OK)
                 {
                     string path = e.File.Info.Path.TrimEnd('\\');
@@ -168,7 +168,7 @@ namespace Syriren.V2v.FileTask
                         str1 = resource[i].remoteName.TrimEnd('\\');
                         str2 = resource[i].localName;
                         str3 = str1.TrimStart('\\');
-                        str3 = str3.Substring(0, str3.IndexOf('\\'));
+                        str3 = str3.Split('\\')[0];
                         name = Strings.diskOfName.Replace("%1", str1.Substring(str1.LastIndexOf('\\') + 1)).Replace("%2", str3);
 
                         if (str2 != string.Empty) name += " (" + str2.ToUpper() + ")";

@@ -14,14 +14,11 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using Syriren.Controls.SyrirenChildWindow;
+using Syriren.Controls;
 using Syriren.Domain;
-using Syriren.Domain.Infrastructure;
-using Syriren.Domain.V2v;
 using Syriren.Domain.V2v2;
 using Syriren.Log;
 using Syriren.Net;
-using Syriren.Pub;
 using Syriren.V2v.AccessPeer;
 using Syriren.V2v.Resources;
 

@@ -1,8 +1,6 @@
 using System.ComponentModel;
 using System.Collections.ObjectModel;
-using Syriren.V2v.Network.Share;
 using System;
-using Syriren.V2v.Network.Storage;
 using System.Diagnostics;
 using System.Collections.Generic;
 

@@ -4,17 +4,10 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using Syriren.V2v.AccessPeer;
-using Syriren.V2v.Engine;
-using Syriren.V2v.Interface;
-using Syriren.V2v.Network.Parameters;
 using Syriren.Controls;
-using Syriren.V2v.Network.InterOp;
 using Syriren.Log;
-using Syriren.V2v.Network.View;
 using Syriren.Manage.MemberList;
-using Syriren.Controls.WrapBox;
 using Syriren.Controls.FileTree;
-using Syriren.V2v.Network.ChatService;
 
 namespace Syriren.V2v.FileTask
 {

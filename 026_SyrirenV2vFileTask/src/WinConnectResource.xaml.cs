@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using Syriren.Controls.SyrirenChildWindow;
+using Syriren.Controls;
 using System.Text.RegularExpressions;
 using Syriren.V2v.Resources;
 using System.Windows.Threading;
@@ -124,7 +124,7 @@ namespace Syriren.V2v.FileTask
 
         void focusResourceName(object sender, EventArgs e)
         {
-            this.GotFocus -= new RoutedEventHandler(focusResourceName);
+            this.Loaded -= new RoutedEventHandler(focusResourceName);
             DispatcherTimer timer = new DispatcherTimer();
             timer.Interval = new TimeSpan(0, 0, 0, 0, 100);
             timer.Tick += (sender2, e2) =>

@@ -7,7 +7,6 @@ using System.Windows.Media.Animation;
 using Syriren.Controls;
 using System.ComponentModel;
 using Syriren.V2v.Resources;
-using Syriren.Controls.SyrirenChildWindow;
 
 namespace Syriren.V2v.FileTask
 {

@@ -7,6 +7,8 @@ namespace Syriren.Collections
     {
         IP,
         ID,
-        UIN
+        UIN,
+        /// <summary>The account name, which is the member's ID.</summary>
+        Account = ID
     }
 }

@@ -7,6 +7,10 @@ namespace Syriren.FileSystem
     {
         LocalFile,
         V2VFile,
-        DummyFile
+        DummyFile,
+        /// <summary>A root that another machine offers (a network resource).</summary>
+        FileNodePeer,
+        /// <summary>A file or folder below a root, read like a local one.</summary>
+        FileNodeFile = LocalFile
     };
 }

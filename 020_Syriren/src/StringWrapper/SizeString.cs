@@ -10,6 +10,9 @@ namespace Syriren.StringWrapper
     /// </summary>
     public class SizeString : IComparable
     {
+        /// <summary>No size shown.</summary>
+        public static readonly SizeString Empty = new SizeString(string.Empty);
+
         string _str;
         public SizeString(string s)
         {
@@ -18,6 +21,12 @@ namespace Syriren.StringWrapper
         public override string ToString()
         {
             return _str;
+        }
+
+        /// <summary>The size (or speed, "1.5KB/s") in bytes; 0 for an empty text.</summary>
+        public double Bytes
+        {
+            get { return Tools.StrSize2Byte(_str ?? string.Empty); }
         }
         public int CompareTo(object obj)
         {

@@ -16,7 +16,7 @@ namespace System.Windows.Controls
     public enum DataGridHeadersVisibility { None = 0, Column = 1, Row = 2, All = 3 }
     public enum DataGridGridLinesVisibility { None = 0, Horizontal = 1, Vertical = 2, All = 3 }
 
-    public class DataGrid : Control
+    public partial class DataGrid : Control
     {
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(IEnumerable), typeof(DataGrid), new PropertyMetadata(OnItemsSourceChanged));
         public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register("SelectedItem", typeof(object), typeof(DataGrid), new PropertyMetadata(OnSelectedItemChanged));
@@ -267,7 +267,7 @@ namespace System.Windows.Controls
         public Type PropertyType { get; private set; }
     }
 
-    public class DataGridRow : Control
+    public partial class DataGridRow : Control
     {
         public int GetIndex() { return Index; }
         internal int Index;
