@@ -13,7 +13,7 @@ namespace Syriren.V2v.SelfControl
     {
         /// <summary>
         /// Filled by recvCallbacks on the worker thread and drained by V2vCallBack.recvOne on the
-        /// UI thread, with no lock on either side.
+        /// UI thread; both sides lock it.
         /// </summary>
         public static Queue<CallbackData> callbacksData;
 
@@ -318,9 +318,12 @@ namespace Syriren.V2v.SelfControl
                 Syriren.Domain.V2v.Tcp.Api.getCallback(ref tmpCallBackData);
                 // The count is taken once before the loop, so the number of items moved is fixed
                 // at the start.
-                for (int i = tmpCallBackData.Count, j = 0; j < i; ++j)
+                lock (callbacksData)
                 {
-                    callbacksData.Enqueue(tmpCallBackData.Dequeue());
+                    for (int i = tmpCallBackData.Count, j = 0; j < i; ++j)
+                    {
+                        callbacksData.Enqueue(tmpCallBackData.Dequeue());
+                    }
                 }
                 // Each progress report tells the UI thread to drain callbacksData; reports and
                 // drains need not pair one to one.

@@ -7,7 +7,7 @@ using Syriren.Domain.V2v.Tcp;
 using Syriren.Net;
 using Syriren.Domain.V2v;
 using System.Windows.Browser;
-using Syriren.V2vLang;
+using Syriren.Domain.V2v2;
 
 namespace Syriren.V2v.SelfControl
 {
@@ -47,7 +47,7 @@ namespace Syriren.V2v.SelfControl
         {
             bwCB.DoWork -= currentDoWorkEventHandlerCB;
             bwCB.RunWorkerCompleted -= currentRunWorkerCompletedEventHandlerCB;
-            // ProgressChanged is not detached here, so a restart adds a second recvOne handler.
+            bwCB.ProgressChanged -= currentProgressCB;
             started = false;
         }
         /// <summary>
@@ -58,10 +58,13 @@ namespace Syriren.V2v.SelfControl
         {
             Queue<CallbackData> tmpQueue = new Queue<CallbackData>();
             int count = 0;
-            count = SelfWrapper.callbacksData.Count;
-            for (int i = 0; i < count; ++i)
+            lock (SelfWrapper.callbacksData)
             {
-                tmpQueue.Enqueue(SelfWrapper.callbacksData.Dequeue());
+                count = SelfWrapper.callbacksData.Count;
+                for (int i = 0; i < count; ++i)
+                {
+                    tmpQueue.Enqueue(SelfWrapper.callbacksData.Dequeue());
+                }
             }
             if (tmpQueue == null || tmpQueue.Count == 0)
                 return;
@@ -86,7 +89,7 @@ namespace Syriren.V2v.SelfControl
                         }
                     case 1:
                         {
-                            Dictionary<string, LOOP_RESULT> argv = param as Dictionary<string, LOOP_RESULT>;
+                            Dictionary<string, PROGRESS_CONTENT> argv = param as Dictionary<string, PROGRESS_CONTENT>;
                             observer.onTransferProgress(argv);
                         }
                         break;
