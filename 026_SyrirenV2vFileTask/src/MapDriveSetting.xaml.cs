@@ -11,6 +11,7 @@ using Syriren.Domain.V2v2;
 using Syriren.Domain.Coree;
 using Syriren.FileSystem;
 using Syriren.Controls;
+using AppSettingType = Syriren.V2v.SelfControl.AppSettingType;
 using Syriren.Log;
 using Syriren.V2v.Resources;
 using System.IO.IsolatedStorage;
@@ -24,11 +25,6 @@ namespace Syriren.V2v.FileTask
     {
         public string Username { get; set; }
         public string Password { get; set; }
-    }
-
-    public class AppSettingType
-    {
-        public const string resource2UserPass = "SelfControl_resource2UserPass";
     }
 
     public partial class MapDriveSetting : UserControl, IFileSystemDataProvider
