@@ -127,6 +127,11 @@ namespace Syriren.Domain.V2v2
             get { return 0x400001; }
         }
 
+        public bool IsSelfControl
+        {
+            get { return _isSelfControl; }
+        }
+
         public bool Ready
         {
             get { return _state.Current == STATE.AuthPassed; }

@@ -1,6 +1,7 @@
 // Stand-in for the local core-engine service, not the real service: the console program.
 //   CoreService [--data <folder>] [--port <tcp port>] [--http <port>] [--gw <V2v port>]
-// defaults ./coreservice-data, 4525, 19293, the data file's v2vPort (4518); runs until stdin closes or reads "quit".
+// defaults ./coreservice-data, 4525, 19293, the data file's v2vPort (4518); runs until stdin closes or reads "quit";
+// "offer <peer> <file> [<user>]" makes a peer offer one of its files (peers/<peer>/<file>) to the user.
 using System;
 
 namespace CoreService
@@ -27,7 +28,13 @@ namespace CoreService
             Server server = new Server { Output = Console.Out };
             server.Start(data, port, http, gw);
             string line;
-            while ((line = Console.ReadLine()) != null && line.Trim() != "quit") { }
+            while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
+            {
+                // offer <peer> <file in peers/<peer>/> [<user>]: a peer offers a file to this machine's user(s).
+                string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                if (words.Length >= 3 && words[0] == "offer") Console.WriteLine(server.V2v.Offer(words[1], words[2], words.Length > 3 ? words[3] : null));
+                else if (words.Length > 0) Console.WriteLine("commands: offer <peer> <file> [<user>], quit");
+            }
             server.Stop();
             return 0;
         }

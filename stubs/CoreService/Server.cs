@@ -32,6 +32,8 @@ namespace CoreService
         private V2vServer _v2v;
 
         public Store Store { get; private set; }
+        /// <summary>The V2v port's peers, shares, transfers and tasks.</summary>
+        public V2vServer V2v { get { return _v2v; } }
         public int TcpPort { get; private set; }
         public int HttpPort { get; private set; }
         /// <summary>The V2v port, named by syriren.cfg's gw=.</summary>
@@ -57,7 +59,7 @@ namespace CoreService
                 Run("CoreService HTTP", ServeHttp);
             }
             Run("CoreService TCP", Accept);
-            _v2v = new V2vServer(id => { lock (Lock) { Account a = Store.FindId(id); return a == null ? (uint?)null : a.IpValue; } }, Store.Folder);
+            _v2v = new V2vServer(id => { lock (Lock) { Account a = Store.FindId(id); return a == null ? (uint?)null : a.IpValue; } }, Store.Folder) { Store = Store, StoreLock = Lock };
             _v2v.Start(v2vPort < 0 ? Store.Data.V2vPort : v2vPort);
             V2vPort = _v2v.Port;
             Print("listening on 127.0.0.1:{0} (V2v protocol)", V2vPort);

@@ -10,7 +10,7 @@ using Syriren.Net;
 
 namespace CoreService
 {
-    public class V2vServer
+    public partial class V2vServer
     {
         public const uint V2V_ERROR_NO_PRIVILEGE = 0xFD010008;
         public const uint V2V_ERROR_NOT_SUPPORT = 0xFD010017;
@@ -53,7 +53,7 @@ namespace CoreService
             using (client)
             using (NetworkStream stream = client.GetStream())
             {
-                ushort session = 0;
+                V2vClient c = new V2vClient { Stream = stream };
                 byte[] header = new byte[PayloadHeader.LENGTH];
                 try
                 {
@@ -63,18 +63,18 @@ namespace CoreService
                         Message.parse(header, 0, out request);
                         byte[] body = new byte[request.dataLength];
                         if (!ReadAll(stream, body, body.Length)) break;
-                        PayloadHeader reply = new PayloadHeader { type = (ushort)(request.type + 0x0FFF), uiIndex = request.uiIndex, sessIndex = session };
+                        PayloadHeader reply = new PayloadHeader { type = (ushort)(request.type + 0x0FFF), uiIndex = request.uiIndex, sessIndex = c.Session };
                         byte[] replyBody = new byte[0];
-                        if (request.type == AUTH) replyBody = Auth(body, client, reply, ref session);
-                        else if (session == 0 || request.sessIndex != session) reply.retVal = V2V_ERROR_NO_PRIVILEGE;
+                        if (request.type == AUTH) { replyBody = Auth(body, client, reply, ref c.Session); if (reply.retVal == 0) Joined(c, body); }
+                        else if (c.Session == 0 || request.sessIndex != c.Session) reply.retVal = V2V_ERROR_NO_PRIVILEGE;
                         else if (request.type == GET_DEFAULT_SAVE_PATH) replyBody = PackParser.pack(bw => PackParser.pack(bw, SavePath));
                         else if (request.type == SET_DEFAULT_SAVE_PATH) PackParser.parse(body, br => { string path = null; PackParser.parse(br, ref path); SavePath = path; });
-                        else reply.retVal = V2V_ERROR_NOT_SUPPORT;
-                        byte[] packet = Message.pack(reply, replyBody, null);
-                        stream.Write(packet, 0, packet.Length);
+                        else replyBody = Handle(c, request, body, reply);
+                        Write(c, reply, replyBody);
                     }
                 }
                 catch (IOException) { }
+                finally { Left(c); }
             }
         }
 
