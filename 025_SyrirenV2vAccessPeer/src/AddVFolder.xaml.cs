@@ -11,7 +11,7 @@ using System.Linq;
 using Syriren.Domain.V2v2;
 namespace Syriren.V2v.AccessPeer
 {
-    public partial class WinAddVFolder
+    public partial class WinAddVFolder : SyrirenChildWindow
 	{
 		AddVFolderResult _baseValue;
 		public AddVFolderResult Result { get;private set; }

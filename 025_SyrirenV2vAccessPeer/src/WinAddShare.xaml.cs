@@ -7,7 +7,7 @@ using Syriren.Controls;
 
 namespace Syriren.V2v.AccessPeer
 {
-    public partial class WinAddShare
+    public partial class WinAddShare : SyrirenChildWindow
 	{
 		public string Text
 		{
