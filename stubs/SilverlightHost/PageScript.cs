@@ -21,7 +21,7 @@ using System.Windows.Browser;
 
 namespace SilverlightHost
 {
-    public sealed class PageScript : IPageScript
+    public sealed partial class PageScript : IPageScript
     {
         private readonly Host _host;
         private readonly string _file;
@@ -157,6 +157,8 @@ namespace SilverlightHost
                 _host.CallScriptableLater("SL", "Call", "Logout", "");
                 return true;
             }
+            object app;
+            if (LocalApp(name, args, out app)) return app;
             object f;
             lock (_vars) _vars.TryGetValue(name, out f);
             Delegate d = f as Delegate;
