@@ -72,6 +72,8 @@ namespace Syriren.Domain.Coree
         public const ushort PT_EVENT_NOTICE = 0xA006;
         public const ushort PT_UPDATE_ACS_CONFIG_NOTIFY = 0xA007;
         public const ushort PT_URGENT = 0xA008;
+        /// <summary>A member of the group went on- or offline: [u32 uin][bool online].</summary>
+        public const ushort PT_PEER_ONLINE_CHGED = 0xA009;
     }
 
     public enum VNLP_OP : ushort

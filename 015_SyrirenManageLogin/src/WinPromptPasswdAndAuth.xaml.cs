@@ -5,7 +5,7 @@ using Syriren.Resources.Lang;
 
 namespace Syriren.Manage.Login
 {
-    public partial class WinPromptPasswdAndAuth
+    public partial class WinPromptPasswdAndAuth : Syriren.Controls.SyrirenChildWindow
     {
         public WinPromptPasswdAndAuth(ICoreEngine engine)
         {
