@@ -54,6 +54,8 @@ namespace Syriren.Manage.Login
             btLogin.Content = Strings.loginButton2;
             cbSavePasswd.Content = Strings.rememberPass;
             LoadCache();
+            // A page that its container shows without connecting it (016's test pages) connects itself.
+            Loaded += (s, e) => Dispatcher.BeginInvoke(() => { if (_coreEngine == null) ConnectToCoreEngine(null); });
         }
 
         public LoginState State

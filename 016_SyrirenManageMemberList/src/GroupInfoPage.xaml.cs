@@ -4,7 +4,6 @@ using System.Windows.Browser;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using Syriren.View;
 
 namespace Syriren.Manage.MemberList
 {

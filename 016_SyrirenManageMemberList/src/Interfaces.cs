@@ -20,7 +20,7 @@ namespace Syriren.Manage.MemberList
         /// Selections are exposed as lists even in single mode.
         /// </summary>
         List<Member> SelectedMembers { get; }
-        List<Member> SelectedMember { get; }
+        Member SelectedMember { get; }
         IEnumerable<Member> ItemsSource { get; set; }
 
         bool IsPopOpen { get; set; }

@@ -16,7 +16,7 @@ using System.Windows.Media.Animation;
 
 namespace Syriren.Manage.MemberList
 {
-    public partial class PeerPicker : UserControl, IDisposable
+    public partial class PeerPicker : UserControl, IPeerPicker, IDisposable
     {
         public const double DefaultPopupMaxHeight = 400d;//如果高度不够，那么就上错。
 
@@ -447,11 +447,5 @@ namespace Syriren.Manage.MemberList
             
         }
 
-    }
-
-    public enum PeerPickerSelectionMode
-    {
-        Single ,
-        Extended ,
     }
 }

@@ -6,7 +6,6 @@ using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using Syriren.Log;
 using Syriren.Manage.Login;
-using Syriren.View;
 
 namespace Syriren.Manage.MemberList
 {

@@ -309,7 +309,8 @@ namespace Syriren
                }
                foreach (uint u in uins.Keys)
                {
-                   Member m = new Member(u);
+                   // The signed-in user is already in Members (Self looks it up there): the group shows that one.
+                   Member m = this.Members.ContainsKey(u) ? this.Members[u] : new Member(u);
                    m.Group = this.Group;
                    // A failing add is logged and skipped, so one bad entry does not drop the rest
                    // of the page.

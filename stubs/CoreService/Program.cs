@@ -1,6 +1,7 @@
 // Stand-in for the local core-engine service, not the real service: the console program.
 //   CoreService [--data <folder>] [--port <tcp port>] [--http <port>] [--gw <V2v port>]
 // defaults ./coreservice-data, 4525, 19293, the data file's v2vPort (4518); runs until stdin closes or reads "quit".
+// Commands on stdin: "online <id> on|off", "alias <id> <alias>" (see AccountNotices.cs).
 using System;
 
 namespace CoreService
@@ -27,7 +28,7 @@ namespace CoreService
             Server server = new Server { Output = Console.Out };
             server.Start(data, port, http, gw);
             string line;
-            while ((line = Console.ReadLine()) != null && line.Trim() != "quit") { }
+            while ((line = Console.ReadLine()) != null && line.Trim() != "quit") server.Command(line);
             server.Stop();
             return 0;
         }

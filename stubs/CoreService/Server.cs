@@ -20,7 +20,7 @@ namespace CoreService
         public Connection Connection;
     }
 
-    public sealed class Server
+    public sealed partial class Server
     {
         /// <summary>Held while a request is handled, so requests of all connections see one state.</summary>
         internal readonly object Lock = new object();
@@ -101,14 +101,19 @@ namespace CoreService
 
         internal UserSession OpenSession(Account account, Connection connection)
         {
+            bool wasOnline = IsOnline(account);
             UserSession session = new UserSession { Index = ++_lastSession, Uin = account.Uin, Id = account.Id, Connection = connection };
             _sessions[session.Index] = session;
+            if (!wasOnline) NotifyOnline(account);
             return session;
         }
 
         internal void CloseSession(UserSession session)
         {
-            if (_sessions.Remove(session.Index)) Event(100005, session.Id);
+            if (!_sessions.Remove(session.Index)) return;
+            Event(100005, session.Id);
+            Account account = Store.FindUin(session.Uin);
+            if (account != null && !IsOnline(account)) NotifyOnline(account);
         }
 
         internal IEnumerable<UserSession> Sessions { get { return _sessions.Values; } }

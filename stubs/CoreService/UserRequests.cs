@@ -94,6 +94,7 @@ namespace CoreService
             PushGroupInfo(Store.FindGroup(me.Group));
             PushMembers(me.Group, 0);
             foreach (Account member in new[] { me }.Concat(Store.Members(me.Group).Where(m => m.Uin != me.Uin))) PushUserInfo(member);
+            Push(PacketType.PT_LOGIN_FINISH, 0, w => PackParser.pack(w, (uint)SN_STATUS.VNC_ONLINE_SUCCESS));
             return null;
         }
 

@@ -200,6 +200,7 @@ namespace SilverlightHost
 
         private static string Quote(string s)
         {
+            if (s == null) return "null";
             return "\"" + s.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n") + "\"";
         }
 

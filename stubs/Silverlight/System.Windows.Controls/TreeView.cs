@@ -1,17 +1,47 @@
 // Silverlight stand-in: System.Windows.Controls.TreeView, TreeViewItem and HeaderedItemsControl (Silverlight SDK,
 // System.Windows.Controls.dll). Not Silverlight's code: nothing is drawn. TreeViewItems are the items and children of
 // the tree or of their parent item; a click on an item selects it; selecting an item (IsSelected) unselects the tree's
-// former one and raises SelectedItemChanged; IsExpanded raises Expanded or Collapsed.
+// former one and raises SelectedItemChanged; IsExpanded raises Expanded or Collapsed. A data item gets a TreeViewItem
+// whose Header is the ItemTemplate's content (the item its DataContext), else the item; an element Header is the
+// item's first child in the tree.
+using System.Collections.Generic;
 using System.Windows.Input;
 
 namespace System.Windows.Controls
 {
     public class HeaderedItemsControl : ItemsControl
     {
-        public static readonly DependencyProperty HeaderProperty = DependencyProperty.Register("Header", typeof(object), typeof(HeaderedItemsControl), null);
+        public static readonly DependencyProperty HeaderProperty = DependencyProperty.Register("Header", typeof(object), typeof(HeaderedItemsControl), new PropertyMetadata(OnHeaderChanged));
         public static readonly DependencyProperty HeaderTemplateProperty = DependencyProperty.Register("HeaderTemplate", typeof(DataTemplate), typeof(HeaderedItemsControl), null);
         public object Header { get { return GetValue(HeaderProperty); } set { SetValue(HeaderProperty, value); } }
         public DataTemplate HeaderTemplate { get { return (DataTemplate)GetValue(HeaderTemplateProperty); } set { SetValue(HeaderTemplateProperty, value); } }
+
+        private static void OnHeaderChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            HeaderedItemsControl h = (HeaderedItemsControl)d;
+            h.DetachChild(e.OldValue as UIElement);
+            h.AttachChild(e.NewValue as UIElement);
+        }
+
+        internal override IEnumerable<UIElement> VisualChildren
+        {
+            get
+            {
+                UIElement header = Header as UIElement;
+                if (header != null) yield return header;
+                foreach (UIElement c in base.VisualChildren) yield return c;
+            }
+        }
+
+        /// <summary>A data item's TreeViewItem shows the owner's ItemTemplate, else the item, as its Header.</summary>
+        internal static void PrepareItem(ItemsControl owner, DependencyObject element, object item)
+        {
+            TreeViewItem tvi = element as TreeViewItem;
+            if (tvi == null || tvi == item) return;
+            tvi.DataContext = item;
+            DataTemplate t = owner.ItemTemplate;
+            tvi.Header = (t == null ? null : t.LoadContent()) ?? item;
+        }
     }
 
     public class TreeView : ItemsControl
@@ -23,6 +53,7 @@ namespace System.Windows.Controls
 
         protected override DependencyObject GetContainerForItemOverride() { return new TreeViewItem(); }
         protected override bool IsItemItsOwnContainerOverride(object item) { return item is TreeViewItem; }
+        protected override void PrepareContainerForItemOverride(DependencyObject element, object item) { HeaderedItemsControl.PrepareItem(this, element, item); }
 
         internal void Select(TreeViewItem item, bool selected)
         {
@@ -56,6 +87,7 @@ namespace System.Windows.Controls
 
         protected override DependencyObject GetContainerForItemOverride() { return new TreeViewItem(); }
         protected override bool IsItemItsOwnContainerOverride(object item) { return item is TreeViewItem; }
+        protected override void PrepareContainerForItemOverride(DependencyObject element, object item) { HeaderedItemsControl.PrepareItem(this, element, item); }
 
         /// <summary>The tree this item is in: the first TreeView above it.</summary>
         internal TreeView ParentTreeView

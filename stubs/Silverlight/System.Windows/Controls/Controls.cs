@@ -352,10 +352,19 @@ namespace System.Windows.Controls
         public Orientation Orientation { get { return (Orientation)GetValue(OrientationProperty); } set { SetValue(OrientationProperty, value); } }
     }
 
-    public sealed class ToolTip : ContentControl
+    public class ToolTip : ContentControl
     {
-        public static readonly DependencyProperty IsOpenProperty = DependencyProperty.Register("IsOpen", typeof(bool), typeof(ToolTip), null);
+        public static readonly DependencyProperty IsOpenProperty = DependencyProperty.Register("IsOpen", typeof(bool), typeof(ToolTip), new PropertyMetadata(false, OnIsOpenChanged));
         public bool IsOpen { get { return (bool)GetValue(IsOpenProperty); } set { SetValue(IsOpenProperty, value); } }
+        public event RoutedEventHandler Opened;
+        public event RoutedEventHandler Closed;
+
+        private static void OnIsOpenChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ToolTip t = (ToolTip)d;
+            RoutedEventHandler h = (bool)e.NewValue ? t.Opened : t.Closed;
+            if (h != null) h(t, new RoutedEventArgs());
+        }
     }
 
     public static class ToolTipService
