@@ -8,7 +8,6 @@ using System.Windows.Media.Animation;
 using Syriren.Manage.Login;
 using System.Windows.Browser;
 using Syriren.Manage.MemberList;
-using Syriren.Manage.Pub;
 using Syriren.Controls.DataBuilder;
 
 
@@ -46,18 +45,17 @@ namespace Syriren.Controls
             Current = this;
             InitializeComponent();
             DataLevel = dataLevel;
-            // The login page is shared: an existing instance is reused, and handlers are attached
-            // only when this builder creates it.
+            // The login page is shared: an existing instance is reused.
             if (LoginPage.Current == null)
             {
                 loginPage = new LoginPage();
-                loginPage.AuthPassed += new EventHandler<AuthPassedEventArgs>(loginPage_AuthPassed);
-                loginPage.LoginFinished += new EventHandler<LoginFinishedEventArgs>(loginPage_LoginFinished);
             }
             else
             {
                 loginPage = LoginPage.Current;
             }
+            loginPage.AuthPassed += new EventHandler<AuthPassedEventArgs>(loginPage_AuthPassed);
+            loginPage.LoginFinished += new EventHandler<LoginFinishedEventArgs>(loginPage_LoginFinished);
             // A reused page may still sit in another panel, and an element can have only one
             // parent, so it is detached before being added here.
             if (loginPage.Parent != null)
@@ -72,8 +70,8 @@ namespace Syriren.Controls
             User.Clear();
             MemberTree.Clear();
             memberTree = null;
-            // Only the AuthPassed handler is detached; LoginFinished stays attached.
             loginPage.AuthPassed -= loginPage_AuthPassed;
+            loginPage.LoginFinished -= loginPage_LoginFinished;
             if (Current == this) Current = null;
             loginPage.Clear();
         }
@@ -90,7 +88,7 @@ namespace Syriren.Controls
             if (e.Success)
             {
                 if(Logined != null) Logined(this, EventArgs.Empty);
-                // Relies on enum order: only levels above Login, currently BasicInfo, load the
+                // Relies on enum order: only levels above Login (Account, BasicInfo) load the
                 // member tree.
                 if (DataLevel > DataLevel.Login)
                 {

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using Syriren.Manage.Login;
-using Syriren.Manage.Pub;
 using System.Windows.Browser;
 using Syriren.Manage.MemberList;
 namespace Syriren.Controls.DataBuilder
@@ -16,6 +15,8 @@ namespace Syriren.Controls.DataBuilder
     {
         Auth,
         Login,
+        /// <summary>The account's group and members, with the user's own V2v address (User.V2vInfoReady).</summary>
+        Account,
         BasicInfo
     }
 }
