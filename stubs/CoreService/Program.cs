@@ -2,6 +2,7 @@
 //   CoreService [--data <folder>] [--port <tcp port>] [--http <port>] [--gw <V2v port>]
 // defaults ./coreservice-data, 4525, 19293, the data file's v2vPort (4518); runs until stdin closes or reads "quit";
 // "offer <peer> <file> [<user>]" makes a peer offer one of its files (peers/<peer>/<file>) to the user.
+// Commands on stdin: "online <id> on|off", "alias <id> <alias>" (see AccountNotices.cs).
 using System;
 
 namespace CoreService
@@ -33,7 +34,7 @@ namespace CoreService
                 // offer <peer> <file in peers/<peer>/> [<user>]: a peer offers a file to this machine's user(s).
                 string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 if (words.Length >= 3 && words[0] == "offer") Console.WriteLine(server.V2v.Offer(words[1], words[2], words.Length > 3 ? words[3] : null));
-                else if (words.Length > 0) Console.WriteLine("commands: offer <peer> <file> [<user>], quit");
+                else server.Command(line);
             }
             server.Stop();
             return 0;
