@@ -26,9 +26,10 @@ namespace Syriren.Domain.Coree
         public event Action<uint, bool> OnPeerOnlineChged;
         public event Action<uint, uint> OnPeerInfoChged;
 
-        /// <summary>No class of the program offers the service's applications yet.</summary>
+        /// <summary>No class of the program offers the service's global applications yet.</summary>
         public IGlobalApp GloabalApps { get { return null; } }
-        public ILocalApp LocalApps { get { return null; } }
+        /// <summary>This machine's applications, which the hosting page starts.</summary>
+        public ILocalApp LocalApps { get { return new LocalApp(); } }
 
         /// <summary>Asks the login server for the session's data; the progress follows as the data comes in.</summary>
         public override uint LoginAsync()
