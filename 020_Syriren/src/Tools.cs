@@ -595,7 +595,11 @@ namespace Syriren
                 LogHelper.Log("get SYRIREN port failed", LogType.Runtime, LogLevel.Error);
                 callback.Invoke(port);
             };
-            string url = string.Format("http://{0}:19293/syriren.cfg", GetHost());
+            // The service's HTTP port: the page address's ?http=, else 19293.
+            string http = "19293";
+            Dictionary<string, string> args;
+            if (IsQueryValid(HtmlPage.Document.DocumentUri.Query, out args) && args.ContainsKey("http")) http = args["http"];
+            string url = string.Format("http://{0}:{1}/syriren.cfg", GetHost(), http);
             client.DownloadStringAsync(new Uri(url, UriKind.Absolute));
         }
 

@@ -5,7 +5,6 @@ using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 
-using Syriren.Pub;
 
 namespace Syriren.V2v
 {

@@ -7,18 +7,12 @@ using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
-using Syriren.Pub;
-using SyrirenFile = Syriren.Domain.SyrirenFile;
-using Syriren.Controls.Productivity;
 using Syriren.Log;
 using Syriren.V2v.AccessPeer;
 using Syriren.V2v.FileTask;
-using Syriren.DataBuilder;
-using Syriren.Controls.SyrirenChildWindow;
+using Syriren.Controls;
 using System.ComponentModel;
 using System.Windows.Resources;
-using FileExchange = Syriren.Domain.Cloud.FileExchange;
-using Syriren.Domain.Cloud;
 using Syriren.Domain.V2v2;
 using Syriren.Controls.DataBuilder;
 
@@ -68,7 +62,7 @@ namespace Syriren.V2v
 
         void Active()
         {
-            bCover.Opacity = 20;
+            bCover.Opacity = 0.2;
             CoverFadeOut.Begin();
         }
 
@@ -182,7 +176,7 @@ namespace Syriren.V2v
         #region enable v2v
         void UpdateV2vDiabled()
         {
-            bCover2.Opacity = 20;
+            bCover2.Opacity = 0.2;
             cclV2vContent.IsEnabled = false;
         }
         #endregion
@@ -304,7 +298,7 @@ namespace Syriren.V2v
                     page = new ConfigHome();
                     break;
 
-                // Config creates no page, so page stays null for the content swap below.
+                // Config creates no page, so the content stays as it is.
                 case Commands.Config:
                     break;
 
@@ -408,9 +402,9 @@ namespace Syriren.V2v
 
             }
 
-            // Leaves the content untouched when the requested page is already the only child,
-            // avoiding a needless remove and re-add of a reused page.
-            if (gdContent.Children.Count == 1 && gdContent.Children[0] == page)
+            // Leaves the content untouched when there is no page or the requested page is already the
+            // only child, avoiding a needless remove and re-add of a reused page.
+            if (page == null || gdContent.Children.Count == 1 && gdContent.Children[0] == page)
                 return;
             gdContent.Children.Clear();
             gdContent.Children.Add(page);
