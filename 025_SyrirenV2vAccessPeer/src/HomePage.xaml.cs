@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using Syriren.Controls;
 using Syriren.FileSystem;
 
 namespace Syriren.V2v.AccessPeer
@@ -10,7 +11,7 @@ namespace Syriren.V2v.AccessPeer
     /// <summary>
     /// The AccessPeer page's Home: the group's peers, a peer's share folders and their files (the page's
     /// _shareDataHandler). Checked files are downloaded (WinDownloadAs) to the default save path or saved as; local
-    /// files picked in WinAddShare are uploaded (WinUploadAs) into the open folder of a share.
+    /// files picked in the open-file dialog are uploaded (WinUploadAs) into the open folder of a share.
     /// </summary>
     public partial class HomePage : UserControl
     {
@@ -131,21 +132,27 @@ namespace Syriren.V2v.AccessPeer
         }
 
         /// <summary>
-        /// Picks files of this machine and uploads them into the open folder of a share.
+        /// Picks a file of this machine (the open-file dialog in a child window, as WinDownloadAs browses) and uploads
+        /// it into the open folder of a share.
         /// </summary>
         private void btnUpload_Click(object sender, RoutedEventArgs e)
         {
             if (_folder == null || !_folder.TrimStart('\\').Contains('\\')) return;
             string folder = _folder;
-            var pick = new WinAddShare();
+            var dialog = new SyrirenOpenFileDialog();
+            dialog.SelectMode = Syriren.Controls.OpenFileDialog.SelectMode.SelectOne;
+            var pick = new SyrirenChildWindow();
+            pick.Width = 500;
+            pick.Height = 500;
             pick.Title = Syriren.V2v.Resources.Strings.addFile;
+            pick.Content = dialog;
+            dialog.Close += (s, v) => pick.Close();
             pick.Closed += (s, v) =>
             {
-                List<FileNode> files = pick.Dialog.Files;
-                if (files == null || files.Count == 0) return;
+                if (dialog.File == null) return;
                 var win = new WinUploadAs(Owner, WinUploadDialogType.Upload);
                 win.Show();
-                win.UploadFile(files, folder);
+                win.UploadFile(new List<FileNode> { dialog.File }, folder);
             };
             pick.Show();
         }
