@@ -11,7 +11,7 @@ using Syriren.Log;
 
 namespace Syriren.V2v.FileTask
 {
-    public partial class CoreEngineEvent
+    public partial class CoreEngineEvent : UserControl
     {
         /// <summary>
         /// One grid row parsed from a tab-separated event record. Time and Description are the

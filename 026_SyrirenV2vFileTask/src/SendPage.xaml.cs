@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using Syriren.StringWrapper;
 using System.Diagnostics;
 using System.Linq;
 using System.Windows;

@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using Syriren.StringWrapper;
 using System.Collections.ObjectModel;
 using System;
 using System.Diagnostics;

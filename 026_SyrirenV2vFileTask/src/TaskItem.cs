@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
+using Syriren.StringWrapper;
 using Syriren.V2v.AccessPeer;
 
 namespace Syriren.V2v.FileTask
