@@ -1,8 +1,8 @@
 // Stand-in for the local core-engine service, not the real service: the console program.
 //   CoreService [--data <folder>] [--port <tcp port>] [--http <port>] [--gw <V2v port>]
-// defaults ./coreservice-data, 4525, 19293, the data file's v2vPort (4518); runs until stdin closes or reads "quit".
-// Commands on stdin: "online <id> on|off", "alias <id> <alias>" (see AccountNotices.cs);
+// defaults ./coreservice-data, 4525, 19293, the data file's v2vPort (4518); runs until stdin closes or reads "quit";
 // "offer <peer> <file> [<user>]" makes a peer offer one of its files (peers/<peer>/<file>) to the user.
+// Commands on stdin: "online <id> on|off", "alias <id> <alias>" (see AccountNotices.cs).
 using System;
 
 namespace CoreService
