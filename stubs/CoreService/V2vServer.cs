@@ -35,6 +35,7 @@ namespace CoreService
         {
             _listener = new TcpListener(System.Net.IPAddress.Loopback, port);
             _listener.Start();
+            if (Store != null) LoadData();
             new Thread(() =>
             {
                 try { while (true) { TcpClient client = _listener.AcceptTcpClient(); new Thread(() => Serve(client)) { IsBackground = true }.Start(); } }

@@ -96,6 +96,12 @@ namespace Syriren.Tests
             Dictionary<TRANS_SESSION_INDEX, COMPLETED_FILE_CONTENT[]> history;
             Assert.Equal(0u, _engine.GetAllFinished(false, out history));
             Assert.Equal(0u, history[arg.Sessions[0]][0].errCode);
+
+            // Back up into bob's private share, which takes uploads with his upload password.
+            Assert.Equal(WrongPassword, _engine.Upload(Bob, save + @"\readme.txt", "", "bob-private", "Private", Syriren.Domain.V2v2.CONSTS.V2V_UPLOAD_TYPE_INCOMING));
+            Assert.Equal(0u, _engine.Upload(Bob, save + @"\readme.txt", "", "bob-upload", "Private", Syriren.Domain.V2v2.CONSTS.V2V_UPLOAD_TYPE_INCOMING));
+            Until(() => { lock (completed) return completed.Any(c => c.index.filePath == save + @"\readme.txt" && !arg.Sessions.Contains(c.index)); }, "the upload completes");
+            Assert.Equal(2000, new FileInfo(Path.Combine(_service.Data, "peers/bob/Private/readme.txt")).Length);
         }
 
         [Fact]
