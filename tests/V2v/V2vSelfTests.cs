@@ -96,6 +96,9 @@ namespace Syriren.Tests
             Dictionary<TRANS_SESSION_INDEX, COMPLETED_FILE_CONTENT[]> history;
             Assert.Equal(0u, _engine.GetAllFinished(false, out history));
             Assert.Equal(0u, history[arg.Sessions[0]][0].errCode);
+            Assert.Equal(0u, _engine.DelFinishedFile(arg.Sessions[0], history[arg.Sessions[0]][0].startTime));
+            COMPLETED_FILE_CONTENT[] kept;
+            Assert.Equal(IndexNotExist, _engine.GetFinishedFile(arg.Sessions[0], out kept));
 
             // Back up into bob's private share, which takes uploads with his upload password.
             Assert.Equal(WrongPassword, _engine.Upload(Bob, save + @"\readme.txt", "", "bob-private", "Private", Syriren.Domain.V2v2.CONSTS.V2V_UPLOAD_TYPE_INCOMING));
@@ -162,6 +165,32 @@ namespace Syriren.Tests
             Assert.Equal(SEND_TASK_STATUS.SEND_TASK_STATUS_COMPLETED, state);
             Assert.Equal(4, files.Count);
             Assert.Equal(0u, _engine.RemoveTask(index));
+        }
+
+        private static TaskAttribute At(DateTime time, string file)
+        {
+            TaskAttribute task = new TaskAttribute { NickName = "at " + time, Enabled = true, RunOnce = true };
+            task.Schedule = new TaskAttribute.SCHEDULE_TIME { Year = time.Year - 1900, Month = time.Month - 1, Mday = time.Day,
+                Hour = (ushort)time.Hour, Minute = (ushort)time.Minute, Second = (ushort)time.Second };
+            task.FilesPeers[file] = new TASK_FILE_PEER_ATTR(new List<uint> { Bob }, false);
+            return task;
+        }
+
+        [Fact]
+        public void Task_RunsAtItsTime_AndPauseResumeStopChangeItsState()
+        {
+            string file = @"C:\at-" + _id + ".txt";
+            File.WriteAllText(Here(file), "due " + _id);
+            uint due, later;
+            Assert.Equal(0u, _engine.AddTask(At(DateTime.Now.AddSeconds(-1), file), out due));
+            Assert.Equal(0u, _engine.AddTask(At(DateTime.Now.AddHours(1), file), out later));
+            Until(() => { ushort s; Dictionary<TRANS_SESSION_INDEX, TRANS_SESSION_IDX_STATUS> f; _engine.GetTaskState(due, out s, out f); return s == SEND_TASK_STATUS.SEND_TASK_STATUS_COMPLETED; }, "the due task runs");
+            Assert.Equal("due " + _id, File.ReadAllText(Path.Combine(_service.Data, "peers/bob/Received/at-" + _id + ".txt")));
+
+            Assert.Equal(SEND_TASK_STATUS.SEND_TASK_STATUS_PAUSED, Run(new ControlTaskArg(later), _engine.PauseTask).NewState.status);
+            Assert.Equal(SEND_TASK_STATUS.SEND_TASK_STATUS_PENDING, Run(new ControlTaskArg(later), _engine.ResumeTask).NewState.status);
+            Assert.Equal(SEND_TASK_STATUS.SEND_TASK_STATUS_COMPLETED, Run(new ControlTaskArg(later), _engine.StopTaskAsync).NewState.status);
+            Assert.Equal(IndexNotExist, Run(new ControlTaskArg(9999), _engine.PauseTask).Error);
         }
 
         [Fact]
