@@ -179,7 +179,9 @@ namespace System.Windows.Markup
                 if (template != null)
                 {
                     template.Xaml = e.Elements().FirstOrDefault(c => !c.Name.LocalName.Contains("."));
-                    template.LoaderContext = ctx;
+                    // the template keeps the resources around it as they stand now (the loader's stack empties later)
+                    template.LoaderContext = new Context { Component = ctx.Component, ScopeOwner = ctx.ScopeOwner, LocalAssembly = ctx.LocalAssembly };
+                    template.LoaderContext.Stack.AddRange(ctx.Stack);
                     foreach (XElement pe in e.Elements().Where(c => c.Name.LocalName.Contains("."))) ApplyPropertyElement(ctx, pe, target);
                     return;
                 }
