@@ -35,6 +35,12 @@ namespace Syriren.Tests.Desktop
         /// <summary>Starts the desktop (debug: desktop mode), runs the commands, quits, and returns what the host printed.</summary>
         internal static string Run(string data, bool debug, params string[] commands)
         {
+            return RunWith(data, debug ? new[] { "--init", "debug=true" } : new string[0], commands);
+        }
+
+        /// <summary>Starts the host with these options (e.g. --app, --query), runs the commands, quits, and returns what it printed.</summary>
+        internal static string RunWith(string data, string[] options, params string[] commands)
+        {
             string repo = Repo();
             ProcessStartInfo psi = new ProcessStartInfo("dotnet")
             {
@@ -43,7 +49,7 @@ namespace Syriren.Tests.Desktop
             foreach (string a in new[] { Path.Combine(repo, "stubs", "SilverlightHost", "bin", Configuration, "net10.0", "SilverlightHost.dll"),
                                          "--clientbin", Path.Combine(repo, "ClientBin"), "--port", "0", "--data", data })
                 psi.ArgumentList.Add(a);
-            if (debug) { psi.ArgumentList.Add("--init"); psi.ArgumentList.Add("debug=true"); }
+            foreach (string o in options) psi.ArgumentList.Add(o);
             psi.Environment.Remove("SYRIREN_ISOSTORE");
             using (Process p = Process.Start(psi))
             {
