@@ -1,0 +1,294 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
+using SilverlightHost;
+using Syriren.Controls;
+using Syriren.FileSystem;
+using Syriren.Manage.Login;
+using Syriren.Manage.MemberList;
+using Syriren.Tests.Desktop;
+using Syriren.Tests.Pub;
+using Syriren.V2v.FileTask;
+using Syriren.V2v.Resources;
+using Xunit;
+
+namespace Syriren.Tests.V2v
+{
+    /// <summary>
+    /// 026's task module as its TestPage shows it (in 016's App, which the host stand-in starts): alice signs in, the
+    /// V2v engine connects, and the user works the task page against a service stand-in of the test's own.
+    /// </summary>
+    [Collection("SilverlightStandIn")]
+    public class FileTaskTests : IDisposable
+    {
+        private readonly CoreService.Server _server = new CoreService.Server();
+        private readonly string _data = Path.Combine(Path.GetTempPath(), "filetask-test-" + Guid.NewGuid().ToString("N"));
+        private readonly Host _host;
+        private readonly Syriren.V2v.FileTask.Page _page;
+        private readonly List<string> _messages = new List<string>();
+
+        public FileTaskTests()
+        {
+            // the event log is read from the service's HTTP port that 012 names (19293); the V2v port (which the
+            // engine wants in 4502-4532) from the top of the range, the core port from its bottom
+            int http = IsFree(19293) ? 19293 : FreePort(), gw = 4532;
+            while (!IsFree(gw)) gw--;
+            for (int port = 4502; ; port++)
+            {
+                try { _server.Start(_data, port, http, gw); break; }
+                catch (Exception) when (port < gw - 1) { }
+            }
+            _host = new Host(HostOptions.Parse(new[] { "--clientbin", Path.Combine(HostProcess.Repo(), "ClientBin"), "--port", "0",
+                "--data", HostProcess.NewData(), "--app", "Syriren.Manage.MemberList:Syriren.Manage.MemberList.App",
+                "--query", "port=" + _server.TcpPort + "&http=" + _server.HttpPort }), null);
+            _host.Start();
+            StandInHost.Run(() =>
+            {
+                MessageBox.Handler = (text, caption, button) => { lock (_messages) _messages.Add(text); return MessageBoxResult.OK; };
+                User.Clear();
+                MemberTree.Clear();
+                LoginPage.Current.Clear();
+                Grid root = (Grid)((FrameworkElement)Application.Current.RootVisual).FindName("LayoutRoot");
+                root.Children.Clear();
+                root.Children.Add(new Syriren.V2v.FileTask.TestPage());
+            });
+            // the V2v engine the pages use is connected once the user's V2v data is ready, as the V2v page does
+            StandInHost.Run(() => User.Current.V2vInfoReady += (s, e) => Tools.EnsureHasV2vEngine(() => { }));
+            foreach (string c in new[] { "wait 3000", "type tbID alice", "type pbPasswd alice123", "click btLogin" }) _host.Command(c);
+            bool shown = PubApp.WaitFor(() => Syriren.V2v.FileTask.Page.Current != null && SyrirenProxy.V2v.Engine != null, 15000);
+            Assert.True(shown, "the task page did not show");
+            _page = StandInHost.Run(() => Syriren.V2v.FileTask.Page.Current);
+        }
+
+        public void Dispose()
+        {
+            StandInHost.Run(() => MessageBox.Handler = null);
+            _host.Stop();
+            _server.Stop();
+            try { Directory.Delete(_data, true); } catch (IOException) { }
+        }
+
+        private static bool IsFree(int port)
+        {
+            try { TcpListener l = new TcpListener(IPAddress.Loopback, port); l.Start(); l.Stop(); return true; }
+            catch (SocketException) { return false; }
+        }
+
+        private static int FreePort()
+        {
+            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        private static T Find<T>(Func<T, bool> which = null) where T : DependencyObject
+        {
+            foreach (Popup p in StandInHost.OpenPopups.Reverse())
+            {
+                T t = StandInHost.Run(() => Descendants(p.Child).OfType<T>().FirstOrDefault(x => which == null || which(x)));
+                if (t != null) return t;
+            }
+            return StandInHost.Run(() => Descendants((UIElement)Application.Current.RootVisual).OfType<T>().FirstOrDefault(x => which == null || which(x)));
+        }
+
+        private static IEnumerable<DependencyObject> Descendants(UIElement e)
+        {
+            if (e == null) yield break;
+            yield return e;
+            foreach (UIElement c in StandInHost.ChildrenOf(e))
+                foreach (DependencyObject d in Descendants(c)) yield return d;
+        }
+
+        private static T Named<T>(FrameworkElement scope, string name) where T : class
+        {
+            return StandInHost.Run(() => scope.FindName(name) as T);
+        }
+
+        private static void Click(FrameworkElement scope, string name)
+        {
+            StandInHost.Click(Named<ButtonBase>(scope, name));
+        }
+
+        private static void MouseDown(FrameworkElement scope, string name)
+        {
+            StandInHost.MouseDown(Named<UIElement>(scope, name), new Point(), 1);
+        }
+
+        private string[] Messages()
+        {
+            lock (_messages) return _messages.ToArray();
+        }
+
+        /// <summary>Text a MsgBox pop shows (the program's message pops stay in the page's popups for a while).</summary>
+        private static bool Shown(string text)
+        {
+            return StandInHost.OpenPopups.Any(p => StandInHost.Run(() => Descendants(p.Child).OfType<TextBlock>().Any(t => t.Text != null && t.Text.Contains(text))));
+        }
+
+        private static string Pops()
+        {
+            return string.Join(" | ", StandInHost.OpenPopups.SelectMany(p => StandInHost.Run(() => Descendants(p.Child).OfType<TextBlock>().Select(t => t.Text).ToList())));
+        }
+
+        private SendPage OpenTasks()
+        {
+            Click(_page, "hybTaskView");
+            Assert.True(PubApp.WaitFor(() => Find<SendPage>() != null, 5000));
+            return Find<SendPage>();
+        }
+
+        /// <summary>Picks files in AddTask's file dialog through its tree (drive, folder), all of the folder's files.</summary>
+        private void AddFiles(AddTask add, string folder)
+        {
+            MouseDown(add, "imgAddFile");
+            SyrirenOpenFileDialog dlg = Find<SyrirenOpenFileDialog>();
+            Assert.NotNull(dlg);
+            foreach (string path in new[] { "C:", folder })
+            {
+                Assert.True(PubApp.WaitFor(() => TreeItem(dlg, path) != null, 10000), "the tree does not show " + path);
+                StandInHost.MouseDown(StandInHost.Run(() => TreeItem(dlg, path)), new Point(), 1);
+            }
+            Assert.True(PubApp.WaitFor(() => ((ListBox)((FrameworkElement)((Border)dlg.FindName("bdViewer")).Child).FindName("lbFile")).Items
+                .Cast<ListBoxItem>().Any(i => ((FileNode)i.Content).Info.Path.StartsWith(folder + "\\")), 10000), "the viewer does not show " + folder);
+            StandInHost.Run(() => ((Syriren.V2v.SelfControl.FileViewer)((Border)dlg.FindName("bdViewer")).Child).SelectAll());
+            Click(dlg, "btnOk");
+        }
+
+        private static TreeViewItem TreeItem(SyrirenOpenFileDialog dlg, string path)
+        {
+            Stack<TreeViewItem> items = new Stack<TreeViewItem>(((TreeView)((SyrirenFileTree)((Border)dlg.FindName("bdTree")).Child).Content).Items.OfType<TreeViewItem>());
+            while (items.Count > 0)
+            {
+                TreeViewItem i = items.Pop();
+                FileNode node = i.Header as FileNode;
+                if (node != null && node.Info.Path == path) return i;
+                foreach (TreeViewItem c in i.Items.OfType<TreeViewItem>()) items.Push(c);
+            }
+            return null;
+        }
+
+        /// <summary>Picks peers in WinPickPeerDialog: the first by a click, the others by Ctrl+clicks; then OK.</summary>
+        private void PickPeers(AddTask add, params string[] ids)
+        {
+            MouseDown(add, "imgAddPeer");
+            WinPickPeerDialog win = Find<WinPickPeerDialog>();
+            Assert.NotNull(win);
+            WrapBox box = Named<WrapBox>(win, "wbPeers");
+            for (int i = 0; i < ids.Length; i++)
+            {
+                ListBoxItem item = StandInHost.Run(() => ((ListBox)box.FindName("lbItems")).Items.Cast<ListBoxItem>().First(x => ((Member)x.DataContext).ID == ids[i]));
+                StandInHost.Run(() => Keyboard.Modifiers = i == 0 ? ModifierKeys.None : ModifierKeys.Control);
+                StandInHost.MouseDown(item, new Point(), 1);
+            }
+            StandInHost.Run(() => Keyboard.Modifiers = ModifierKeys.None);
+            Click(win, "OKButton");
+        }
+
+        private string[] Peers(AddTask add)
+        {
+            return StandInHost.Run(() => ((ListBox)add.FindName("lstPeerList")).Items.Cast<Member>().Select(m => m.ID).ToArray());
+        }
+
+        private string Folder(string name)
+        {
+            string folder = @"C:\" + name;
+            Directory.CreateDirectory(_server.Store.Resolve(folder));
+            File.WriteAllText(_server.Store.Resolve(folder + @"\a.txt"), "first " + name);
+            File.WriteAllText(_server.Store.Resolve(folder + @"\b.txt"), "second " + name);
+            return folder;
+        }
+
+        private static Task TaskNamed(SendPage send, string name)
+        {
+            return StandInHost.Run(() => ((IEnumerable<Task>)((DataGrid)send.FindName("dgTaskList")).ItemsSource).FirstOrDefault(t => t.Name == name));
+        }
+
+        private void Select(Task task)
+        {
+            DataGrid grid = Named<DataGrid>(Find<SendPage>(), "dgTaskList");
+            int index = StandInHost.Run(() => ((IEnumerable<Task>)grid.ItemsSource).ToList().IndexOf(task));
+            _host.Command("select dgTaskList " + index);
+        }
+
+        private static string[] EngineTaskNames()
+        {
+            return StandInHost.Run(() =>
+            {
+                Dictionary<uint, Syriren.Domain.V2v2.TaskAttribute> tasks;
+                SyrirenProxy.V2v.Engine.GetTasks(out tasks);
+                return tasks.Values.Select(t => t.NickName).ToArray();
+            });
+        }
+
+        [Fact]
+        public void Task_TwoFilesToBobAndCarol_RunsNow_ArrivesAndIsInTheHistory_ThenEditPauseResumeStopDelete()
+        {
+            string folder = Folder("send-" + Guid.NewGuid().ToString("N").Substring(0, 6));
+            SendPage send = OpenTasks();
+            Click(send, "imgNewTask");
+            AddTask add = Find<AddTask>();
+            _host.Command("type txtName to bob and carol");
+            AddFiles(add, folder);
+            PickPeers(add, "bob", "carol");
+            Assert.Equal(new[] { "bob", "carol" }, Peers(add));
+            Click(add, "btnAddTask");
+
+            Assert.True(PubApp.WaitFor(() => TaskNamed(send, "to bob and carol") != null, 5000), "the task is not listed " + Pops() + string.Join(",", StandInHost.Run(() => ((ListBox)add.FindName("lstFile")).Items.Cast<FileNode>().Select(f => f.Info.Path).ToArray())));
+            Task task = TaskNamed(send, "to bob and carol");
+            Assert.True(PubApp.WaitFor(() => task.ScheduleStatus == Syriren.V2v.Resources.Strings.taskDone, 15000), "the task did not finish");
+            Assert.Equal(ProgressString.Finished, StandInHost.Run(() => task.Progress));
+            foreach (string peer in new[] { "bob", "carol" })
+                Assert.Equal("second " + folder.Substring(3), File.ReadAllText(Path.Combine(_data, "peers", peer, "Received", "b.txt")));
+            Click(_page, "hybTaskHistory");
+            ReceivePage history = Find<ReceivePage>();
+            string[] names = StandInHost.Run(() => ((IEnumerable<Syriren.V2v.AccessPeer.HistoryInfo>)((Syriren.V2v.AccessPeer.History)history.FindName("hisTask")).ItemsSource)
+                .Where(h => h.Path.StartsWith(folder)).Select(h => h.Name + ">" + h.PeerIp).OrderBy(n => n).ToArray());
+            Assert.Equal(new[] { "a.txt>Bob", "a.txt>Carol", "b.txt>Bob", "b.txt>Carol" }, names);
+
+            // edit its name
+            Click(_page, "hybTaskView");
+            Select(task);
+            Click(send, "imgEditTask");
+            AddTask edit = Find<AddTask>();
+            _host.Command("type txtName renamed");
+            Click(edit, "btnAddTask");
+            Assert.Equal("renamed", StandInHost.Run(() => task.Name));
+            Assert.Contains("renamed", EngineTaskNames());
+
+            // a task that runs a while: pause and resume it; it cannot be deleted while it runs; stop it, then delete it
+            string big = @"C:\big-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            Directory.CreateDirectory(_server.Store.Resolve(big));
+            File.WriteAllBytes(_server.Store.Resolve(big + @"\big.bin"), new byte[12 * 1024 * 1024]);
+            Click(send, "imgNewTask");
+            AddTask add2 = Find<AddTask>();
+            _host.Command("type txtName slow");
+            AddFiles(add2, big);
+            PickPeers(add2, "bob");
+            Click(add2, "btnAddTask");
+            Assert.True(PubApp.WaitFor(() => TaskNamed(send, "slow") != null && TaskNamed(send, "slow").ScheduleStatus == Strings.sending, 5000), "the slow task does not run");
+            Task slow = TaskNamed(send, "slow");
+            Select(slow);
+            Assert.False(StandInHost.Run(() => Named<Button>(send, "imageDel").IsEnabled));
+            Click(send, "imgPause");
+            Assert.True(PubApp.WaitFor(() => slow.ScheduleStatus == Strings.paused, 5000), "not paused " + slow.ScheduleStatus + Pops());
+            Assert.False(StandInHost.Run(() => Named<Button>(send, "imageDel").IsEnabled));
+            Click(send, "imgResume");
+            Assert.True(PubApp.WaitFor(() => slow.ScheduleStatus == Strings.sending, 5000), "not resumed " + slow.ScheduleStatus + Pops());
+            Click(send, "imageStop");
+            Assert.True(PubApp.WaitFor(() => slow.ScheduleStatus == Strings.taskDone, 5000), "not stopped");
+            Assert.True(StandInHost.Run(() => Named<Button>(send, "imageDel").IsEnabled));
+            Click(send, "imageDel");
+            Assert.Null(TaskNamed(send, "slow"));
+            Assert.DoesNotContain("slow", EngineTaskNames());
+        }
+    }
+}
