@@ -1,0 +1,111 @@
+using System;
+using System.IO;
+using System.Linq;
+using Syriren.Tests.Desktop;
+using Xunit;
+
+namespace Syriren.Tests.V2v
+{
+    /// <summary>
+    /// The V2v page (022 with 025's AccessPeer page) as the desktop loads it with SL.Call SelfControl, signed in as
+    /// alice against the service stand-in, whose peers bob and carol share folders (bob: Public, and Private with
+    /// download password bob-private, upload password bob-upload).
+    /// </summary>
+    [Collection("CoreService")]
+    public class V2vPageTests
+    {
+        private static readonly string[] SignIn =
+            { "SL.Call SelfControl", "wait 3000", "type tbID alice", "type pbPasswd alice123", "click btLogin", "wait 5000" };
+        private static readonly string[] BobsPublicFolder =
+            { "select lbPeers bob", "wait 1000", "select lbFiles Public", "click btnOpen", "wait 1000", "select lbFiles Public", "click btnOpen", "wait 1000" };
+
+        private readonly CoreServiceFixture _service;
+
+        public V2vPageTests(CoreServiceFixture service)
+        {
+            _service = service;
+        }
+
+        private string Drive { get { return _service.Server.Store.DriveFolder("C:"); } }
+
+        /// <summary>C:\0V2v (first on drive C:) with report.txt ("old", the name of one of bob's files) and up.txt.</summary>
+        private string LocalFolder()
+        {
+            string folder = Path.Combine(Drive, "0V2v");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "report.txt"), "old");
+            File.WriteAllText(Path.Combine(folder, "up.txt"), "upload me");
+            return folder;
+        }
+
+        private string Run(bool debug, params string[][] commands)
+        {
+            string query = "port=" + _service.Port + "&http=" + _service.Server.HttpPort;
+            string[] options = debug ? new[] { "--query", query, "--init", "debug=true" } : new[] { "--query", query };
+            return HostProcess.RunWith(HostProcess.NewData(), options, commands.SelectMany(c => c).ToArray());
+        }
+
+        [Fact]
+        public void SelfControl_SignsInAndShowsTheUsersV2vPage()
+        {
+            string output = Run(false, SignIn, new[] { "tree Page#2" });
+            Assert.Contains("tbID TextBlock Text=\"alice\"", output);
+            Assert.Contains("tbAlias TextBlock Text=\"Alice\"", output);
+            Assert.Contains("lstMenu ListBox", output);
+            Assert.Contains("- ListBoxItem Content=\"bob\"", output);
+        }
+
+        [Fact]
+        public void Home_OpensBobsPublicShareAndAsksForThePrivateOnesPassword()
+        {
+            string output = Run(false, SignIn, BobsPublicFolder, new[]
+            {
+                "tree lbFiles", "click btnUp", "wait 1000", "click btnUp", "wait 1000", "select lbFiles Private", "click btnOpen", "wait 1500",
+                "type tbInputBox wrong", "click bInputOk", "wait 1500", "tree", "select lbFiles Private", "click btnOpen", "wait 1500",
+                "type tbInputBox bob-private", "click bInputOk", "wait 1500", "tree homePage",
+            });
+            Assert.Contains("cbFile CheckBox Content=\"report.txt\"", output);
+            Assert.Contains("TextBlock Text=\"The password is wrong\"", output);
+            Assert.DoesNotContain("error:", output);
+            Assert.Contains("tbPath TextBlock Text=\"\\\\\\\\bob\\\\Private\"", output);
+        }
+
+        [Fact]
+        public void Download_TwoFilesToTheDefaultPathAndSavesAsOverAFileOfTheSameName()
+        {
+            string saved = Path.Combine(Drive, "SyrirenDownload");
+            foreach (string f in new[] { "movie.avi", "report.txt" }) if (File.Exists(Path.Combine(saved, f))) File.Delete(Path.Combine(saved, f));
+            string local = LocalFolder();
+
+            string output = Run(false, SignIn, BobsPublicFolder, new[]
+            {
+                "check cbFile#2", "check cbFile#3", "click btnDownload", "wait 1500", "tree", "click btnOk", "wait 3000",
+                "check cbFile#2 false", "click btnSaveAs", "wait 1500", "click btnBrowse", "wait 1500", "click FileTreeItem#2", "wait 1000",
+                "click FileTreeItem#3", "wait 1000", "click SyrirenOpenFileDialog/btnOk", "wait 1500", "click WinDownloadAs/btnOk", "wait 1500",
+                "tree WinReplace", "click btnReplace", "wait 3000",
+            });
+            Assert.Contains("tbSavePath TextBox Text=\"C:\\\\SyrirenDownload\"", output);
+            Assert.True(File.Exists(Path.Combine(saved, "movie.avi")));
+            Assert.True(File.Exists(Path.Combine(saved, "report.txt")));
+            Assert.Contains("btnRename Button Content=\"Rename\" Visibility=Collapsed", output);
+            Assert.Equal(64 * 1024, new FileInfo(Path.Combine(local, "report.txt")).Length);
+        }
+
+        [Fact]
+        public void Upload_AFileIntoBobsShareThatTakesUploads()
+        {
+            LocalFolder();
+            string target = Path.Combine(_service.Data, "peers", "bob", "Private", "up.txt");
+            if (File.Exists(target)) File.Delete(target);
+
+            Run(false, SignIn, new[]
+            {
+                "select lbPeers bob", "wait 1000", "select lbFiles Private", "click btnOpen", "wait 1500", "type tbInputBox bob-private",
+                "click bInputOk", "wait 1500", "click btnUpload", "wait 1500", "click FileTreeItem#2", "wait 1000", "click FileTreeItem#3",
+                "wait 1000", "click lbFile/ListBoxItem#2/Grid", "click SyrirenOpenFileDialog/btnOk", "wait 1500",
+                "type tbInputBox bob-upload", "click bInputOk", "wait 3000",
+            });
+            Assert.Equal("upload me", File.ReadAllText(target));
+        }
+    }
+}
