@@ -40,9 +40,14 @@ namespace Syriren.Tests.V2v
 
         private string Run(bool debug, params string[][] commands)
         {
+            return RunIn(HostProcess.NewData(), debug, commands);
+        }
+
+        private string RunIn(string data, bool debug, params string[][] commands)
+        {
             string query = "port=" + _service.Port + "&http=" + _service.Server.HttpPort;
             string[] options = debug ? new[] { "--query", query, "--init", "debug=true" } : new[] { "--query", query };
-            return HostProcess.RunWith(HostProcess.NewData(), options, commands.SelectMany(c => c).ToArray());
+            return HostProcess.RunWith(data, options, commands.SelectMany(c => c).ToArray());
         }
 
         [Fact]
@@ -53,6 +58,42 @@ namespace Syriren.Tests.V2v
             Assert.Contains("tbAlias TextBlock Text=\"Alice\"", output);
             Assert.Contains("lstMenu ListBox", output);
             Assert.Contains("- ListBoxItem Content=\"bob\"", output);
+        }
+
+        [Fact]
+        public void SelfControl_AGroupWithoutTheV2vRightGetsTheWarningAndADisabledPage()
+        {
+            CoreService.Group group = _service.Server.Store.Data.Groups.Single(g => g.Uin == 100);
+            uint privilege = group.Privilege;
+            group.Privilege &= ~0x80u; // V2VABLE
+            string output;
+            try { output = Run(false, SignIn, new[] { "tree" }); }
+            finally { group.Privilege = privilege; }
+            Assert.Contains("Text=\"Your group has no right to use file transfer\"", output);
+            Assert.Contains("cclV2vContent ContentControl IsEnabled=False", output);
+        }
+
+        [Fact]
+        public void Logout_AsksUnlessToldNotToAndSignsOut()
+        {
+            string data = HostProcess.NewData();
+            string[] logout = { "click expLogOut", "click hybLogout", "wait 1000", "tree WinLogOutConfirm" };
+            string first = RunIn(data, false, SignIn, logout, new[] { "check cbDoNotConfirm", "click WinLogOutConfirm/btnOk", "wait 1500", "tree" });
+            Assert.Contains("cbDoNotConfirm CheckBox", first);
+            Assert.Contains("Text=\"Signing out...\"", first);
+            Assert.Contains("- Page IsEnabled=False", first);
+
+            string second = RunIn(data, false, SignIn, logout, new[] { "wait 1500", "tree" });
+            Assert.Contains("error: no element named WinLogOutConfirm", second);
+            Assert.Contains("- Page IsEnabled=False", second);
+        }
+
+        [Fact]
+        public void AccessPeerEntry_OpensTheSharingPageInAWindow()
+        {
+            string output = Run(true, SignIn, new[] { "select menus#2 文件共享下载", "wait 3000", "tree Syriren.V2v.AccessPeer.Page" });
+            Assert.Contains("Syriren.V2v.AccessPeer.Page Pop", output);
+            Assert.Contains("- ListBoxItem Content=\"carol\"", output.Substring(output.IndexOf("Syriren.V2v.AccessPeer.Page Pop")));
         }
 
         [Fact]
