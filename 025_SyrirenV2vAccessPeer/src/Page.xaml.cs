@@ -29,6 +29,8 @@ namespace Syriren.V2v.AccessPeer
         private readonly ObservableCollection<HistoryInfo> _history = new ObservableCollection<HistoryInfo>();
         private readonly Dictionary<HistoryInfo, KeyValuePair<TRANS_SESSION_INDEX, COMPLETED_FILE_CONTENT>> _historyIndex =
             new Dictionary<HistoryInfo, KeyValuePair<TRANS_SESSION_INDEX, COMPLETED_FILE_CONTENT>>();
+        // transfers taken off the list (stopped or cleared): later progress of theirs does not bring them back
+        private readonly HashSet<TRANS_SESSION_INDEX> _removed = new HashSet<TRANS_SESSION_INDEX>();
         private Self _attached;
         private AccessPeerPosition _position;
 
@@ -46,6 +48,11 @@ namespace Syriren.V2v.AccessPeer
             _peerProvider.GetV2vPeerPrivatePasswd = AskPeerPasswd;
             _shareDataHandler = new V2vDataProvider(_peerProvider);
             recvStatus.ItemsSource = _transfers;
+            _transfers.CollectionChanged += (s, e) =>
+            {
+                if (e.OldItems != null)
+                    foreach (FileTransInfo info in e.OldItems) _removed.Add(info.SessionIndex);
+            };
             history.ItemsSource = _history;
             history.DelHistoryItem = DelHistoryItem;
             GoPosition(position);
@@ -115,6 +122,8 @@ namespace Syriren.V2v.AccessPeer
             foreach (var item in progress)
             {
                 FileTransInfo info = FindTransfer(item.Key);
+                if (info == null && _removed.Contains(item.Key))
+                    continue;
                 if (info == null)
                 {
                     info = new FileTransInfo(item.Key, item.Value.isSend ? TransferType.Upload : TransferType.Download, item.Key.filePath);

@@ -373,6 +373,7 @@ namespace SilverlightHost
             "  type <name> <text>         focus a text box and type text (replaces its text)\n" +
             "  select <name> <index|text> select an item of a list/combo/tab control\n" +
             "  check <name> [true|false]  check or uncheck a check box / radio button\n" +
+            "  key <name> <Key>           press and release a key (Enter, Delete, Escape, ..) on an element\n" +
             "  close <name>               close a window, pop or popup by name\n" +
             "  wait <ms>                  let timers run for a while\n" +
             "  page                       the page's state (address, LANG, cookies, page-script calls)\n" +
@@ -421,6 +422,7 @@ namespace SilverlightHost
                 case "type": Need(a1, "type <name> <text>"); _user.TypeText(a1, rest ?? ""); break;
                 case "select": Need(a1, "select <name> <index|text>"); Need(rest, "select <name> <index|text>"); _user.Select(a1, rest); break;
                 case "check": Need(a1, "check <name> [true|false]"); _user.Check(a1, rest == null || rest.ToLowerInvariant() != "false"); break;
+                case "key": Need(a1, "key <name> <Key>"); Need(rest, "key <name> <Key>"); _user.Press(a1, rest); break;
                 case "close": Need(a1, "close <name>"); _user.Close(a1); break;
                 case "wait":
                     {

@@ -10,6 +10,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Input;
 
 namespace SilverlightHost
 {
@@ -313,6 +314,23 @@ namespace SilverlightHost
                 if (index < -1 || index >= items.Count) return "no item " + index + " in " + name + " (" + items.Count + " items)";
                 SetProp(e, "SelectedIndex", index);
                 return "selected " + (index < 0 ? "nothing" : Describe(items[index])) + " in " + name;
+            });
+            _host.Print(said);
+        }
+
+        /// <summary>A key pressed and released while the element has the focus (KeyDown/KeyUp bubble from it).</summary>
+        public void Press(string name, string key)
+        {
+            Key k;
+            if (!Enum.TryParse(key, true, out k)) { _host.Print("no key " + key); return; }
+            string said = StandInHost.Run(() =>
+            {
+                UIElement e = Get(name);
+                string blocked = Blocked(e, name);
+                if (blocked != null) return blocked;
+                Note(e, name);
+                StandInHost.Key(e, k, ModifierKeys.None);
+                return "pressed " + k + " on " + name;
             });
             _host.Print(said);
         }

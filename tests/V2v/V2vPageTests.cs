@@ -133,6 +133,39 @@ namespace Syriren.Tests.V2v
         }
 
         [Fact]
+        public void Transfers_PauseResumeAndStopAndTheHistoryDeletesAFinishedOne()
+        {
+            string saved = Path.Combine(Drive, "SyrirenDownload");
+            foreach (string f in new[] { "movie.avi", "report.txt" }) if (File.Exists(Path.Combine(saved, f))) File.Delete(Path.Combine(saved, f));
+            int delay = CoreService.V2vServer.ChunkDelayMs;
+            CoreService.V2vServer.ChunkDelayMs = 150; // movie.avi (1 MB) takes about 5 s
+            string output;
+            try
+            {
+                output = Run(false, SignIn, BobsPublicFolder, new[]
+                {
+                    "check cbFile#3", "click btnDownload", "wait 1500", "click btnOk", "wait 1500", "check cbFile#3 false",
+                    "check cbFile#2", "click btnDownload", "wait 1500", "click btnOk", "wait 500", "click btnTransfers",
+                    "click lbRecvFilelist/Image#3", "wait 1000", "tree lbRecvFilelist", "wait 1000", "tree lbRecvFilelist",
+                    "click lbRecvFilelist/Image#3", "wait 1000", "tree lbRecvFilelist", "click lbRecvFilelist/Image#4", "wait 2000", "tree lbRecvFilelist",
+                    "click btnHistory", "wait 1000", "tree dgHistory", "select dgHistory 0", "key dgHistory Delete", "wait 500", "tree dgHistory",
+                });
+            }
+            finally { CoreService.V2vServer.ChunkDelayMs = delay; }
+            string[] lists = output.Split(new[] { "lbRecvFilelist ListBox" }, StringSplitOptions.None).Skip(1).ToArray();
+            string Progress(string list) { return list.Split('\n').Last(l => l.Contains("TextBlock Text=\"") && l.Contains("%")).Trim(); }
+            // paused: the movie's progress stays; resumed: it goes on; stopped: it leaves the list, the report stays
+            Assert.Equal(Progress(lists[0]), Progress(lists[1]));
+            Assert.NotEqual(Progress(lists[1]), Progress(lists[2]));
+            Assert.Contains("Items=1", lists[3].Split('\n')[0]);
+            Assert.Contains("HyperlinkButton Content=\"report.txt\"", lists[3]);
+            string[] history = output.Split(new[] { "dgHistory DataGrid" }, StringSplitOptions.None).Skip(1)
+                .Select(h => string.Join("|", h.Split('\n').Skip(1).TakeWhile(l => l.StartsWith("  [")))).ToArray();
+            Assert.Contains("Name=\"report.txt\"", history[0]);
+            Assert.Equal(history[0].Split('|').Length - 1, history[1].Split('|').Length);
+        }
+
+        [Fact]
         public void Upload_AFileIntoBobsShareThatTakesUploads()
         {
             LocalFolder();
