@@ -166,6 +166,19 @@ namespace Syriren.Tests.V2v
         }
 
         [Fact]
+        public void Share_AddsAPublicReadOnlyShareFolderThatTheListShows()
+        {
+            string name = "Docs" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            string output = Run(false, SignIn, new[]
+            {
+                "click btnShares", "wait 1000", "click btnAddShare", "wait 1000", "type txtName " + name, "check rbPublicReadOnly",
+                "click WinAddVFolder/btnOk", "wait 1500", "tree WinAddShare", "click WinAddShare/btnCancel", "wait 1500", "tree lbShares",
+            });
+            Assert.Contains("- WinAddShare", output);
+            Assert.Contains("ListBoxItem Content=\"" + name + " (Public)\"", output);
+        }
+
+        [Fact]
         public void Upload_AFileIntoBobsShareThatTakesUploads()
         {
             LocalFolder();
