@@ -42,14 +42,20 @@ namespace Syriren.Tests.Desktop
             // the load-error pop closes itself after 2 s: look for it a few times
             string[] lookForThePop = Enumerable.Repeat(new[] { "wait 250", "tree LoadDllError" }, 8).SelectMany(c => c).ToArray();
             string output = HostProcess.Run(HostProcess.NewData(), false,
-                new[] { "SL.Call PortMap", "wait 3000", "tree winContent", "SL.Call SelfControl" }.Concat(lookForThePop).ToArray());
+                new[] { "SL.Call PortMap", "wait 3000", "tree winContent", "SL.Call SelfControl", "wait 3000", "tree winContent", "SL.Call Login" }
+                    .Concat(lookForThePop).ToArray());
             foreach (string dll in new[] { "System.Windows.Controls.dll", "System.Windows.Controls.Data.dll", "Syriren.Options.Lang.dll",
                                            "Syriren.Options.Lang.resources.dll", "Syriren.Options.dll" })
                 Assert.Contains("GET /ClientBin/" + dll + " 200", output);
             Assert.Contains("- PortMap", output);
-            // SelfControl's assemblies are not built: the program's own load-error pop names the first one
-            Assert.Contains("GET /ClientBin/Syriren.V2v.SelfControl.FileTree.dll 404", output);
-            Assert.Contains("MessageContent TextBlock Text=\"Error:Syriren.V2v.SelfControl.FileTree.dll\"", output);
+            // SelfControl's assemblies are served and its page (the sign-in first) shows
+            foreach (string dll in new[] { "Syriren.V2v.SelfControl.FileTree.dll", "Syriren.V2v.SelfControl.FileViewer.dll", "Syriren.V2vLang.dll",
+                                           "Syriren.V2vLang.resources.dll", "Syriren.V2v.SelfControl.Pub.dll", "Syriren.V2v.SelfControl.PageRoot.dll" })
+                Assert.Contains("GET /ClientBin/" + dll + " 200", output);
+            Assert.Contains("- MainPage", output);
+            // a module whose assemblies are not all built yet shows the program's own load-error pop, naming the first one
+            System.Text.RegularExpressions.Match missing = System.Text.RegularExpressions.Regex.Match(output, @"GET /ClientBin/(\S+) 404");
+            if (missing.Success) Assert.Contains("MessageContent TextBlock Text=\"Error:" + missing.Groups[1].Value + "\"", output);
         }
 
         [Fact]
