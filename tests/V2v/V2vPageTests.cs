@@ -133,7 +133,7 @@ namespace Syriren.Tests.V2v
         }
 
         [Fact]
-        public void Transfers_PauseResumeAndStopAndTheHistoryDeletesAFinishedOne()
+        public void Transfers_PauseResumeStopAndOpenTheFolderAndTheHistoryDeletesAFinishedOne()
         {
             string saved = Path.Combine(Drive, "SyrirenDownload");
             foreach (string f in new[] { "movie.avi", "report.txt" }) if (File.Exists(Path.Combine(saved, f))) File.Delete(Path.Combine(saved, f));
@@ -148,6 +148,7 @@ namespace Syriren.Tests.V2v
                     "check cbFile#2", "click btnDownload", "wait 1500", "click btnOk", "wait 500", "click btnTransfers",
                     "click lbRecvFilelist/Image#3", "wait 1000", "tree lbRecvFilelist", "wait 1000", "tree lbRecvFilelist",
                     "click lbRecvFilelist/Image#3", "wait 1000", "tree lbRecvFilelist", "click lbRecvFilelist/Image#4", "wait 2000", "tree lbRecvFilelist",
+                    "click lbRecvFilelist/HyperlinkButton",
                     "click btnHistory", "wait 1000", "tree dgHistory", "select dgHistory 0", "key dgHistory Delete", "wait 500", "tree dgHistory",
                 });
             }
@@ -159,6 +160,7 @@ namespace Syriren.Tests.V2v
             Assert.NotEqual(Progress(lists[1]), Progress(lists[2]));
             Assert.Contains("Items=1", lists[3].Split('\n')[0]);
             Assert.Contains("HyperlinkButton Content=\"report.txt\"", lists[3]);
+            Assert.Contains("page: SelectFileInExplorer C:\\SyrirenDownload\\report.txt", output);
             string[] history = output.Split(new[] { "dgHistory DataGrid" }, StringSplitOptions.None).Skip(1)
                 .Select(h => string.Join("|", h.Split('\n').Skip(1).TakeWhile(l => l.StartsWith("  [")))).ToArray();
             Assert.Contains("Name=\"report.txt\"", history[0]);
