@@ -495,7 +495,9 @@ namespace CoreService
             {
                 PackParser.pack(bw, disk.Key);
                 PackParser.pack(bw, (UInt64)disk.Value.TotalSize);
-                PackParser.pack(bw, (UInt64)disk.Value.AvailableFreeSpace);
+                ulong free;
+                if (!Store.Data.DriveFree.TryGetValue(disk.Key.TrimEnd('\\'), out free) || free > (UInt64)disk.Value.AvailableFreeSpace) free = (UInt64)disk.Value.AvailableFreeSpace;
+                PackParser.pack(bw, free);
             }
             return 0;
         }

@@ -52,6 +52,8 @@ namespace CoreService
         public int V2vPort = 4518;
         /// <summary>Simulated drive ("C:") -> folder of this machine, relative to the data folder or absolute.</summary>
         public Dictionary<string, string> Drives = new Dictionary<string, string>();
+        /// <summary>Simulated free bytes of a drive ("C:"), at most what its folder's file system has free.</summary>
+        public Dictionary<string, ulong> DriveFree = new Dictionary<string, ulong>();
         public string BoundAccount = "";
         /// <summary>Accounts that signed in on this machine (ListAllAccounts, ClearAccount).</summary>
         public List<string> LocalAccounts = new List<string>();

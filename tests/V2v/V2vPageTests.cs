@@ -112,7 +112,7 @@ namespace Syriren.Tests.V2v
         }
 
         [Fact]
-        public void Download_TwoFilesToTheDefaultPathAndSavesAsOverAFileOfTheSameName()
+        public void Download_TwoFilesToTheDefaultPathSavesAsOverAFileOfTheSameNameAndNeedsTheSpace()
         {
             string saved = Path.Combine(Drive, "SyrirenDownload");
             foreach (string f in new[] { "movie.avi", "report.txt" }) if (File.Exists(Path.Combine(saved, f))) File.Delete(Path.Combine(saved, f));
@@ -130,6 +130,14 @@ namespace Syriren.Tests.V2v
             Assert.True(File.Exists(Path.Combine(saved, "report.txt")));
             Assert.Contains("btnRename Button Content=\"Rename\" Visibility=Collapsed", output);
             Assert.Equal(64 * 1024, new FileInfo(Path.Combine(local, "report.txt")).Length);
+
+            // with 1000 bytes free on C: the movie (1 MB) is refused
+            File.Delete(Path.Combine(saved, "movie.avi"));
+            _service.Server.Store.Data.DriveFree["C:"] = 1000;
+            try { output = Run(false, SignIn, BobsPublicFolder, new[] { "check cbFile#2", "click btnDownload", "wait 1500", "click btnOk", "wait 500", "tree" }); }
+            finally { _service.Server.Store.Data.DriveFree.Remove("C:"); }
+            Assert.Contains("Text=\"There is not enough free space on the disk\"", output);
+            Assert.Contains("tbFreeSize TextBlock Text=\"1000.00B\"", output);
         }
 
         [Fact]
