@@ -49,9 +49,12 @@ namespace Syriren.Tests.V2v
                 "--data", HostProcess.NewData(), "--app", "Syriren.Manage.MemberList:Syriren.Manage.MemberList.App",
                 "--query", "port=" + _server.TcpPort + "&http=" + _server.HttpPort }), null);
             _host.Start();
+            Syriren.V2v.FileTask.Page old = StandInHost.Run(() => Syriren.V2v.FileTask.Page.Current);
             StandInHost.Run(() =>
             {
                 MessageBox.Handler = (text, caption, button) => { lock (_messages) _messages.Add(text); return MessageBoxResult.OK; };
+                // a new start: no engine and no task page of an earlier one
+                SyrirenProxy.V2v.Engine = null;
                 User.Clear();
                 MemberTree.Clear();
                 LoginPage.Current.Clear();
@@ -62,7 +65,7 @@ namespace Syriren.Tests.V2v
             // the V2v engine the pages use is connected once the user's V2v data is ready, as the V2v page does
             StandInHost.Run(() => User.Current.V2vInfoReady += (s, e) => Tools.EnsureHasV2vEngine(() => { }));
             foreach (string c in new[] { "wait 3000", "type tbID alice", "type pbPasswd alice123", "click btLogin" }) _host.Command(c);
-            bool shown = PubApp.WaitFor(() => Syriren.V2v.FileTask.Page.Current != null && SyrirenProxy.V2v.Engine != null, 15000);
+            bool shown = PubApp.WaitFor(() => Syriren.V2v.FileTask.Page.Current != old && SyrirenProxy.V2v.Engine != null, 15000);
             Assert.True(shown, "the task page did not show");
             _page = StandInHost.Run(() => Syriren.V2v.FileTask.Page.Current);
         }
@@ -154,13 +157,21 @@ namespace Syriren.Tests.V2v
             Assert.NotNull(dlg);
             foreach (string path in new[] { "C:", folder })
             {
-                Assert.True(PubApp.WaitFor(() => TreeItem(dlg, path) != null, 10000), "the tree does not show " + path);
+                Assert.True(PubApp.WaitFor(() => TreeItem(dlg, path) != null, 10000), "the tree does not show " + path + " " + StandInHost.Run(() => Dump(dlg)));
                 StandInHost.MouseDown(StandInHost.Run(() => TreeItem(dlg, path)), new Point(), 1);
             }
             Assert.True(PubApp.WaitFor(() => ((ListBox)((FrameworkElement)((Border)dlg.FindName("bdViewer")).Child).FindName("lbFile")).Items
                 .Cast<ListBoxItem>().Any(i => ((FileNode)i.Content).Info.Path.StartsWith(folder + "\\")), 10000), "the viewer does not show " + folder);
             StandInHost.Run(() => ((Syriren.V2v.SelfControl.FileViewer)((Border)dlg.FindName("bdViewer")).Child).SelectAll());
             Click(dlg, "btnOk");
+        }
+
+        private static string Dump(SyrirenOpenFileDialog dlg)
+        {
+            List<string> l = new List<string>();
+            Stack<TreeViewItem> items = new Stack<TreeViewItem>(((TreeView)((SyrirenFileTree)((Border)dlg.FindName("bdTree")).Child).Content).Items.OfType<TreeViewItem>());
+            while (items.Count > 0) { TreeViewItem i = items.Pop(); l.Add(i.Header is FileNode ? ((FileNode)i.Header).Info.Path : "" + i.Header); foreach (TreeViewItem c in i.Items.OfType<TreeViewItem>()) items.Push(c); }
+            return string.Join(",", l);
         }
 
         private static TreeViewItem TreeItem(SyrirenOpenFileDialog dlg, string path)
@@ -289,6 +300,140 @@ namespace Syriren.Tests.V2v
             Click(send, "imageDel");
             Assert.Null(TaskNamed(send, "slow"));
             Assert.DoesNotContain("slow", EngineTaskNames());
+        }
+
+        [Fact]
+        public void NewTask_WithoutFiles_Peers_OrName_IsRefusedWithTheCodesMessage_AndOnePeerIsPicked()
+        {
+            string folder = Folder("refused-" + Guid.NewGuid().ToString("N").Substring(0, 6));
+            SendPage send = OpenTasks();
+            int before = EngineTaskNames().Length;
+            Click(send, "imgNewTask");
+            AddTask add = Find<AddTask>();
+            Click(add, "btnAddTask");
+            Assert.True(Shown(Strings.addTaskTip2), "no message for a task without files");
+            AddFiles(add, folder);
+            Click(add, "btnAddTask");
+            Assert.True(Shown(string.Format(Strings.addTaskTip3, "a.txt")), "no message for a file without peers");
+            PickPeers(add, "carol");
+            Assert.Equal(new[] { "carol" }, Peers(add));
+            Click(add, "btnAddTask");
+            Assert.True(Shown(Strings.addTaskTip4), "no message for an empty name");
+            Assert.Equal(before, EngineTaskNames().Length);
+        }
+
+        [Fact]
+        public void V2vLog_ListsTheServicesEvents_NewestFirst()
+        {
+            Assert.Equal(19293, _server.HttpPort);
+            Click(_page, "hybV2vLog");
+            CoreEngineEvent log = Find<CoreEngineEvent>();
+            DataGrid grid = Named<DataGrid>(log, "dgEvent");
+            Assert.True(PubApp.WaitFor(() => grid.ItemsSource != null && grid.ItemsSource.Cast<object>().Any(), 10000), "no events listed");
+            string[] records = File.ReadAllText(_server.Store.PathOf(CoreService.Store.EventLog)).Replace("\r\n", "")
+                .Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] times = StandInHost.Run(() => grid.ItemsSource.Cast<CoreEngineEvent.Event>().Select(e => e.Time).ToArray());
+            Assert.True(times.Length >= 2 && times.Length <= records.Length);
+            Assert.Equal(records.Last().Split('\t')[0], times[0]);
+            string[] texts = StandInHost.Run(() => grid.ItemsSource.Cast<CoreEngineEvent.Event>().Select(e => e.Description).ToArray());
+            Assert.Contains(texts, t => t.Contains("alice"));
+        }
+
+        private static void Type(FrameworkElement scope, string name, string text)
+        {
+            StandInHost.Run(() =>
+            {
+                object e = scope.FindName(name);
+                if (e is PasswordBox) ((PasswordBox)e).Password = text;
+                else ((TextBox)e).Text = text;
+            });
+        }
+
+        private MapDriveSetting OpenDriveMapping()
+        {
+            // as the V2v page opens it (Commands.DriveMapping): a new page, then Init
+            return StandInHost.Run(() =>
+            {
+                MapDriveSetting m = new MapDriveSetting();
+                Grid root = (Grid)((FrameworkElement)Application.Current.RootVisual).FindName("LayoutRoot");
+                root.Children.Add(m);
+                m.Init();
+                return m;
+            });
+        }
+
+        private static TreeViewItem Resource(MapDriveSetting map, string name)
+        {
+            TreeViewItem found = null;
+            PubApp.WaitFor(() => (found = ResourceItem(map, name)) != null, 10000);
+            Assert.NotNull(found);
+            return found;
+        }
+
+        private static TreeViewItem ResourceItem(MapDriveSetting map, string name)
+        {
+            TreeView tree = (TreeView)((SyrirenFileTree)((Border)map.FindName("bFileSystem")).Child).Content;
+            return tree.Items.OfType<TreeViewItem>().SelectMany(r => new[] { r }.Concat(r.Items.OfType<TreeViewItem>()))
+                .FirstOrDefault(i => i.Header is FileNode && ((FileNode)i.Header).Name == name);
+        }
+
+        /// <summary>Connects a resource and maps it to a drive in WinConnectResource, as the Connect link opens it.</summary>
+        private void Connect(MapDriveSetting map, string remote, string drive, string user, string password)
+        {
+            Click(map, "bConnectResource");
+            WinConnectResource win = Find<WinConnectResource>();
+            Type(win, "tbResourceName", remote);
+            Type(win, "tbDriveName", drive);
+            Type(win, "tbUserName", user);
+            Type(win, "tbPasswd", password);
+            Click(win, "bConnect");
+        }
+
+        private string[] Mapped()
+        {
+            return StandInHost.Run(() =>
+            {
+                Syriren.Domain.V2v2.SYRIREN_NETRESOURCEW[] resources;
+                SyrirenProxy.V2v.Engine.EnumNetResource(out resources);
+                return resources.Where(r => r.localName != "").Select(r => r.localName + r.remoteName).ToArray();
+            });
+        }
+
+        [Fact]
+        public void DriveMapping_AsksForTheServiceAccountAndRestarts_ThenMapsAndDisconnects_ABusyOneAsksFirst()
+        {
+            Assert.Equal("LocalSystem", _server.Store.Data.LogonUser);
+            MapDriveSetting first = OpenDriveMapping();
+            Assert.Equal(Visibility.Visible, StandInHost.Run(() => Named<Grid>(first, "gdLink").Visibility));
+            Click(first, "hybStartConfig");
+            PromptUserPasswd prompt = Find<PromptUserPasswd>();
+            Type(prompt, "tbDomain", "LAB");
+            Type(prompt, "tbUser", "v2vservice");
+            Type(prompt, "tbPasswd", "secret");
+            Click(prompt, "btOk");
+            Assert.True(PubApp.WaitFor(() => File.ReadAllText(_server.Store.PathOf(CoreService.Store.EventLog)).Contains("[100007]"), 5000), "the service did not restart");
+            Assert.Equal(@"LAB\v2vservice", _server.Store.Data.LogonUser);
+
+            MapDriveSetting map = OpenDriveMapping();
+            Assert.Equal(Visibility.Visible, StandInHost.Run(() => Named<Grid>(map, "gdContent").Visibility));
+            Connect(map, @"\\fileserver\docs", "R", "", "");
+            Assert.Contains(@"R:\\fileserver\docs", Mapped());
+            TreeViewItem docs = Resource(map, "docs on fileserver (R:)");
+            StandInHost.MouseDown(docs, new Point(), 1);
+            Assert.Equal("R", StandInHost.Run(() => Named<TextBlock>(map, "tbDriveName").Text));
+            Click(map, "bDisconnect");
+            Assert.DoesNotContain(@"R:\\fileserver\docs", Mapped());
+
+            // media wants its user and password; files are open on it
+            Connect(map, @"\\fileserver\media", "S", "media", "wrong");
+            Assert.True(Shown(string.Format(Strings.mapDriveF1, @"\\fileserver")), "no message for a wrong password");
+            Click(Find<WinConnectResource>(), "bCancel");
+            Connect(map, @"\\fileserver\media", "S", "media", "media123");
+            Assert.Contains(@"S:\\fileserver\media", Mapped());
+            StandInHost.MouseDown(Resource(map, "media on fileserver (S:)"), new Point(), 1);
+            Click(map, "bDisconnect");
+            Assert.Contains(Strings.mapDriveF6, Messages());
+            Assert.DoesNotContain(@"S:\\fileserver\media", Mapped());
         }
     }
 }
