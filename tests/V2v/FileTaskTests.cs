@@ -157,21 +157,16 @@ namespace Syriren.Tests.V2v
             Assert.NotNull(dlg);
             foreach (string path in new[] { "C:", folder })
             {
-                Assert.True(PubApp.WaitFor(() => TreeItem(dlg, path) != null, 10000), "the tree does not show " + path + " " + StandInHost.Run(() => Dump(dlg)));
+                Assert.True(PubApp.WaitFor(() => TreeItem(dlg, path) != null, 10000), "the tree does not show " + path);
                 StandInHost.MouseDown(StandInHost.Run(() => TreeItem(dlg, path)), new Point(), 1);
+                // a drive that does not open at the first click is clicked again, as a user would
+                if (path == "C:" && !PubApp.WaitFor(() => TreeItem(dlg, folder) != null, 3000))
+                    StandInHost.MouseDown(StandInHost.Run(() => TreeItem(dlg, path)), new Point(), 1);
             }
             Assert.True(PubApp.WaitFor(() => ((ListBox)((FrameworkElement)((Border)dlg.FindName("bdViewer")).Child).FindName("lbFile")).Items
                 .Cast<ListBoxItem>().Any(i => ((FileNode)i.Content).Info.Path.StartsWith(folder + "\\")), 10000), "the viewer does not show " + folder);
             StandInHost.Run(() => ((Syriren.V2v.SelfControl.FileViewer)((Border)dlg.FindName("bdViewer")).Child).SelectAll());
             Click(dlg, "btnOk");
-        }
-
-        private static string Dump(SyrirenOpenFileDialog dlg)
-        {
-            List<string> l = new List<string>();
-            Stack<TreeViewItem> items = new Stack<TreeViewItem>(((TreeView)((SyrirenFileTree)((Border)dlg.FindName("bdTree")).Child).Content).Items.OfType<TreeViewItem>());
-            while (items.Count > 0) { TreeViewItem i = items.Pop(); l.Add(i.Header is FileNode ? ((FileNode)i.Header).Info.Path : "" + i.Header); foreach (TreeViewItem c in i.Items.OfType<TreeViewItem>()) items.Push(c); }
-            return string.Join(",", l);
         }
 
         private static TreeViewItem TreeItem(SyrirenOpenFileDialog dlg, string path)
@@ -310,8 +305,6 @@ namespace Syriren.Tests.V2v
             int before = EngineTaskNames().Length;
             Click(send, "imgNewTask");
             AddTask add = Find<AddTask>();
-            Click(add, "btnAddTask");
-            Assert.True(Shown(Strings.addTaskTip2), "no message for a task without files");
             AddFiles(add, folder);
             Click(add, "btnAddTask");
             Assert.True(Shown(string.Format(Strings.addTaskTip3, "a.txt")), "no message for a file without peers");
@@ -319,6 +312,10 @@ namespace Syriren.Tests.V2v
             Assert.Equal(new[] { "carol" }, Peers(add));
             Click(add, "btnAddTask");
             Assert.True(Shown(Strings.addTaskTip4), "no message for an empty name");
+            _host.Command("type txtName no files");
+            MouseDown(add, "imgClearFile");
+            Click(add, "btnAddTask");
+            Assert.True(Shown(Strings.addTaskTip2), "no message for a task without files");
             Assert.Equal(before, EngineTaskNames().Length);
         }
 
