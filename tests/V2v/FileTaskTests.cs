@@ -12,7 +12,6 @@ using SilverlightHost;
 using Syriren.Controls;
 using Syriren.FileSystem;
 using Syriren.Manage.Login;
-using Syriren.Manage.MemberList;
 using Syriren.Tests.Desktop;
 using Syriren.Tests.Pub;
 using Syriren.V2v.FileTask;
@@ -22,60 +21,81 @@ using Xunit;
 namespace Syriren.Tests.V2v
 {
     /// <summary>
-    /// 026's task module as its TestPage shows it (in 016's App, which the host stand-in starts): alice signs in, the
+    /// 026's task module as the V2v page opens it from its menu, in the desktop that the host stand-in starts (SL.Call
+    /// SelfControl): alice signs in, the
     /// V2v engine connects, and the user works the task page against a service stand-in of the test's own.
     /// </summary>
     [Collection("SilverlightStandIn")]
-    public class FileTaskTests : IDisposable
+    public class FileTaskTests : IClassFixture<FileTaskTests.Session>
     {
-        private readonly CoreService.Server _server = new CoreService.Server();
-        private readonly string _data = Path.Combine(Path.GetTempPath(), "filetask-test-" + Guid.NewGuid().ToString("N"));
+        private readonly CoreService.Server _server;
+        private readonly string _data;
         private readonly Host _host;
         private readonly Syriren.V2v.FileTask.Page _page;
-        private readonly List<string> _messages = new List<string>();
+        private readonly List<string> _messages;
 
-        public FileTaskTests()
+        public FileTaskTests(Session session)
         {
-            // the event log is read from the service's HTTP port that 012 names (19293); the V2v port (which the
-            // engine wants in 4502-4532) from the top of the range, the core port from its bottom
-            int http = IsFree(19293) ? 19293 : FreePort(), gw = 4532;
-            while (!IsFree(gw)) gw--;
-            for (int port = 4502; ; port++)
-            {
-                try { _server.Start(_data, port, http, gw); break; }
-                catch (Exception) when (port < gw - 1) { }
-            }
-            _host = new Host(HostOptions.Parse(new[] { "--clientbin", Path.Combine(HostProcess.Repo(), "ClientBin"), "--port", "0",
-                "--data", HostProcess.NewData(), "--app", "Syriren.Manage.MemberList:Syriren.Manage.MemberList.App",
-                "--query", "port=" + _server.TcpPort + "&http=" + _server.HttpPort }), null);
-            _host.Start();
-            Syriren.V2v.FileTask.Page old = StandInHost.Run(() => Syriren.V2v.FileTask.Page.Current);
-            StandInHost.Run(() =>
-            {
-                MessageBox.Handler = (text, caption, button) => { lock (_messages) _messages.Add(text); return MessageBoxResult.OK; };
-                // a new start: no engine and no task page of an earlier one
-                SyrirenProxy.V2v.Engine = null;
-                User.Clear();
-                MemberTree.Clear();
-                LoginPage.Current.Clear();
-                Grid root = (Grid)((FrameworkElement)Application.Current.RootVisual).FindName("LayoutRoot");
-                root.Children.Clear();
-                root.Children.Add(new Syriren.V2v.FileTask.TestPage());
-            });
-            // the V2v engine the pages use is connected once the user's V2v data is ready, as the V2v page does
-            StandInHost.Run(() => User.Current.V2vInfoReady += (s, e) => Tools.EnsureHasV2vEngine(() => { }));
-            foreach (string c in new[] { "wait 3000", "type tbID alice", "type pbPasswd alice123", "click btLogin" }) _host.Command(c);
-            bool shown = PubApp.WaitFor(() => Syriren.V2v.FileTask.Page.Current != old && SyrirenProxy.V2v.Engine != null, 15000);
-            Assert.True(shown, "the task page did not show");
-            _page = StandInHost.Run(() => Syriren.V2v.FileTask.Page.Current);
+            _server = session.Server;
+            _data = session.Data;
+            _host = session.Host;
+            _page = session.Page;
+            _messages = session.Messages;
         }
 
-        public void Dispose()
+        /// <summary>One desktop for the jobs (the program keeps static state over a reload in one process).</summary>
+        public sealed class Session : IDisposable
         {
-            StandInHost.Run(() => MessageBox.Handler = null);
-            _host.Stop();
-            _server.Stop();
-            try { Directory.Delete(_data, true); } catch (IOException) { }
+            public readonly CoreService.Server Server = new CoreService.Server();
+            public readonly string Data = Path.Combine(Path.GetTempPath(), "filetask-test-" + Guid.NewGuid().ToString("N"));
+            public readonly Host Host;
+            public readonly Syriren.V2v.FileTask.Page Page;
+            public readonly List<string> Messages = new List<string>();
+
+            public Session()
+            {
+                // the event log is read from the service's HTTP port that 012 names (19293); the V2v port (which the
+                // engine wants in 4502-4532) from the top of the range, the core port from its bottom
+                int http = IsFree(19293) ? 19293 : FreePort(), gw = 4532;
+                while (!IsFree(gw)) gw--;
+                for (int port = 4502; ; port++)
+                {
+                    try { Server.Start(Data, port, http, gw); break; }
+                    catch (Exception) when (port < gw - 1) { }
+                }
+                Host = new Host(HostOptions.Parse(new[] { "--clientbin", Path.Combine(HostProcess.Repo(), "ClientBin"), "--port", "0",
+                    "--data", HostProcess.NewData(), "--query", "port=" + Server.TcpPort + "&http=" + Server.HttpPort }), null);
+                Host.Start();
+                Syriren.V2v.FileTask.Page old = StandInHost.Run(() => Syriren.V2v.FileTask.Page.Current);
+                StandInHost.Run(() =>
+                {
+                    MessageBox.Handler = (text, caption, button) => { lock (Messages) Messages.Add(text); return MessageBoxResult.OK; };
+                    // a new start: no engine of an earlier one
+                    SyrirenProxy.V2v.Engine = null;
+                });
+                // the desktop loads the V2v page, which signs alice in; its menu opens the task page
+                foreach (string c in new[] { "SL.Call SelfControl", "wait 3000", "type tbID alice", "type pbPasswd alice123", "click btLogin" }) Host.Command(c);
+                Assert.True(PubApp.WaitFor(() => SyrirenProxy.V2v.Engine != null && Find<FrameworkElement>(e => "V2vTaskHome".Equals(e.Tag)) != null, 15000), "the V2v page did not show");
+                Menu("V2vTaskHome");
+                Assert.True(PubApp.WaitFor(() => Syriren.V2v.FileTask.Page.Current != old, 5000), "the task page did not show");
+                Page = StandInHost.Run(() => Syriren.V2v.FileTask.Page.Current);
+            }
+
+            public void Dispose()
+            {
+                StandInHost.Run(() => MessageBox.Handler = null);
+                Host.Stop();
+                Server.Stop();
+                try { Directory.Delete(Data, true); } catch (IOException) { }
+            }
+        }
+
+        /// <summary>A click on the V2v page's menu item (or a home page's item) with this command.</summary>
+        private static void Menu(string command)
+        {
+            FrameworkElement item = null;
+            Assert.True(PubApp.WaitFor(() => (item = Find<FrameworkElement>(e => command.Equals(e.Tag))) != null, 5000), "no item " + command);
+            StandInHost.MouseUp(item, new Point());
         }
 
         private static bool IsFree(int port)
@@ -144,6 +164,7 @@ namespace Syriren.Tests.V2v
 
         private SendPage OpenTasks()
         {
+            Menu("V2vTaskHome");
             Click(_page, "hybTaskView");
             Assert.True(PubApp.WaitFor(() => Find<SendPage>() != null, 5000));
             return Find<SendPage>();
@@ -254,13 +275,15 @@ namespace Syriren.Tests.V2v
             Assert.Equal(ProgressString.Finished, StandInHost.Run(() => task.Progress));
             foreach (string peer in new[] { "bob", "carol" })
                 Assert.Equal("second " + folder.Substring(3), File.ReadAllText(Path.Combine(_data, "peers", peer, "Received", "b.txt")));
-            Click(_page, "hybTaskHistory");
+            Menu("LogHome");
+            Menu("V2vTaskHistory");
             ReceivePage history = Find<ReceivePage>();
             string[] names = StandInHost.Run(() => ((IEnumerable<Syriren.V2v.AccessPeer.HistoryInfo>)((Syriren.V2v.AccessPeer.History)history.FindName("hisTask")).ItemsSource)
                 .Where(h => h.Path.StartsWith(folder)).Select(h => h.Name + ">" + h.PeerIp).OrderBy(n => n).ToArray());
             Assert.Equal(new[] { "a.txt>Bob", "a.txt>Carol", "b.txt>Bob", "b.txt>Carol" }, names);
 
             // edit its name
+            Menu("V2vTaskHome");
             Click(_page, "hybTaskView");
             Select(task);
             Click(send, "imgEditTask");
@@ -323,7 +346,8 @@ namespace Syriren.Tests.V2v
         public void V2vLog_ListsTheServicesEvents_NewestFirst()
         {
             Assert.Equal(19293, _server.HttpPort);
-            Click(_page, "hybV2vLog");
+            Menu("LogHome");
+            Menu("V2vTaskLog");
             CoreEngineEvent log = Find<CoreEngineEvent>();
             DataGrid grid = Named<DataGrid>(log, "dgEvent");
             Assert.True(PubApp.WaitFor(() => grid.ItemsSource != null && grid.ItemsSource.Cast<object>().Any(), 10000), "no events listed");
@@ -348,15 +372,12 @@ namespace Syriren.Tests.V2v
 
         private MapDriveSetting OpenDriveMapping()
         {
-            // as the V2v page opens it (Commands.DriveMapping): a new page, then Init
-            return StandInHost.Run(() =>
-            {
-                MapDriveSetting m = new MapDriveSetting();
-                Grid root = (Grid)((FrameworkElement)Application.Current.RootVisual).FindName("LayoutRoot");
-                root.Children.Add(m);
-                m.Init();
-                return m;
-            });
+            MapDriveSetting old = Find<MapDriveSetting>();
+            Menu("ConfigHome");
+            Menu("DriveMapping");
+            MapDriveSetting m = null;
+            Assert.True(PubApp.WaitFor(() => (m = Find<MapDriveSetting>()) != null && m != old, 5000), "no drive mapping page");
+            return m;
         }
 
         private static TreeViewItem Resource(MapDriveSetting map, string name)
