@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using Syriren.Domain.V2v.Net;
 
 #region StringParam
 
@@ -26,7 +25,7 @@ namespace Syriren.V2v.AccessGateway
 {
     public class AutoSendPeersParam
     {
-        public Syriren.Domain.V2v.Tcp.AUTO_SENDING_PEER[] value;
+        public Syriren.Domain.V2v2.AUTO_SENDING_PEER[] value;
         /// <summary>
         /// Same sentinel as StringParam; it stays set if the gateway call never assigns ret.
         /// </summary>

@@ -2,9 +2,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Browser;
 using Syriren.Domain.V2v;
-using Syriren.Domain.V2v.Forwarder;
-using Syriren.Domain.V2v.Jni;
-using Syriren.Domain.V2v.Net;
 using Syriren.Net;
 
 namespace Syriren.V2v.AccessGateway
@@ -12,8 +9,8 @@ namespace Syriren.V2v.AccessGateway
     public static class GatewayWrapper
     {
         /// <summary>
-        /// Shared queue filled by the callback worker thread; readers elsewhere see it without any
-        /// lock shown here.
+        /// Shared queue filled by the callback worker thread and drained by the page on the UI
+        /// thread; both sides lock it.
         /// </summary>
         public static Queue<CallbackData> callbacksData = new Queue<CallbackData>();
 
@@ -97,9 +94,12 @@ namespace Syriren.V2v.AccessGateway
                 Syriren.Domain.V2v.Tcp.Api.getCallback(ref cba);
                 // count is captured first because Dequeue shrinks cba during the loop.
                 int count = cba.Count;
-                for (int i = 0; i < count; i++)
+                lock (callbacksData)
                 {
-                    callbacksData.Enqueue(cba.Dequeue());
+                    for (int i = 0; i < count; i++)
+                    {
+                        callbacksData.Enqueue(cba.Dequeue());
+                    }
                 }
                 // ReportProgress throws unless WorkerReportsProgress is set on the worker.
                 worker.ReportProgress(1);

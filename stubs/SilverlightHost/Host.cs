@@ -90,12 +90,14 @@ namespace SilverlightHost
         private bool _isoStoreSet;
         private Action<Exception> _unhandled;
         private readonly UserActions _user;
+        private readonly Dialogs _dialogs;
 
         public Host(HostOptions options, TextWriter output)
         {
             _options = options ?? new HostOptions();
             _out = output;
             _user = new UserActions(this);
+            _dialogs = new Dialogs(this);
         }
 
         public string ClientBin { get; private set; }
@@ -371,6 +373,8 @@ namespace SilverlightHost
             "  check <name> [true|false]  check or uncheck a check box / radio button\n" +
             "  close <name>               close a window, pop or popup by name\n" +
             "  wait <ms>                  let timers run for a while\n" +
+            "  answer ok|cancel           the answer to the next message box (else OK)\n" +
+            "  pick <path>                the file the next file picker chooses (else Cancel)\n" +
             "  page                       the page's state (address, LANG, cookies, page-script calls)\n" +
             "  reload                     reload the page (the plug-in restarts)\n" +
             "  quit\n" +
@@ -418,6 +422,8 @@ namespace SilverlightHost
                 case "select": Need(a1, "select <name> <index|text>"); Need(rest, "select <name> <index|text>"); _user.Select(a1, rest); break;
                 case "check": Need(a1, "check <name> [true|false]"); _user.Check(a1, rest == null || rest.ToLowerInvariant() != "false"); break;
                 case "close": Need(a1, "close <name>"); _user.Close(a1); break;
+                case "answer": _dialogs.AddAnswer(a1); return;
+                case "pick": Need(a1, "pick <path>"); _dialogs.AddPick(rest == null ? a1 : a1 + " " + rest); return;
                 case "wait":
                     {
                         int ms = a1 == null ? 500 : int.Parse(a1, CultureInfo.InvariantCulture);
