@@ -20,7 +20,8 @@ namespace Syriren.V2v.AccessGateway
     /// </summary>
     public partial class Page : UserControl
     {
-        private const int PIECE = 64 * 1024;
+        /// <summary>The bytes of one uploadFileData: a packet body holds at most 65535.</summary>
+        private const int PIECE = 32 * 1024;
         private const ushort DEFAULT_PORT = 4518;
 
         private readonly ObservableCollection<PeerResult> _results = new ObservableCollection<PeerResult>();
@@ -32,6 +33,10 @@ namespace Syriren.V2v.AccessGateway
         private UploadFileParam _upload;
         /// <summary>The file's name on the gateway, which names its transfers.</summary>
         private string _gatewayName;
+        /// <summary>The user paused the upload: the next piece waits for Resume.</summary>
+        private bool _paused;
+        /// <summary>From the start of an upload to its last piece (or its failure).</summary>
+        private bool _uploading;
 
         public Page()
         {
@@ -168,6 +173,8 @@ namespace Syriren.V2v.AccessGateway
             upload.task = new UPLOAD_FILE_REQ { file = _file.Name, size = (ulong)_file.Length, peers = ips,
                 coverFlag = cbCover.IsChecked == true ? CONSTS.COVER_EXIST_FILE : (byte)0 };
             _upload = upload;
+            _paused = false;
+            _uploading = true;
             pbUpload.Value = 0;
             pbSend.Value = 0;
             tbSend.Text = "";
@@ -178,6 +185,7 @@ namespace Syriren.V2v.AccessGateway
                 if (upload != _upload) return;
                 if (upload.ret != 0)
                 {
+                    _uploading = false;
                     tbUpload.Text = Strings.errorUploadFormat(_file.Name, ErrorText(upload.ret));
                     return;
                 }
@@ -190,14 +198,17 @@ namespace Syriren.V2v.AccessGateway
         /// <summary>Uploads the next piece; at the end the gateway has the whole file and sends it on.</summary>
         private void UploadNext(UploadFileParam upload)
         {
-            if (upload != _upload) return;
+            if (upload != _upload || _paused) return;
             byte[] piece = new byte[PIECE];
             int n = _stream.Read(piece, 0, piece.Length);
             if (n == 0 || upload.task.coverFlag == CONSTS.USE_EXIST_FILE)
             {
                 CloseFile();
                 tbUpload.Text = Strings.uploadOkFormat(_file.Name);
-                _query.Start();
+                pbUpload.Value = 100;
+                // the gateway has the whole file for each peer it did not report as failed
+                foreach (PeerResult row in _results) if (!row.Done) row.SetResult(0);
+                Query();
                 return;
             }
             Array.Resize(ref piece, n);
@@ -222,6 +233,7 @@ namespace Syriren.V2v.AccessGateway
 
         private void CloseFile()
         {
+            _uploading = false;
             if (_stream != null) _stream.Dispose();
             _stream = null;
         }
@@ -234,25 +246,44 @@ namespace Syriren.V2v.AccessGateway
                     row.SetResult(code == 0 ? CONSTS.V2V_ERROR_PEER_REFUSE : code);
         }
 
+        /// <summary>
+        /// Pauses, resumes or cancels the file: its upload here (while it lasts) and its transfers at the gateway;
+        /// a file that has no transfer there is paused or resumed by its upload alone.
+        /// </summary>
         private void Control(DoWorkEventHandler call, Func<object, string> doing, string failed)
         {
-            if (_gatewayName == null) { tbTip.Text = Strings.errorSelectFile; return; }
-            string name = _gatewayName;
+            string name = _gatewayName ?? (_uploading ? _file.Name : null);
+            if (name == null) { tbTip.Text = Strings.errorSelectFile; return; }
+            bool uploading = _uploading;
             tbTip.Text = doing(name);
             Run(call, new StringParam { value = name }, r =>
             {
                 StringParam p = r as StringParam;
-                tbTip.Text = p != null && p.ret == 0 ? Strings.completed : failed + (p == null ? "" : ": " + ErrorText(p.ret));
+                if (p != null && (p.ret == 0 || uploading && p.ret == CONSTS.V2V_ERROR_INDEX_NOT_EXIST)) return;
+                tbTip.Text = failed + (p == null ? "" : ": " + ErrorText(p.ret));
             });
         }
 
-        private void bPause_Click(object sender, RoutedEventArgs e) { Control(GatewayWrapper.pauseTransfer, Strings.pausingFormat, Strings.errorPause); }
-        private void bResume_Click(object sender, RoutedEventArgs e) { Control(GatewayWrapper.resumeTransfer, Strings.resumingFormat, Strings.errorResume); }
+        private void bPause_Click(object sender, RoutedEventArgs e)
+        {
+            if (_uploading) _paused = true;
+            Control(GatewayWrapper.pauseTransfer, Strings.pausingFormat, Strings.errorPause);
+        }
+
+        private void bResume_Click(object sender, RoutedEventArgs e)
+        {
+            Control(GatewayWrapper.resumeTransfer, Strings.resumingFormat, Strings.errorResume);
+            if (!_paused) return;
+            _paused = false;
+            if (_stream != null) UploadNext(_upload);
+        }
 
         private void bCancel_Click(object sender, RoutedEventArgs e)
         {
             _query.Stop();
             Control(GatewayWrapper.clearTransfer, Strings.cancellingFormat, Strings.errorCancel);
+            _upload = null;
+            CloseFile();
         }
 
         private void bRefresh_Click(object sender, RoutedEventArgs e)
@@ -277,7 +308,7 @@ namespace Syriren.V2v.AccessGateway
                     if (param.CompletedCodes != null && param.CompletedCodes.TryGetValue(row.Peer.ip, out code)) row.SetResult(code);
                     if (row.Done) { if (row.Code == 0) ok++; else failed++; }
                 }
-                if (param.TransferingOrCompleted) return;
+                if (param.TransferingOrCompleted) { _query.Start(); return; }
                 _query.Stop();
                 tbSend.Text = failed == 0 && ok > 0 ? Strings.allComplete : ok == 0 ? Strings.allFail : Strings.unCompleted;
                 if (ok + failed == _results.Count) pbSend.Value = 100;

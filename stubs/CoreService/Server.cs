@@ -59,7 +59,7 @@ namespace CoreService
                 Run("CoreService HTTP", ServeHttp);
             }
             Run("CoreService TCP", Accept);
-            _v2v = new V2vServer(id => { lock (Lock) { Account a = Store.FindId(id); return a == null ? (uint?)null : a.IpValue; } }, Store.Folder) { Store = Store, StoreLock = Lock };
+            _v2v = new V2vServer(id => { lock (Lock) { Account a = Store.FindId(id); return a == null ? (uint?)null : a.IpValue; } }, Store.Folder) { Store = Store, StoreLock = Lock, BoundAccount = () => { lock (Lock) return Store.Data.BoundAccount; } };
             _v2v.Start(v2vPort < 0 ? Store.Data.V2vPort : v2vPort);
             V2vPort = _v2v.Port;
             Print("listening on 127.0.0.1:{0} (V2v protocol)", V2vPort);

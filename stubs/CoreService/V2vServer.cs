@@ -83,7 +83,7 @@ namespace CoreService
         {
             string id = null;
             PackParser.parse(body, br => { bool special = false; PackParser.parse(br, ref special); PackParser.parse(br, ref id); });
-            uint? ip = _syrirenIpOf(id);
+            uint? ip = _syrirenIpOf(AccountOf(id));
             if (ip == null)
             {
                 reply.retVal = V2V_ERROR_NO_PRIVILEGE;

@@ -72,6 +72,7 @@ namespace CoreService
         private void Joined(V2vClient c, byte[] authBody)
         {
             PackParser.parse(authBody, br => { bool special = false; PackParser.parse(br, ref special); PackParser.parse(br, ref c.Id); });
+            c.Id = AccountOf(c.Id);
             c.Ip = _syrirenIpOf(c.Id).Value;
             lock (_clients) _clients.Add(c);
             lock (_lock)

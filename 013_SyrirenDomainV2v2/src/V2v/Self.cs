@@ -22,8 +22,21 @@ namespace Syriren.Domain.V2v
             return ret;
         }
 
-        public static uint getAutoSendPeers(ref AUTO_SENDING_PEER[] value) { return NOT_SUPPORT; }
-        public static uint setAutoSendPeers(AUTO_SENDING_PEER[] value) { return NOT_SUPPORT; }
+        public static uint getAutoSendPeers(ref AUTO_SENDING_PEER[] value)
+        {
+            Syriren.Domain.V2v2.Self engine = Link.Engine;
+            if (engine == null) return BROKEN;
+            List<AUTO_SENDING_PEER> peers;
+            uint ret = engine.GetAutoSendPeers(out peers);
+            if (ret == ERROR.None) value = peers.ToArray();
+            return ret;
+        }
+
+        public static uint setAutoSendPeers(AUTO_SENDING_PEER[] value)
+        {
+            Syriren.Domain.V2v2.Self engine = Link.Engine;
+            return engine == null ? BROKEN : engine.SetAutoSendPeers(new List<AUTO_SENDING_PEER>(value));
+        }
 
         public static uint getDefaultSavePath(ref string value)
         {
@@ -118,13 +131,15 @@ namespace Syriren.Domain.V2v
             return s == null ? BROKEN : s.send(sendFile.destIp, sendFile.file);
         }
 
-        /// <summary>Accepts or refuses a file a peer offered (RECV_FILE.isAllow).</summary>
+        /// <summary>Accepts (into the default save path) or refuses a file a peer offered (RECV_FILE.isAllow).</summary>
         public static uint accept(RECV_FILE recvFile)
         {
             ISend s = Link.Get<ISend>();
             if (s == null) return BROKEN;
-            return recvFile.isAllow ? s.accept(recvFile.srcIp, recvFile.srcPort, recvFile.file, 0)
-                : s.refuse(recvFile.srcIp, recvFile.srcPort, recvFile.file, 0);
+            RECV_FILE_CALLBACK offer = Events.TakeOffer(recvFile.srcIp, recvFile.srcPort, recvFile.file);
+            if (offer == null) return CONSTS.V2V_ERROR_INDEX_NOT_EXIST;
+            return recvFile.isAllow ? s.accept(offer.peerIp, offer.peerPort, "", offer.index)
+                : s.refuse(offer.peerIp, offer.peerPort, offer.fileName, offer.index);
         }
 
         /// <summary>True when init reached the service of this machine itself, which has the administrator's rights.</summary>
