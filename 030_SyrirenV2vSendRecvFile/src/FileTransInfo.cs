@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using Syriren.Domain.V2v.Tcp;
 using Syriren.Net;
-using Syriren.Pub;
+using Syriren.Domain.V2v2;
 using Syriren.V2v.SelfControl;
 
 namespace Syriren.V2v.SendRecvFile

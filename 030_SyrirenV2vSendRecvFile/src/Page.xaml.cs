@@ -9,7 +9,9 @@ using System.Windows.Media.Animation;
 using System.Collections.ObjectModel;
 using Syriren.Net;
 using Syriren.V2v.SelfControl;
+using Syriren.Controls;
 using Syriren.Domain.V2v.Tcp;
+using Syriren.Domain.V2v2;
 
 namespace Syriren.V2v.SendRecvFile
 {
@@ -57,7 +59,7 @@ namespace Syriren.V2v.SendRecvFile
             // browsing can go on.
             ftv.NodeDoubleClick += new NodeClickEventHandler((object sender, NodeClickEventArgs e) =>
             {
-                FileNode curFolder = e.Item.Header as FileNode;
+                FileSystem.FileNode curFolder = e.Item.Header as FileSystem.FileNode;
                 if (!curFolder.IsDirectory)
                 {
                     tbFile.Text = curFolder.Info.Path;
@@ -85,7 +87,8 @@ namespace Syriren.V2v.SendRecvFile
             this.curRunWorkerCompletedEventHandler += InitCompleted;
 
             InitParam param = new InitParam();
-            param.port = 4518;
+            ushort port = Syriren.Data.Ajax.GetV2vPort(this);
+            param.port = port == 0 ? (ushort)4518 : port;
             param.host = "127.0.0.1";
 
             bw.DoWork += curDoWorkEventHandler;
@@ -111,6 +114,7 @@ namespace Syriren.V2v.SendRecvFile
                 // while RunWorkerCompleted runs, so the chained request can start;
                 // GetRecvAutoCompleted chains GetIsNotifyRecvAuto the same way.
                 GetRecvAuto();
+                GetDestList();
                
                 ftv = new FileTree("文件系统", _dataHandler);
                 pFileTree.Content = ftv;
@@ -119,6 +123,22 @@ namespace Syriren.V2v.SendRecvFile
                 // in the constructor.
                 RegisterFileTreeEvent();
             }
+        }
+
+        /// <summary>The receivers offered in lbDestList ("IP(id)"): the auto-send peers, on a worker of their own.</summary>
+        void GetDestList()
+        {
+            BackgroundWorker peers = new BackgroundWorker();
+            peers.DoWork += SelfWrapper.getAutoSendPeers;
+            peers.RunWorkerCompleted += (sender, e) =>
+            {
+                AutoSendPeersParam param = e.Result as AutoSendPeersParam;
+                if (param == null || param.ret != 0 || param.value == null) return;
+                lbDestList.Items.Clear();
+                foreach (AUTO_SENDING_PEER peer in param.value)
+                    lbDestList.Items.Add(new ListBoxItem { Content = string.Format("{0}({1})", IPAddress.toString(peer.ip), peer.id) });
+            };
+            peers.RunWorkerAsync();
         }
 
         private void bFilePath_Click(object sender, RoutedEventArgs e)
@@ -273,11 +293,11 @@ namespace Syriren.V2v.SendRecvFile
         /// "45%" gives 45.0 for the 0 to 100 progress bar. Entries that fail to parse are skipped,
         /// and every list item with a matching path is updated.
         /// </summary>
-        public void onTransferProgress(Dictionary<string, Syriren.Domain.V2v.Tcp.LOOP_RESULT> Progress)
+        public void onTransferProgress(Dictionary<string, PROGRESS_CONTENT> Progress)
         {
             foreach (string path in Progress.Keys)
             {
-                LOOP_RESULT info = Progress[path];
+                PROGRESS_CONTENT info = Progress[path];
                 string s = info.prog;
                 s = s.Replace("%", "");
                 double progress;
@@ -290,7 +310,7 @@ namespace Syriren.V2v.SendRecvFile
                             // The list shows changes only if FileTransInfo raises property change
                             // notifications.
                             item.progress = progress;
-                            item.size = info.totSize;
+                            item.size = Syriren.Tools.ByteSizeToString(info.totSize);
                         }
                     }
                 }
@@ -307,8 +327,6 @@ namespace Syriren.V2v.SendRecvFile
             MessageBoxResult result = MessageBox.Show(msg, "接受文件", MessageBoxButton.OKCancel);
             if (result == MessageBoxResult.OK)
             {
-                // If another request is running, the accept or reject answer is dropped, yet the
-                // file is still added to the list.
                 AcceptFile(recvFile, true);
                 bool isExist = false;
                 foreach (FileTransInfo item in filelist)
@@ -371,11 +389,10 @@ namespace Syriren.V2v.SendRecvFile
             }
         }
 
+        /// <summary>Answers on a worker of its own, so that an answer is never dropped while another request runs.</summary>
         void AcceptFile(RECV_FILE_CALLBACK file, bool isAccepted)
         {
-            if (bw.IsBusy) return;
-            this.curDoWorkEventHandler = SelfWrapper.accept;
-            this.curRunWorkerCompletedEventHandler = AcceptFileCompleted;
+            BackgroundWorker accept = new BackgroundWorker();
 
             AcceptFileParam param = new AcceptFileParam();
             param.recvFile = new RECV_FILE();
@@ -385,16 +402,13 @@ namespace Syriren.V2v.SendRecvFile
             param.recvFile.isAllow = isAccepted;
             param.recvFile.srcIp = file.peerIp;
             param.recvFile.srcPort = file.peerPort;
-            bw.DoWork += curDoWorkEventHandler;
-            bw.RunWorkerCompleted += curRunWorkerCompletedEventHandler;
-            bw.RunWorkerAsync(param);
+            accept.DoWork += SelfWrapper.accept;
+            accept.RunWorkerCompleted += AcceptFileCompleted;
+            accept.RunWorkerAsync(param);
         }
 
         void AcceptFileCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            bw.DoWork -= curDoWorkEventHandler;
-            bw.RunWorkerCompleted -= curRunWorkerCompletedEventHandler;
-
             AcceptFileParam param = e.Result as AcceptFileParam;
             if (param.ret == 0)
             {

@@ -8,6 +8,8 @@ namespace Syriren.Domain.V2v
     {
         /// <summary>Offers not yet answered: the older accept names a file by peer, port and name, the engine by index.</summary>
         private static readonly List<RECV_FILE_CALLBACK> _offers = new List<RECV_FILE_CALLBACK>();
+        /// <summary>Where an accepted file is saved -> the name it was offered under, which names it in the older callbacks.</summary>
+        private static readonly Dictionary<string, string> _accepted = new Dictionary<string, string>();
 
         public static void Attach(Syriren.Domain.V2v2.Self engine)
         {
@@ -26,8 +28,18 @@ namespace Syriren.Domain.V2v
         public static Dictionary<string, PROGRESS_CONTENT> ByPath(Dictionary<TRANS_SESSION_INDEX, PROGRESS_CONTENT> progress)
         {
             Dictionary<string, PROGRESS_CONTENT> byPath = new Dictionary<string, PROGRESS_CONTENT>();
-            foreach (KeyValuePair<TRANS_SESSION_INDEX, PROGRESS_CONTENT> p in progress) byPath[p.Key.filePath] = p.Value;
+            lock (_offers)
+                foreach (KeyValuePair<TRANS_SESSION_INDEX, PROGRESS_CONTENT> p in progress)
+                {
+                    string offered;
+                    byPath[_accepted.TryGetValue(p.Key.filePath, out offered) ? offered : p.Key.filePath] = p.Value;
+                }
             return byPath;
+        }
+
+        public static void Accepted(string saveAs, string offered)
+        {
+            lock (_offers) _accepted[saveAs] = offered;
         }
 
         /// <summary>Takes the offer of that file from that peer; null when there is none.</summary>

@@ -138,8 +138,13 @@ namespace Syriren.Domain.V2v
             if (s == null) return BROKEN;
             RECV_FILE_CALLBACK offer = Events.TakeOffer(recvFile.srcIp, recvFile.srcPort, recvFile.file);
             if (offer == null) return CONSTS.V2V_ERROR_INDEX_NOT_EXIST;
-            return recvFile.isAllow ? s.accept(offer.peerIp, offer.peerPort, "", offer.index)
-                : s.refuse(offer.peerIp, offer.peerPort, offer.fileName, offer.index);
+            if (!recvFile.isAllow) return s.refuse(offer.peerIp, offer.peerPort, offer.fileName, offer.index);
+            string folder = null;
+            uint ret = getDefaultSavePath(ref folder);
+            if (ret != ERROR.None) return ret;
+            string saveAs = folder.TrimEnd('\\') + "\\" + offer.fileName.Substring(offer.fileName.LastIndexOf('\\') + 1);
+            Events.Accepted(saveAs, offer.fileName);
+            return s.accept(offer.peerIp, offer.peerPort, saveAs, offer.index);
         }
 
         /// <summary>True when init reached the service of this machine itself, which has the administrator's rights.</summary>
