@@ -9,6 +9,7 @@ using System.Text;
 using System.Net;
 using System.Windows.Threading;
 using System.Reflection;
+using Syriren.Domain.V2v2;
 
 namespace Syriren.Obravo
 {
