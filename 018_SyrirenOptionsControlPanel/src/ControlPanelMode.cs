@@ -10,5 +10,6 @@ namespace Syriren.Options.ControlPanel
         V2vAll,
         V2vBasic,
         V2vTask,
+        V2v,
     }
 }

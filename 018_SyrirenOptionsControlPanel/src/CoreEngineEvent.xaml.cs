@@ -117,7 +117,7 @@ namespace Syriren.Options.ControlPanel
                 string url;
                 if (System.Threading.Thread.CurrentThread.CurrentUICulture.Name == "zh-CN")
                 {
-                    // Every ".." is stripped before the path is used as a relative URI.
+                    // Every ".." is stripped before the engine's absolute URL is used.
                     url = _coreEngine.Tools.EventDescriptionUrl_CN.Replace("..", string.Empty);
                 }
                 else
@@ -125,7 +125,7 @@ namespace Syriren.Options.ControlPanel
                     url = _coreEngine.Tools.EventDescriptionUrl_EN.Replace("..", string.Empty);
                 }
 
-                Uri uri = new Uri(url, System.UriKind.Relative);
+                Uri uri = new Uri(url, System.UriKind.Absolute);
                 wc.DownloadStringAsync(uri, WorkType.GetEventDesc);
             }
             else
@@ -145,7 +145,7 @@ namespace Syriren.Options.ControlPanel
             if (_eventDescReady)
             {
                 _eventList.Clear();
-                Uri uri = new Uri(_coreEngine.Tools.EventContentUrl, System.UriKind.Relative);
+                Uri uri = new Uri(_coreEngine.Tools.EventContentUrl, System.UriKind.Absolute);
                 wc.DownloadStringAsync(uri, WorkType.GetEvents);
             }
         }

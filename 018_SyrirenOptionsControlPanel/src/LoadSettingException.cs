@@ -5,7 +5,7 @@ namespace Syriren.Options.ControlPanel
     /// <summary>
     /// Carries which setting group failed to load, so a caller can report that page.
     /// </summary>
-    public class LoadSettingException : Exception
+    public class LoadSettingException : Syriren.LoadSettingException
     {        
         public SettingGroups SettingGroup
         {

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Syriren.Account.Relogin;
 using Syriren.Domain.Coree;
 using Syriren.Manage;
 

@@ -112,7 +112,7 @@ namespace Syriren.Options.ControlPanel
                     break;
             }
 
-            List<ListBoxItem> items = MyVisualTreeHelper.GetElementsByType<ListBoxItem>(accordion);
+            List<ListBoxItem> items = MyVisualTreeHelper.GetElementsByType<ListBoxItem>(accordion, false);
 
             foreach (ListBoxItem i in items)
             {
@@ -237,7 +237,7 @@ namespace Syriren.Options.ControlPanel
             {
                 // Created lazily with the default title when none has been set.
                 if (_winInfo == null)
-                    _winInfo = new WindowInfo("控制面板", null, null);
+                    _winInfo = new WindowInfo("控制面板", null, null, 0);
                 return _winInfo;
             }
             set

@@ -19,5 +19,6 @@ namespace Syriren.Options.ControlPanel
         V2vShare,
         V2vTask,
         V2vP2P,
+        LoginPassword,
     }
 }

@@ -7,7 +7,6 @@ using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using Syriren.Controls;
 using Syriren.Domain.Coree;
-using Syriren.Domain.Infrastructure;
 using Syriren.Manage.Login;
 using Syriren.Options.ControlPanel;
 using Syriren.Window;
@@ -29,6 +28,8 @@ namespace Syriren.Options.ControlPanel
 
 			_logWin = new LogPop(LayoutRoot, 250, double.NaN);
 			_logWin.IsOpen = true;
+			// The control panel's window shows over this page, as the desktop's windows do over its own.
+			Window.Pop.SetPopsWin(LayoutRoot);
 			this.Loaded += new RoutedEventHandler(TestPage_Loaded);
 
             // GetCoreEngine returns null until lp_AuthPassed has stored the engine from a
@@ -52,7 +53,7 @@ namespace Syriren.Options.ControlPanel
 			_coreEngine = e.CoreEngine;
 
 			_realPage = new Page();
-			Pop win = new Pop(_realPage);
+			Window.Pop win = new Window.Pop(_realPage);
 			win.SetType(PopType.Drag);
 			// Closing the page also closes the popup window that hosts it.
 			_realPage.Close += (d, args) => win.Close();
@@ -77,6 +78,10 @@ namespace Syriren.Options.ControlPanel
 
 		public event EventHandler OnLogOut;
 
+		public event EventHandler DetectBlock;
+
+		public event EventHandler OnlineSuccess;
+
 		public void LogOut()
 		{
 			throw new NotImplementedException();
@@ -89,7 +94,7 @@ namespace Syriren.Options.ControlPanel
 
 		public ICoreEngine CoreEngine
 		{
-			get { throw new NotImplementedException(); }
+			get { return _coreEngine; }
 		}
 
 		public string ID

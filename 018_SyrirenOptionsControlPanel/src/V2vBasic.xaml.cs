@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
 using Syriren.Domain.V2v2;
-using Syriren.Pub;
 
 namespace Syriren.Options.ControlPanel
 {

@@ -47,6 +47,8 @@ namespace Syriren
                         ButtonMin |
                         SizeChangeButton |
                         Shortcut;
+        //可拖动的窗口（窗口总可由标题栏拖动）：默认的显示模式
+        public const int Drag = Default;
 
 
 

@@ -24,18 +24,21 @@ namespace SilverlightHost
         public Dictionary<string, string> InitParams = new Dictionary<string, string>();
         public string DataFolder = "host-data";
         public string Lang;
+        /// <summary>The page address's query (without "?"), e.g. port=4510 for the core port the sign-in reads.</summary>
+        public string Query;
         /// <summary>Print each HTTP request served.</summary>
         public bool LogHttp = true;
 
         public const string Usage =
             "SilverlightHost [--clientbin <folder>] [--port <n>|0] [--app <Assembly>:<Type>] [--init k=v,k2=v2]\n" +
-            "                [--data <folder>] [--lang CN|EN]\n" +
+            "                [--data <folder>] [--lang CN|EN] [--query k=v&k2=v2]\n" +
             "  --clientbin  the XAP folder to serve (default: ClientBin here or in a parent folder)\n" +
             "  --port       HTTP port on 127.0.0.1 (default 8080; 0 = any free port)\n" +
             "  --app        the Application class (default Syriren:Syriren.App, from Syriren.dll in ClientBin)\n" +
             "  --init       the plug-in's init parameters, e.g. debug=true\n" +
             "  --data       the page's data folder (page.json, isolated storage; default ./host-data)\n" +
             "  --lang       defines the page's LANG variable (otherwise it is undefined)\n" +
+            "  --query      the query of the page's address, e.g. port=4510 (the core port the sign-in reads)\n" +
             "  --quiet-http do not print the HTTP requests served";
 
         public static HostOptions Parse(string[] args)
@@ -56,6 +59,7 @@ namespace SilverlightHost
                     case "--app": o.App = next(); break;
                     case "--data": o.DataFolder = next(); break;
                     case "--lang": o.Lang = next(); break;
+                    case "--query": o.Query = next(); break;
                     case "--quiet-http": o.LogHttp = false; break;
                     case "--help": case "-h": throw new ArgumentException("usage:");
                     case "--init":
@@ -155,7 +159,7 @@ namespace SilverlightHost
             string[] app = _options.App.Split(':');
             if (app.Length != 2) throw new ArgumentException("--app wants <Assembly>:<Type>, not " + _options.App);
             XapUri = new Uri(_web.BaseUri, "ClientBin/" + app[0] + ".xap");
-            _page = new PageScript(this, DataFolder, new Uri(_web.BaseUri, "index.html"), _options.Lang);
+            _page = new PageScript(this, DataFolder, new Uri(_web.BaseUri, "index.html" + (string.IsNullOrEmpty(_options.Query) ? "" : "?" + _options.Query)), _options.Lang);
 
             lock (_resolveSync)
             {

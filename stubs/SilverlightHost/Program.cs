@@ -18,6 +18,8 @@ namespace SilverlightHost
                 return 2;
             }
             Console.OutputEncoding = System.Text.Encoding.UTF8;
+            // As in the Silverlight plug-in, a failed Debug.Assert only tells an attached debugger; the program goes on.
+            System.Diagnostics.Trace.Listeners.Clear();
             Host host = new Host(options, Console.Out);
             try { host.Start(); }
             catch (Exception)
