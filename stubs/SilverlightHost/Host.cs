@@ -370,7 +370,7 @@ namespace SilverlightHost
             "  <Object>.<Member> [args]   page script calls a scriptable member, e.g. SL.Call PortMap \"\"  /  SL.Call Language CN\n" +
             "  tree [name]                the visual tree (root visual and open popups): name, type, shown values\n" +
             "  click <name>               click an element (buttons: Click; others: mouse down/up); dblclick <name>\n" +
-            "  type <name> <text>         focus a text box and type text (replaces its text)\n" +
+            "  type <name> <text>         focus a text box and type text (replaces its text); a slider: drag it to that value\n" +
             "  select <name> <index|text> select an item of a list/combo/tab control\n" +
             "  check <name> [true|false]  check or uncheck a check box / radio button\n" +
             "  close <name>               close a window, pop or popup by name\n" +

@@ -146,6 +146,8 @@ namespace SilverlightHost
             if (items != null && PropInfo(e, "ItemsSource") != null) { int n = 0; foreach (object o in items) n++; b.Append(" Items=").Append(n); }
             object val = e is RangeBase ? Prop(e, "Value") : null;
             if (val != null) b.Append(" Value=").Append(Convert.ToString(val, CultureInfo.InvariantCulture));
+            ScrollViewer sv = e as ScrollViewer;
+            if (sv != null && sv.VerticalOffset != 0) b.Append(" VerticalOffset=").Append(sv.VerticalOffset.ToString(CultureInfo.InvariantCulture));
             Popup pop = e as Popup;
             if (pop != null) b.Append(" IsOpen=").Append(pop.IsOpen);
             if (e.Visibility == Visibility.Collapsed) b.Append(" Visibility=Collapsed");
@@ -277,7 +279,8 @@ namespace SilverlightHost
                 if (blocked != null) return blocked;
                 Note(e, name);
                 StandInHost.Focus(e);
-                if (e is PasswordBox || (PropInfo(e, "Password") != null && PropInfo(e, "Text") == null)) SetProp(e, "Password", text);
+                if (e is System.Windows.Controls.Primitives.RangeBase) SetProp(e, "Value", double.Parse(text, CultureInfo.InvariantCulture)); // a slider dragged to a value
+                else if (e is PasswordBox || (PropInfo(e, "Password") != null && PropInfo(e, "Text") == null)) SetProp(e, "Password", text);
                 else SetProp(e, "Text", text);
                 return "typed into " + name;
             });

@@ -118,6 +118,7 @@ namespace System.Windows.Controls
     {
         public static readonly DependencyProperty ContentProperty = DependencyProperty.Register("Content", typeof(UIElement), typeof(UserControl), new PropertyMetadata(OnContentPropertyChanged));
         public UIElement Content { get { return (UIElement)GetValue(ContentProperty); } set { SetValue(ContentProperty, value); } }
+        internal override double StackedHeight { get { FrameworkElement c = Content as FrameworkElement; return c != null && c.Visibility == Visibility.Visible ? c.ActualHeight + c.Margin.Top + c.Margin.Bottom : 0; } }
         private static void OnContentPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             UserControl c = (UserControl)d;

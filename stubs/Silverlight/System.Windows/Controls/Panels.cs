@@ -1,5 +1,6 @@
 // Silverlight stand-in: Panel, Grid, Canvas, StackPanel, Border, UIElementCollection and the Grid definitions.
-// Not Silverlight's code: children are kept and attached properties stored; nothing is measured or arranged.
+// Not Silverlight's code: children are kept and attached properties stored; nothing is measured or arranged
+// (a vertical StackPanel only adds up its children's heights, see FrameworkElement.StackedHeight).
 using System.Collections.Generic;
 using System.Windows.Markup;
 using System.Windows.Media;
@@ -47,6 +48,22 @@ namespace System.Windows.Controls
     {
         public static readonly DependencyProperty OrientationProperty = DependencyProperty.Register("Orientation", typeof(Orientation), typeof(StackPanel), null);
         public Orientation Orientation { get { return (Orientation)GetValue(OrientationProperty); } set { SetValue(OrientationProperty, value); } }
+
+        /// <summary>Vertical: the visible children one under another (their heights and margins).</summary>
+        internal override double StackedHeight { get { return Orientation == Orientation.Vertical ? HeightBefore(null) : 0; } }
+
+        /// <summary>The height of the visible children above child (all of them for null).</summary>
+        internal double HeightBefore(UIElement child)
+        {
+            double y = 0;
+            foreach (UIElement c in Children)
+            {
+                if (c == child) break;
+                FrameworkElement fe = c as FrameworkElement;
+                if (c.Visibility == Visibility.Visible && fe != null) y += fe.ActualHeight + fe.Margin.Top + fe.Margin.Bottom;
+            }
+            return y;
+        }
     }
 
     public abstract class VirtualizingPanel : Panel { }

@@ -176,6 +176,7 @@ namespace System.Windows
                 lock (HtmlPage.Scriptables) HtmlPage.Scriptables.Clear();
                 UIElement.Captured = null;
                 _focused = null;
+                try { IsolatedStorageSettings.SaveOnClose(); } catch (Exception e) { Deployment.RaiseUnhandled(e); }
                 IsolatedStorageSettings.Reset();
             });
         }

@@ -1,5 +1,6 @@
 // Silverlight stand-in: UIElement and FrameworkElement. Not Silverlight's code: no layout and no drawing. A size is
-// Width/Height when set, else 0; Loaded is raised (on the dispatcher) when an element joins the tree under the root
+// Width/Height when set, else 0 (a vertical StackPanel: its visible children one under another; a UserControl: its
+// content's), and an element's offset counts the children above it in a vertical StackPanel; Loaded is raised (on the dispatcher) when an element joins the tree under the root
 // visual or an open Popup; input events are raised when code or the host stand-in raises them, and bubble up.
 using System.Collections.Generic;
 using System.Windows.Controls;
@@ -80,6 +81,8 @@ namespace System.Windows
                 if (!double.IsNaN(t)) y += t;
                 FrameworkElement fe = u as FrameworkElement;
                 if (fe != null) { x += fe.Margin.Left; y += fe.Margin.Top; }
+                StackPanel sp = u.TreeParent as StackPanel;
+                if (sp != null && sp.Orientation == Orientation.Vertical) y += sp.HeightBefore(u);
                 TranslateTransform tt = u.RenderTransform as TranslateTransform;
                 if (tt != null) { x += tt.X; y += tt.Y; }
                 CompositeTransform ct = u.RenderTransform as CompositeTransform;
@@ -300,7 +303,9 @@ namespace System.Windows
         public double ActualWidth { get { return StandInWidth; } }
         public double ActualHeight { get { return StandInHeight; } }
         internal override double StandInWidth { get { double w = Width; return double.IsNaN(w) ? 0 : w; } }
-        internal override double StandInHeight { get { double h = Height; return double.IsNaN(h) ? 0 : h; } }
+        internal override double StandInHeight { get { double h = Height; return double.IsNaN(h) ? StackedHeight : h; } }
+        /// <summary>The height without a Height of its own: 0, or what a vertical StackPanel or a UserControl holds.</summary>
+        internal virtual double StackedHeight { get { return 0; } }
 
         public DependencyObject Parent { get { return TreeParent; } }
 

@@ -1,6 +1,6 @@
 // Silverlight stand-in: System.IO.IsolatedStorage.IsolatedStorageSettings. Not Silverlight's code: the settings are
-// kept in an XML file in a folder (env SYRIREN_ISOSTORE, default <temp>/syriren-isostore) written by Save(), so they
-// survive a restart. Values are written with DataContractSerializer, as Silverlight does.
+// kept in an XML file in a folder (env SYRIREN_ISOSTORE, default <temp>/syriren-isostore) written by Save() and when the
+// application closes, so they survive a restart. Values are written with DataContractSerializer, as Silverlight does.
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -51,6 +51,15 @@ namespace System.IO.IsolatedStorage
 
         /// <summary>Forgets the settings in memory, so the next use reads the files again (a restart).</summary>
         internal static void Reset() { lock (_sync) { _app = null; _site = null; } }
+
+        /// <summary>Writes the settings in use, as Silverlight does when the application closes (page left or reloaded).</summary>
+        internal static void SaveOnClose()
+        {
+            IsolatedStorageSettings app, site;
+            lock (_sync) { app = _app; site = _site; }
+            if (app != null) app.Save();
+            if (site != null) site.Save();
+        }
 
         public object this[string key]
         {
