@@ -1,9 +1,10 @@
 // Silverlight stand-in: System.Net.WebClient (Silverlight's System.Net.dll). Not Silverlight's code: requests go over
 // real HTTP with HttpClient; a relative URI is taken relative to the XAP (Application.Current.Host.Source); the
-// Completed events are raised on the UI dispatcher.
+// Completed events are raised on the UI dispatcher; a string is decoded in Encoding, a leading byte-order mark dropped.
 using System.ComponentModel;
 using System.IO;
 using System.Net.Http;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Windows;
@@ -26,6 +27,17 @@ namespace System.Net
 
         public string BaseAddress { get; set; }
         public Encoding Encoding { get; set; }
+
+        /// <summary>The text in Encoding, a byte-order mark at its start (UTF-8 or UTF-16) taking precedence and dropped.</summary>
+        private string Decode(byte[] bytes)
+        {
+            foreach (Encoding e in new Encoding[] { Encoding.UTF8, Encoding.Unicode, Encoding.BigEndianUnicode })
+            {
+                byte[] bom = e.GetPreamble();
+                if (bytes.Length >= bom.Length && bom.SequenceEqual(bytes.Take(bom.Length))) return e.GetString(bytes, bom.Length, bytes.Length - bom.Length);
+            }
+            return Encoding.GetString(bytes);
+        }
         public bool IsBusy { get { return _cts != null; } }
         public bool AllowReadStreamBuffering { get; set; }
         public bool AllowWriteStreamBuffering { get; set; }
@@ -43,7 +55,7 @@ namespace System.Net
 
         public void DownloadStringAsync(Uri address, object userToken)
         {
-            Run(address, userToken, HttpMethod.Get, null, bytes => Encoding.GetString(bytes), (r, err, cancelled) =>
+            Run(address, userToken, HttpMethod.Get, null, Decode, (r, err, cancelled) =>
             {
                 if (DownloadStringCompleted != null) DownloadStringCompleted(this, new DownloadStringCompletedEventArgs((string)r, err, cancelled, userToken));
             });
@@ -64,7 +76,7 @@ namespace System.Net
 
         public void UploadStringAsync(Uri address, string method, string data, object userToken)
         {
-            Run(address, userToken, new HttpMethod(method ?? "POST"), data, bytes => Encoding.GetString(bytes), (r, err, cancelled) =>
+            Run(address, userToken, new HttpMethod(method ?? "POST"), data, Decode, (r, err, cancelled) =>
             {
                 if (UploadStringCompleted != null) UploadStringCompleted(this, new UploadStringCompletedEventArgs((string)r, err, cancelled, userToken));
             });
