@@ -1,6 +1,6 @@
 namespace Syriren.Manage.Login
 {
-    internal class Setting
+    public class Setting
     {
         /// <summary>
         /// Key names for stored settings; renaming one orphans values saved under the old name.

@@ -89,8 +89,8 @@ namespace Syriren.Options.ControlPanel
 
             // The password is not read from the engine. The last saved one comes from site-scoped
             // isolated storage, with the default used when none is stored.
-            if (IsolatedStorageSettings.SiteSettings.Contains("SyrirenAuthPass"))
-                _oldData.Passwd = IsolatedStorageSettings.SiteSettings["SyrirenAuthPass"] as string;
+            if (IsolatedStorageSettings.SiteSettings.Contains(Syriren.Manage.Login.Setting.SyrirenAuthPassName))
+                _oldData.Passwd = IsolatedStorageSettings.SiteSettings[Syriren.Manage.Login.Setting.SyrirenAuthPassName] as string;
             else
                 _oldData.Passwd = DefaultAuthPassword;
 
@@ -141,7 +141,7 @@ namespace Syriren.Options.ControlPanel
                 {
                     // Storage and _oldData change only after the engine accepts, so a failed call
                     // can be retried with the same values.
-                    IsolatedStorageSettings.SiteSettings["SyrirenAuthPass"] = password;
+                    IsolatedStorageSettings.SiteSettings[Syriren.Manage.Login.Setting.SyrirenAuthPassName] = password;
                     _oldData = newData;
                 }
 
