@@ -146,6 +146,8 @@ namespace SilverlightHost
             if (items != null && PropInfo(e, "ItemsSource") != null) { int n = 0; foreach (object o in items) n++; b.Append(" Items=").Append(n); }
             object val = e is RangeBase ? Prop(e, "Value") : null;
             if (val != null) b.Append(" Value=").Append(Convert.ToString(val, CultureInfo.InvariantCulture));
+            Border bd = e as Border;
+            if (bd != null && bd.Background is System.Windows.Media.SolidColorBrush) b.Append(" Background=").Append(((System.Windows.Media.SolidColorBrush)bd.Background).Color);
             ScrollViewer sv = e as ScrollViewer;
             if (sv != null && sv.VerticalOffset != 0) b.Append(" VerticalOffset=").Append(sv.VerticalOffset.ToString(CultureInfo.InvariantCulture));
             Popup pop = e as Popup;
