@@ -16,20 +16,20 @@ namespace Syriren.Manage
         /// </summary>
         public Login()
         {
-            Cache.myInfo.state = UserStatus.None;
+            Cache.myInfo.state = UserStatus.UnLogin;
             InitializeComponent();
             userName.ItemsSource = Cache.Logins.Keys;
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            // Sends the typed name and password; the packet is built here, and whatever consumes
-            // it is not shown in this class.
+            // Remembers the account, then sends the typed name and password to the page's SyrirenLogin;
+            // the packet stays current until the page answers with SL.Call("Login") or SL.Call("Logout").
+            SetCacheLogins();
             object[] parms = new object[] { userName.Text.ToString(), userps.Password.ToString() };
-            Packet pack = new Packet(this, PacketType.Tell, true, "SyrirenLogin", parms);
-            // The loading popup takes the Loading control as its content; its other arguments are
-            // passed through unchanged.
-            Pop p = new Pop("login", 17, "", 30, new Syriren.UI.Loading());
+            Packet pack = new Packet(this, PacketType.AjaxFunction, true, "SyrirenLogin", parms, null);
+            // The packet's loading popup (the Loading control), closed when the packet completes.
+            Pop p = pack.Pop("login", null, false);
         }
 
 

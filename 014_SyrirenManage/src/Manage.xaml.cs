@@ -12,7 +12,7 @@ namespace Syriren.Manage
         public Manage()
         {
             // Marks the user Online before any child control reads the state.
-            Cache.myInfo.state = UserStatus.Online;
+            Cache.myInfo.state = UserStatus.Manage;
             InitializeComponent();
             this.Loaded += new RoutedEventHandler(Manage_Loaded);
 
@@ -29,8 +29,9 @@ namespace Syriren.Manage
             peers = new ObservableCollection<Peer>();
             for (var i = 0; i < g.Members.Count; i++)
             {
-                // Members are fetched one at a time in list order, so the list matches g.Members.
-                Peer p = Syriren.Data.Ajax.GetPeerInfo(this, g.Members[i], false);
+                // Members are fetched one at a time in list order, so the list matches g.Members
+                // (by position: the collection's own int indexer looks a member up by uin).
+                Peer p = Syriren.Data.Ajax.GetPeerInfo(this, ((ObservableCollection<Member>)g.Members)[i].Uin, false);
                 peers.Add(p);
             }
             membersList.ItemsSource = peers;

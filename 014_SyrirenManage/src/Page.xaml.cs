@@ -54,7 +54,7 @@ namespace Syriren.Manage
         }
         public bool CheckLogin()
         {
-            if (Cache.myInfo.state == UserStatus.None)
+            if (Cache.myInfo.state == UserStatus.UnLogin)
             {
                 SetContent(new Login());
                 return false;

@@ -23,19 +23,22 @@ namespace SilverlightHost
         public string App = "Syriren:Syriren.App";
         public Dictionary<string, string> InitParams = new Dictionary<string, string>();
         public string DataFolder = "host-data";
+        /// <summary>The service stand-in's data folder, whose accounts the page's SyrirenLogin and account functions use.</summary>
+        public string ServiceData = "coreservice-data";
         public string Lang;
         /// <summary>Print each HTTP request served.</summary>
         public bool LogHttp = true;
 
         public const string Usage =
             "SilverlightHost [--clientbin <folder>] [--port <n>|0] [--app <Assembly>:<Type>] [--init k=v,k2=v2]\n" +
-            "                [--data <folder>] [--lang CN|EN]\n" +
+            "                [--data <folder>] [--lang CN|EN] [--service-data <folder>]\n" +
             "  --clientbin  the XAP folder to serve (default: ClientBin here or in a parent folder)\n" +
             "  --port       HTTP port on 127.0.0.1 (default 8080; 0 = any free port)\n" +
             "  --app        the Application class (default Syriren:Syriren.App, from Syriren.dll in ClientBin)\n" +
             "  --init       the plug-in's init parameters, e.g. debug=true\n" +
             "  --data       the page's data folder (page.json, isolated storage; default ./host-data)\n" +
             "  --lang       defines the page's LANG variable (otherwise it is undefined)\n" +
+            "  --service-data  the service stand-in's data folder (its --data; default ./coreservice-data): the page's accounts\n" +
             "  --quiet-http do not print the HTTP requests served";
 
         public static HostOptions Parse(string[] args)
@@ -56,6 +59,7 @@ namespace SilverlightHost
                     case "--app": o.App = next(); break;
                     case "--data": o.DataFolder = next(); break;
                     case "--lang": o.Lang = next(); break;
+                    case "--service-data": o.ServiceData = next(); break;
                     case "--quiet-http": o.LogHttp = false; break;
                     case "--help": case "-h": throw new ArgumentException("usage:");
                     case "--init":
@@ -156,6 +160,7 @@ namespace SilverlightHost
             if (app.Length != 2) throw new ArgumentException("--app wants <Assembly>:<Type>, not " + _options.App);
             XapUri = new Uri(_web.BaseUri, "ClientBin/" + app[0] + ".xap");
             _page = new PageScript(this, DataFolder, new Uri(_web.BaseUri, "index.html"), _options.Lang);
+            _page.ServiceDataFolder = Path.GetFullPath(_options.ServiceData);
 
             lock (_resolveSync)
             {
@@ -365,7 +370,7 @@ namespace SilverlightHost
             "commands (a user acting on the page):\n" +
             "  <Object>.<Member> [args]   page script calls a scriptable member, e.g. SL.Call PortMap \"\"  /  SL.Call Language CN\n" +
             "  tree [name]                the visual tree (root visual and open popups): name, type, shown values\n" +
-            "  click <name>               click an element (buttons: Click; others: mouse down/up); dblclick <name>\n" +
+            "  click <name>               click an element (buttons: Click; others: focus a control, mouse down/up); dblclick <name>\n" +
             "  type <name> <text>         focus a text box and type text (replaces its text)\n" +
             "  select <name> <index|text> select an item of a list/combo/tab control\n" +
             "  check <name> [true|false]  check or uncheck a check box / radio button\n" +

@@ -1,10 +1,11 @@
 // Host stand-in: the hosting web page's JavaScript, as the Silverlight code calls it through HtmlPage. Not the real
 // page (which is not in the tree): each function does the work such a page would do, with the page's data kept in
-// <data>/page.json (cookies, the port map, the V2v port, accounts for SyrirenLogin).
+// <data>/page.json (cookies, the port map, the V2v port); its accounts are the service stand-in's (PageScript.Accounts.cs).
 //   SLPageLoaded()      the page learns the plug-in is ready (recorded and printed)
 //   HideMainSL()        the page hides the plug-in (printed)
 //   LoadingMainSL()     the page reloads the plug-in: the application is stopped and a new one started
-//   SyrirenLogin(u, p)  the page signs in, then calls SL.Call("Login", u) (or SL.Call("Logout", "") when refused)
+//   SyrirenLogin(u, p)  the page signs in, then calls SL.Call("Login", uin) (or SL.Call("Logout", "") when refused)
+//   GetPeerInfo(uin), GetGroupInfo(guin)  a peer's / a group's record as JSON text
 //   SyrirenLogout()     the page signs out, then calls SL.Call("Logout", "")
 //   GetPortMap()        the port map JSON {"rulesSet":[..],"rulesUse":[..],"sessions":[{"rule":..,"connections":[..]}]}
 //   SetPortMap(json)    stores a new rulesSet array; true, or false for what cannot be stored
@@ -21,7 +22,7 @@ using System.Windows.Browser;
 
 namespace SilverlightHost
 {
-    public sealed class PageScript : IPageScript
+    public sealed partial class PageScript : IPageScript
     {
         private readonly Host _host;
         private readonly string _file;
@@ -70,7 +71,6 @@ namespace SilverlightHost
                 foreach (string k in new[] { "rulesSet", "rulesUse", "sessions" })
                     if (!(pm[k] is JsonArray)) { pm[k] = new JsonArray(); changed = true; }
                 if (_data["v2vPort"] == null) { _data["v2vPort"] = 4518; changed = true; }
-                if (!(_data["accounts"] is JsonObject)) { _data["accounts"] = new JsonObject(); changed = true; }
                 if (changed) Save();
             }
         }
@@ -144,9 +144,10 @@ namespace SilverlightHost
                     {
                         string user = args.Length > 0 && args[0] != null ? args[0].ToString() : "";
                         string pass = args.Length > 1 && args[1] != null ? args[1].ToString() : "";
-                        bool ok = CheckLogin(user, pass);
+                        JsonObject account = SignIn(user, pass);
+                        bool ok = account != null;
                         _host.Record("SyrirenLogin " + user + (ok ? "" : " refused"));
-                        if (ok) _host.CallScriptableLater("SL", "Call", "Login", user);
+                        if (ok) _host.CallScriptableLater("SL", "Call", "Login", account["uin"].ToString());
                         else _host.CallScriptableLater("SL", "Call", "Logout", "");
                         return ok;
                     }
@@ -157,6 +158,8 @@ namespace SilverlightHost
                 _host.CallScriptableLater("SL", "Call", "Logout", "");
                 return true;
             }
+            object info;
+            if (AccountInfo(name, args, out info)) return info;
             object f;
             lock (_vars) _vars.TryGetValue(name, out f);
             Delegate d = f as Delegate;
@@ -206,18 +209,6 @@ namespace SilverlightHost
             if (v.TryGetValue(out d)) return d == Math.Floor(d) && d >= 1 && d <= 65535 ? (int)d : -1;
             if (v.TryGetValue(out s) && int.TryParse(s, out i)) return i >= 1 && i <= 65535 ? i : -1;
             return -1;
-        }
-
-        private bool CheckLogin(string user, string pass)
-        {
-            if (string.IsNullOrEmpty(user)) return false;
-            lock (_sync)
-            {
-                JsonObject accounts = (JsonObject)_data["accounts"];
-                if (accounts.Count == 0) return true; // no accounts in the data file: any name signs in
-                JsonNode p;
-                return accounts.TryGetPropertyValue(user, out p) && Str(p) == pass;
-            }
         }
 
         public object Eval(string code)

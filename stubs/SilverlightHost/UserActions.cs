@@ -258,6 +258,7 @@ namespace SilverlightHost
                 Note(e, name);
                 ButtonBase b = e as ButtonBase;
                 if (b != null && count == 1) { StandInHost.Click(b); return "clicked " + name; }
+                if (b == null && e is Control) StandInHost.Focus(e); // a click into a box moves the focus there
                 Point at = StandInHost.PositionOf(e);
                 StandInHost.MouseEnter(e, at);
                 StandInHost.MouseDown(e, at, count);

@@ -116,7 +116,7 @@ namespace Syriren.Desktop
                     this.AccessGateway_Check(parms);
                     break;
                 case "Login":
-                    this.SyrirenLoginOK();
+                    this.SyrirenLoginOK(parms);
                     break;
                 case "Logout":
                     this.SyrirenLogoutOK();
@@ -189,6 +189,11 @@ namespace Syriren.Desktop
         }
         private void SyrirenPage_load()
         {
+            Syriren.Windows.Api.ModuleManage(false, (e, n) =>
+            {
+                UserControl uc = Syriren.LoadAssembly.Load(CONSTS.DLL_Manage, "Syriren.Manage.Page");
+                this.SetContent(uc);
+            });
         }
 
         private void SyrirenLogoutOK()
@@ -203,11 +208,19 @@ namespace Syriren.Desktop
             this.SyrirenPage_load();
         }
 
-        private void SyrirenLoginOK()
+        /// <summary>
+        /// The page has signed in the account whose uin it passes. The state is set before the pending
+        /// SyrirenLogin packet completes, and the Manage page then reads the account's info.
+        /// </summary>
+        private void SyrirenLoginOK(string uin)
         {
-            Syriren.Windows.Api.ModuleManage(false, (e, n) =>
+            Cache.myInfo.uin = long.Parse(uin);
+            Cache.myInfo.state = UserStatus.Loginning;
+            if (Syriren.Data.Packet.Current != null)
             {
-            });
+                Syriren.Data.Packet.Completed(true);
+            }
+            this.SyrirenPage_load();
         }
         private void Options_Check()
         {

@@ -319,7 +319,7 @@ namespace Syriren.Data
     /// <summary>
     /// ajax网页交互
     /// </summary>
-    public class Ajax
+    public partial class Ajax
     {
         #region 调用方法
 

@@ -187,6 +187,8 @@ namespace System.Windows.Controls
     {
         public static readonly DependencyProperty IsSelectedProperty = DependencyProperty.Register("IsSelected", typeof(bool), typeof(ListBoxItem), new PropertyMetadata(false, OnIsSelectedChanged));
         public bool IsSelected { get { return (bool)GetValue(IsSelectedProperty); } set { SetValue(IsSelectedProperty, value); } }
+        /// <summary>A click on the item (or on its content) selects it.</summary>
+        protected override void OnMouseLeftButtonDown(Input.MouseButtonEventArgs e) { IsSelected = true; }
         private static void OnIsSelectedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ListBoxItem li = (ListBoxItem)d;
