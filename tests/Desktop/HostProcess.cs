@@ -35,6 +35,12 @@ namespace Syriren.Tests.Desktop
         /// <summary>Starts the desktop (debug: desktop mode), runs the commands, quits, and returns what the host printed.</summary>
         internal static string Run(string data, bool debug, params string[] commands)
         {
+            return RunWith(data, debug, new string[0], commands);
+        }
+
+        /// <summary>The same, with more options for the host (e.g. --service-data).</summary>
+        internal static string RunWith(string data, bool debug, string[] hostArgs, params string[] commands)
+        {
             string repo = Repo();
             ProcessStartInfo psi = new ProcessStartInfo("dotnet")
             {
@@ -44,6 +50,7 @@ namespace Syriren.Tests.Desktop
                                          "--clientbin", Path.Combine(repo, "ClientBin"), "--port", "0", "--data", data })
                 psi.ArgumentList.Add(a);
             if (debug) { psi.ArgumentList.Add("--init"); psi.ArgumentList.Add("debug=true"); }
+            foreach (string a in hostArgs) psi.ArgumentList.Add(a);
             psi.Environment.Remove("SYRIREN_ISOSTORE");
             using (Process p = Process.Start(psi))
             {
