@@ -57,8 +57,8 @@ namespace Syriren.Tests.Desktop
         {
             string output = HostProcess.Run(HostProcess.NewData(), true,
                 "tree TopMenuContainer", "select menus#2 端口映射", "wait 3000", "tree taskList",
-                "click taskList/StackPanel", "tree Syriren.Options.PortMap",
-                "click taskList/StackPanel", "tree Syriren.Options.PortMap",
+                "click taskList/StackPanel#2", "tree Syriren.Options.PortMap",
+                "click taskList/StackPanel#2", "tree Syriren.Options.PortMap",
                 "click TaskManager/Button", "tree Syriren.Options.PortMap");
             Assert.Contains("menuName TextBlock Text=\"工具\"", output);
             Assert.Contains("- TextBlock Text=\"Syriren.Options.PortMap\"", output);
