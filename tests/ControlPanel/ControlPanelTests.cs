@@ -80,6 +80,7 @@ namespace Syriren.Tests.ControlPanel
                 Assert.NotNull(Line(panel, "aiNetwork AccordionItem", "网络"));
                 Assert.NotNull(Line(panel, "slider Slider Value=3"));   // the service's log level 2
                 Assert.NotNull(Line(panel, "tbLocalEnd TextBox", "49152"));
+                Assert.NotNull(Line(panel, "tbPublicIP TextBlock", "127.0.0.1"));   // ConnectStatus: the service's network info
             }
         }
 
