@@ -106,5 +106,43 @@ namespace Syriren.Tests.V2vModules
             Assert.Contains("GET /ClientBin/Syriren.V2v.SelfControl.PageRoot.dll 200", output);
             Assert.Contains("ListBoxItem Content=\"C:\\\\status.bin  Peer 10.8.0.3  307200  Completed\"", output);
         }
+
+        [Fact]
+        public void SendRecvFile_SendsAFileToBob()
+        {
+            Directory.CreateDirectory(Path.Combine(_service.Data, "drives", "C"));
+            byte[] content = new byte[500 * 1024];
+            new Random(30).NextBytes(content);
+            File.WriteAllBytes(Path.Combine(_service.Data, "drives", "C", "send.bin"), content);
+            string output = HostProcess.Run(_host, true, "select menus#2 文件发送接收", "wait 3000", "click bDestList",
+                "select lbDestList 0", "click lbDestList", "type tbFile C:\\send.bin", "type tbPeerPd bob-recv", "click bSendFile",
+                "wait 3000", "tree tbTip");
+            Assert.Contains("GET /ClientBin/Syriren.V2v.SendRecvFile.dll 200", output);
+            Assert.Contains("tbTip TextBlock Text=\"发送成功\"", output);
+            Assert.Equal(content, File.ReadAllBytes(Inbox("bob", "send.bin")));
+        }
+
+        [Fact]
+        public void SendRecvFile_AsksForAnOfferedFileAcceptSavesItAndRefuseDropsIt()
+        {
+            System.Threading.Tasks.Task offers = System.Threading.Tasks.Task.Run(() =>
+            {
+                Thread.Sleep(4000);
+                _service.Server.V2v.Offer("bob", "Public/report.txt", "alice");
+                Thread.Sleep(4500);
+                _service.Server.V2v.Offer("carol", "Public/notes.txt", "alice");
+            });
+            string output = HostProcess.Run(_host, true, "select menus#2 文件发送接收", "wait 5000", "answer cancel", "wait 5000",
+                "click bToggleFileList", "tree lbFileList");
+            offers.Wait();
+            Assert.Contains("[MessageBox] 接受文件: 10.8.0.3 向你发送文件 Public\\report.txt, 是否要接收? -> OK", output);
+            Assert.Contains("[MessageBox] 接受文件: 10.8.0.4 向你发送文件 Public\\notes.txt, 是否要接收? -> Cancel", output);
+            Assert.Contains("TextBlock Text=\"Public\\\\report.txt\"", output);
+            Assert.Contains("ProgressBar Value=100", output);
+            Assert.DoesNotContain("TextBlock Text=\"Public\\\\notes.txt\"", output);
+            string saved = Path.Combine(_service.Data, "drives", "C", "SyrirenDownload");
+            Assert.Equal(File.ReadAllBytes(Path.Combine(_service.Data, "peers", "bob", "Public", "report.txt")), File.ReadAllBytes(Path.Combine(saved, "report.txt")));
+            Assert.False(File.Exists(Path.Combine(saved, "notes.txt")));
+        }
     }
 }

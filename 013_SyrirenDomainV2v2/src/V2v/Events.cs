@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using Syriren.Domain.V2v2;
 
 namespace Syriren.Domain.V2v
@@ -24,7 +25,7 @@ namespace Syriren.Domain.V2v
             engine.OnPeerGetFile += i => Link.Post(Link.CB_PEER_GET_FILE, i);
         }
 
-        /// <summary>Progress keyed by each transfer's file path, as the older callback has it.</summary>
+        /// <summary>Progress keyed by each transfer's file path, as the older callback has it, with prog as a percent text ("45%").</summary>
         public static Dictionary<string, PROGRESS_CONTENT> ByPath(Dictionary<TRANS_SESSION_INDEX, PROGRESS_CONTENT> progress)
         {
             Dictionary<string, PROGRESS_CONTENT> byPath = new Dictionary<string, PROGRESS_CONTENT>();
@@ -32,7 +33,14 @@ namespace Syriren.Domain.V2v
                 foreach (KeyValuePair<TRANS_SESSION_INDEX, PROGRESS_CONTENT> p in progress)
                 {
                     string offered;
-                    byPath[_accepted.TryGetValue(p.Key.filePath, out offered) ? offered : p.Key.filePath] = p.Value;
+                    PROGRESS_CONTENT c = p.Value;
+                    double fraction;
+                    double.TryParse(c.prog, NumberStyles.Float, CultureInfo.InvariantCulture, out fraction);
+                    byPath[_accepted.TryGetValue(p.Key.filePath, out offered) ? offered : p.Key.filePath] = new PROGRESS_CONTENT
+                    {
+                        isSend = c.isSend, totSize = c.totSize, completedSize = c.completedSize, speed = c.speed, state = c.state,
+                        prog = (fraction * 100).ToString("0.#", CultureInfo.InvariantCulture) + "%",
+                    };
                 }
             return byPath;
         }

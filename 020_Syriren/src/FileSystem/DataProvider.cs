@@ -76,6 +76,8 @@ namespace Syriren.FileSystem
         /// </summary>
         void GetLocalFiles(string FolderPath, GetFilesCallback callback)
         {
+            // Without a signed-in user there is no core engine to list this machine's files (030 in the desktop).
+            if (_coreEngine == null) { callback(new List<FileNode>(), false, null); return; }
             if (FolderPath == null) FolderPath = "";
             FolderPath = FolderPath.TrimEnd('\\');
             // An empty path enumerates the roots; otherwise any \\host\type\ prefix is stripped
