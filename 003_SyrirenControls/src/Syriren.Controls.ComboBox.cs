@@ -61,6 +61,8 @@ namespace Syriren.Controls
 
         public SyrirenComboBox()
         {
+            // its own default style (themes/generic.xaml) holds MyContentPresenter, which ComboBox's does not
+            DefaultStyleKey = typeof(SyrirenComboBox);
         }
     }
 }

@@ -1,6 +1,7 @@
 // Silverlight stand-in: Control, ContentControl, UserControl, buttons, TextBlock/TextBox, Image, ScrollViewer,
 // ProgressBar and friends. Not Silverlight's code: values are stored and read back; Click is raised by code or by
-// the host stand-in (StandIn.Click); no template is applied and nothing is drawn.
+// the host stand-in (StandIn.Click); nothing is drawn; a template is applied only where a control's default style in its
+// assembly's themes/generic.xaml gives one (DefaultTemplates); a ContentTemplate shows a Content that is no element.
 using System.Collections.Generic;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
@@ -73,8 +74,13 @@ namespace System.Windows.Controls
             return true;
         }
 
-        public bool ApplyTemplate() { return false; }
-        protected DependencyObject GetTemplateChild(string childName) { return FindName(childName) as DependencyObject; }
+        /// <summary>The visual tree of the control's default template (see DefaultTemplates), or null.</summary>
+        internal FrameworkElement TemplateRoot;
+
+        public bool ApplyTemplate() { return DefaultTemplates.Apply(this); }
+        protected DependencyObject GetTemplateChild(string childName) { return (TemplateRoot ?? this).FindName(childName) as DependencyObject; }
+        internal override void OnJoinedLiveTree() { ApplyTemplate(); base.OnJoinedLiveTree(); }
+        internal virtual void OnTemplateApplying() { }
     }
 
     [ContentProperty("Content")]
@@ -90,6 +96,7 @@ namespace System.Windows.Controls
         private static void OnContentPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ContentControl c = (ContentControl)d;
+            if (c.TemplateRoot != null) { c.OnContentChanged(e.OldValue, e.NewValue); return; }
             c.DetachChild(e.OldValue as UIElement);
             c.AttachChild(e.NewValue as UIElement);
             c.ShowTemplated();
@@ -110,7 +117,14 @@ namespace System.Windows.Controls
         }
 
         protected virtual void OnContentChanged(object oldContent, object newContent) { }
-        internal override IEnumerable<UIElement> VisualChildren { get { UIElement u = Content as UIElement ?? _templated; if (u != null) yield return u; } }
+        internal override IEnumerable<UIElement> VisualChildren { get { UIElement u = TemplateRoot ?? Content as UIElement ?? _templated; if (u != null) yield return u; } }
+
+        /// <summary>The template shows the content from now on (through its TemplateBinding Content).</summary>
+        internal override void OnTemplateApplying()
+        {
+            DetachChild(Content as UIElement);
+            if (_templated != null) { DetachChild(_templated); _templated = null; }
+        }
     }
 
     [ContentProperty("Content")]

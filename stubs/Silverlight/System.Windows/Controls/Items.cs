@@ -99,6 +99,7 @@ namespace System.Windows.Controls
         {
             get
             {
+                if (TemplateRoot != null) yield return TemplateRoot;
                 foreach (object item in _items.Items.ToArray())
                 {
                     DependencyObject c;

@@ -66,7 +66,7 @@ namespace System.Windows
         public GeneralTransform TransformToVisual(UIElement visual)
         {
             Point a = OffsetToRoot(this), b = visual == null ? new Point() : OffsetToRoot(visual);
-            return new TranslateTransform { X = a.X - b.X, Y = a.Y - b.Y };
+            return new MatrixTransform { Matrix = new Matrix(1, 0, 0, 1, a.X - b.X, a.Y - b.Y) };
         }
 
         /// <summary>Offset of an element from the top of its tree: Canvas.Left/Top, Margin and TranslateTransforms on the way up.</summary>

@@ -40,6 +40,32 @@ namespace System.Windows.Markup
             internal Assembly LocalAssembly;      // "clr-namespace:X" without assembly
             internal readonly List<object> Stack = new List<object>();
             internal readonly List<Action> Deferred = new List<Action>();
+            /// <summary>While a control's template is built: each TemplateBinding (target property, target, source property).</summary>
+            internal List<KeyValuePair<DependencyProperty, KeyValuePair<DependencyObject, string>>> TemplateBindings;
+        }
+
+        /// <summary>Builds a control template, handing back its TemplateBindings.</summary>
+        internal static DependencyObject BuildTemplate(FrameworkTemplate t, List<KeyValuePair<DependencyProperty, KeyValuePair<DependencyObject, string>>> templateBindings)
+        {
+            Context parent = t.LoaderContext;
+            Context ctx = new Context { Component = parent == null ? null : parent.Component, LocalAssembly = parent == null ? typeof(XamlLoader).Assembly : parent.LocalAssembly, TemplateBindings = templateBindings };
+            if (parent != null) ctx.Stack.AddRange(parent.Stack);
+            object o = Create(ctx, t.Xaml);
+            ctx.ScopeOwner = o as FrameworkElement;
+            Build(ctx, t.Xaml, o);
+            foreach (Action a in ctx.Deferred) a();
+            return o as DependencyObject;
+        }
+
+        /// <summary>A resource dictionary (themes/generic.xaml) of an assembly.</summary>
+        internal static ResourceDictionary LoadDictionary(string xaml, Assembly assembly)
+        {
+            XElement root = Parse(xaml, "themes/generic.xaml");
+            Context ctx = new Context { LocalAssembly = assembly };
+            object o = Create(ctx, root);
+            Build(ctx, root, o);
+            foreach (Action a in ctx.Deferred) a();
+            return o as ResourceDictionary;
         }
 
         internal static void LoadInto(object component, string xaml, Uri uri)
@@ -64,14 +90,7 @@ namespace System.Windows.Markup
 
         internal static DependencyObject BuildTemplate(FrameworkTemplate t)
         {
-            Context parent = t.LoaderContext;
-            Context ctx = new Context { Component = parent == null ? null : parent.Component, LocalAssembly = parent == null ? typeof(XamlLoader).Assembly : parent.LocalAssembly };
-            if (parent != null) ctx.Stack.AddRange(parent.Stack);
-            object o = Create(ctx, t.Xaml);
-            ctx.ScopeOwner = o as FrameworkElement;
-            Build(ctx, t.Xaml, o);
-            foreach (Action a in ctx.Deferred) a();
-            return o as DependencyObject;
+            return BuildTemplate(t, null);
         }
 
         private static XElement Parse(string xaml, string what)
@@ -469,7 +488,10 @@ namespace System.Windows.Markup
             {
                 case "x:Null": return null;
                 case "StaticResource": return FindResource(ctx, args, e);
-                case "TemplateBinding": return Deferred;
+                case "TemplateBinding":
+                    if (ctx.TemplateBindings != null && target is DependencyObject && dp != null)
+                        ctx.TemplateBindings.Add(new KeyValuePair<DependencyProperty, KeyValuePair<DependencyObject, string>>(dp, new KeyValuePair<DependencyObject, string>((DependencyObject)target, args.Trim())));
+                    return Deferred;
                 case "Binding":
                     {
                         Binding b = ParseBinding(ctx, e, args);
