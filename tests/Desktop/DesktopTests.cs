@@ -47,9 +47,13 @@ namespace Syriren.Tests.Desktop
                                            "Syriren.Options.Lang.resources.dll", "Syriren.Options.dll" })
                 Assert.Contains("GET /ClientBin/" + dll + " 200", output);
             Assert.Contains("- PortMap", output);
-            // SelfControl's assemblies are not built: the program's own load-error pop names the first one
-            Assert.Contains("GET /ClientBin/Syriren.V2v.SelfControl.FileTree.dll 404", output);
-            Assert.Contains("MessageContent TextBlock Text=\"Error:Syriren.V2v.SelfControl.FileTree.dll\"", output);
+            // the controls SelfControl needs are served; of its assemblies not built yet, the program's own load-error
+            // pop names the first one
+            Assert.Contains("GET /ClientBin/Syriren.V2v.SelfControl.FileTree.dll 200", output);
+            Assert.Contains("GET /ClientBin/Syriren.V2v.SelfControl.FileViewer.dll 200", output);
+            System.Text.RegularExpressions.Match missing = System.Text.RegularExpressions.Regex.Match(output, @"GET /ClientBin/(\S+) 404");
+            Assert.True(missing.Success, "no module assembly is missing");
+            Assert.Contains("MessageContent TextBlock Text=\"Error:" + missing.Groups[1].Value + "\"", output);
         }
 
         [Fact]
