@@ -21,7 +21,7 @@ namespace CoreService
             {
                 Account account = t.Length > 1 ? Store.FindId(t[1]) : null;
                 if (t.Length < 3 || (t[0] != "online" && t[0] != "alias") || (t[0] == "online" && t[2] != "on" && t[2] != "off"))
-                    Print("usage: online <id> on|off | alias <id> <alias> | quit");
+                    Print("commands: offer <peer> <file> [<user>], online <id> on|off, alias <id> <alias>, quit");
                 else if (account == null)
                     Print("no account {0}", t[1]);
                 else if (t[0] == "online")
