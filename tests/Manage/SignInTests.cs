@@ -78,6 +78,22 @@ namespace Syriren.Tests.Manage
         }
 
         [Fact]
+        public void NoService_TheSignInShowsTheConnectionFailure()
+        {
+            // a free port of the client's range, from the top (the services of the other tests take the first free ones)
+            int port = 4529;
+            for (; port > 4502; port--)
+            {
+                try { var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, port); l.Start(); l.Stop(); break; }
+                catch (System.Net.Sockets.SocketException) { }
+            }
+            string output = HostProcess.RunWith(HostProcess.NewData(), false, new[] { "--app", SignInService.App, "--query", "port=" + port },
+                "wait 3000", "tree pgLogin");
+            Assert.Contains("tbStatus TextBlock Text=\"Local network connection failed", output);
+            Assert.Contains("IsEnabled=False", Line(output, "btLogin Button"));
+        }
+
+        [Fact]
         public void Menu_OpensTheGroupMemberGrid_TheAllMemberGrid_AndTheGroupInfo()
         {
             using (SignInService svc = new SignInService())
