@@ -368,8 +368,17 @@ namespace Syriren.Manage.MemberList
         {
         }
 
+        /// <summary>A member's item of the tree, shown from the item template, is registered.</summary>
+        private void MemberItem_Loaded(object sender, RoutedEventArgs e)
+        {
+            TreeViewItem item = VisualTreeHelper.GetParent((DependencyObject)sender) as TreeViewItem;
+            if (item != null) RegisterMyTreeItem(item);
+        }
+
         private void RegisterMyTreeItem(TreeViewItem item)
         {
+            // the member card on hover
+            ToolTipService.SetToolTip(item, new MyToolTip(item.DataContext));
         }
 
         private void hbDisplayAll_Click(object sender, RoutedEventArgs e)

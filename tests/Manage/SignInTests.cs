@@ -94,19 +94,23 @@ namespace Syriren.Tests.Manage
         }
 
         [Fact]
-        public void Menu_OpensTheGroupMemberGrid_TheAllMemberGrid_AndTheGroupInfo()
+        public void Menu_OpensTheGroupMemberGrid_TheAllMemberGrid_AndTheGroupInfo_AndHoverShowsTheMemberCard()
         {
             using (SignInService svc = new SignInService())
             {
                 string output = svc.Host(HostProcess.NewData(), SignInService.SignInAlice.Concat(new[] {
                     "click btMenu", "click btListGroupMembers", "click btMenu", "click btListAllMembers", "click btMenu", "click btGroupInfo",
-                    "tree popContent#1", "tree popContent#2", "tree popContent#3" }).ToArray());
+                    "tree popContent#1", "tree popContent#2", "tree popContent#3", "click itemMyGroup/TreeViewItem#3", "tree MemberInfo" }).ToArray());
                 string[] grids = output.Split(new[] { "popContent Grid" }, StringSplitOptions.None).Skip(1).ToArray();
                 Assert.Contains("[3] \"carol\"", grids[0]);
                 Assert.Contains("[3] \"carol\"", grids[1]);
                 foreach (string shown in new[] { "tbGroupName TextBlock Text=\"syriren-lab\"", "tbMaxUserCount TextBlock Text=\"20\"",
                                                  "tbCurrentUserCount TextBlock Text=\"4\"", "tbAdminID TextBlock Text=\"admin\"", "tbUin TextBlock Text=\"100\"" })
                     Assert.Contains(shown, grids[2]);
+                // the member card of the item under the pointer
+                string card = output.Substring(output.LastIndexOf("- MemberInfo"));
+                Assert.Contains("tbAlias TextBlock Text=\"Bob\"", card);
+                Assert.Contains("tbIP TextBlock Text=\"10.8.0.3\"", card);
             }
         }
 

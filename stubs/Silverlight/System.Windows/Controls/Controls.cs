@@ -367,10 +367,47 @@ namespace System.Windows.Controls
         }
     }
 
+    /// <summary>The pointer entering an element opens its tool tip (a ToolTip, else one showing the value) in a popup of
+    /// its own; leaving the element closes it.</summary>
     public static class ToolTipService
     {
-        public static readonly DependencyProperty ToolTipProperty = DependencyProperty.RegisterAttached("ToolTip", typeof(object), typeof(ToolTipService), null);
+        public static readonly DependencyProperty ToolTipProperty = DependencyProperty.RegisterAttached("ToolTip", typeof(object), typeof(ToolTipService), new PropertyMetadata(OnToolTipChanged));
+        private static readonly DependencyProperty ShownProperty = DependencyProperty.RegisterAttached("Shown", typeof(Popup), typeof(ToolTipService), null);
         public static object GetToolTip(DependencyObject element) { return element.GetValue(ToolTipProperty); }
         public static void SetToolTip(DependencyObject element, object value) { element.SetValue(ToolTipProperty, value); }
+
+        private static void OnToolTipChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            UIElement u = d as UIElement;
+            if (u == null) return;
+            u.MouseEnter -= Open;
+            u.MouseLeave -= Close;
+            if (e.NewValue == null) return;
+            u.MouseEnter += Open;
+            u.MouseLeave += Close;
+        }
+
+        private static void Open(object sender, MouseEventArgs e)
+        {
+            UIElement u = (UIElement)sender;
+            if (u.GetValue(ShownProperty) != null) return;
+            object value = GetToolTip(u);
+            ToolTip tip = value as ToolTip ?? new ToolTip { Content = value };
+            Popup p = new Popup { Child = tip };
+            u.SetValue(ShownProperty, p);
+            p.IsOpen = true;
+            tip.IsOpen = true;
+        }
+
+        private static void Close(object sender, MouseEventArgs e)
+        {
+            UIElement u = (UIElement)sender;
+            Popup p = u.GetValue(ShownProperty) as Popup;
+            if (p == null) return;
+            u.SetValue(ShownProperty, null);
+            ((ToolTip)p.Child).IsOpen = false;
+            p.IsOpen = false;
+            p.Child = null;
+        }
     }
 }
