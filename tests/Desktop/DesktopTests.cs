@@ -47,13 +47,12 @@ namespace Syriren.Tests.Desktop
                                            "Syriren.Options.Lang.resources.dll", "Syriren.Options.dll" })
                 Assert.Contains("GET /ClientBin/" + dll + " 200", output);
             Assert.Contains("- PortMap", output);
-            // the controls SelfControl needs are served; of its assemblies not built yet, the program's own load-error
-            // pop names the first one
-            Assert.Contains("GET /ClientBin/Syriren.V2v.SelfControl.FileTree.dll 200", output);
-            Assert.Contains("GET /ClientBin/Syriren.V2v.SelfControl.FileViewer.dll 200", output);
-            System.Text.RegularExpressions.Match missing = System.Text.RegularExpressions.Regex.Match(output, @"GET /ClientBin/(\S+) 404");
-            Assert.True(missing.Success, "no module assembly is missing");
-            Assert.Contains("MessageContent TextBlock Text=\"Error:" + missing.Groups[1].Value + "\"", output);
+            // every assembly of SelfControl's list is served, so no load-error pop shows
+            foreach (string dll in new[] { "Syriren.V2v.SelfControl.FileTree.dll", "Syriren.V2v.SelfControl.FileViewer.dll",
+                                           "Syriren.V2v.SelfControl.Pub.dll", "Syriren.V2v.SelfControl.PageRoot.dll" })
+                Assert.Contains("GET /ClientBin/" + dll + " 200", output);
+            Assert.DoesNotContain(" 404", output);
+            Assert.DoesNotContain("MessageContent TextBlock Text=\"Error:", output);
         }
 
         [Fact]
