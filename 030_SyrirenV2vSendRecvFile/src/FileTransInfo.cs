@@ -66,6 +66,8 @@ namespace Syriren.V2v.SendRecvFile
                 {
                     _size = value;
                     this.toolTip += "\n大小: " + value;
+                    if (PropertyChanged != null)
+                        PropertyChanged(this, new PropertyChangedEventArgs("size"));
                 }
             }
         }

@@ -139,6 +139,7 @@ namespace Syriren.Tests.V2vModules
             Assert.Contains("[MessageBox] 接受文件: 10.8.0.4 向你发送文件 Public\\notes.txt, 是否要接收? -> Cancel", output);
             Assert.Contains("TextBlock Text=\"Public\\\\report.txt\"", output);
             Assert.Contains("ProgressBar Value=100", output);
+            Assert.Contains("TextBlock Text=\"64.00KB\"", output);
             Assert.DoesNotContain("TextBlock Text=\"Public\\\\notes.txt\"", output);
             string saved = Path.Combine(_service.Data, "drives", "C", "SyrirenDownload");
             Assert.Equal(File.ReadAllBytes(Path.Combine(_service.Data, "peers", "bob", "Public", "report.txt")), File.ReadAllBytes(Path.Combine(saved, "report.txt")));
