@@ -236,11 +236,53 @@ namespace Syriren.Domain.V2v2
         }
         #endregion
 
+        #region receiving
+        /// <summary>Whether files sent to this user are received without asking.</summary>
+        public uint GetRecvAuto(out bool on)
+        {
+            bool value = false;
+            uint ret = Call(GET_RECV_AUTO, null, br => PackParser.parse(br, ref value));
+            on = value;
+            return ret;
+        }
+
+        public uint SetRecvAuto(bool on)
+        {
+            return Call(SET_RECV_AUTO, bw => PackParser.pack(bw, on));
+        }
+
+        /// <summary>This user's receive password, which a peer sends a file with (send).</summary>
+        public uint SetRecvAutoPasswd(string passwd)
+        {
+            return Call(SET_RECV_AUTO_PASSWD, bw => PackParser.pack(bw, passwd));
+        }
+
+        /// <summary>Whether this user is told of a file received without asking.</summary>
+        public uint GetIsNotifyRecvAuto(out bool on)
+        {
+            bool value = false;
+            uint ret = Call(GET_NOTIFY_RECV_AUTO, null, br => PackParser.parse(br, ref value));
+            on = value;
+            return ret;
+        }
+
+        public uint SetIsNotifyRecvAuto(bool on)
+        {
+            return Call(SET_NOTIFY_RECV_AUTO, bw => PackParser.pack(bw, on));
+        }
+        #endregion
+
         #region ISend
         /// <summary>Offers a file of this machine to a peer, which takes it into its received files.</summary>
         public uint send(uint peerIp, string file)
         {
-            return Call(SEND, bw => { PackParser.pack(bw, peerIp); PackParser.pack(bw, file); });
+            return send(peerIp, file, "");
+        }
+
+        /// <summary>As send, with the peer's receive password; a wrong one is refused (0xFE000006).</summary>
+        public uint send(uint peerIp, string file, string recvPasswd)
+        {
+            return Call(SEND, bw => { PackParser.pack(bw, peerIp); PackParser.pack(bw, file); PackParser.pack(bw, recvPasswd ?? ""); });
         }
 
         /// <summary>Takes a file a peer offered (OnReceiveFile) into saveAsFile, or the default save path when empty.</summary>

@@ -30,10 +30,12 @@ namespace CoreService
         public List<string> Items = new List<string>();
     }
 
-    /// <summary>One member's shares; Inbox is where files sent to it land (relative to the data folder).</summary>
+    /// <summary>One member's shares; Inbox is where files sent to it land (relative to the data folder), when sent with
+    /// its receive password (RecvAutoPasswd); RecvAuto and NotifyRecvAuto are its auto-receive settings.</summary>
     public class V2vShares
     {
-        public string DownloadPasswd = "", UploadPasswd = "";
+        public string DownloadPasswd = "", UploadPasswd = "", RecvAutoPasswd = "";
+        public bool RecvAuto, NotifyRecvAuto;
         public string Inbox = "";
         public List<V2vFolder> Vfolders = new List<V2vFolder>();
     }
@@ -153,7 +155,7 @@ namespace CoreService
             WriteSample("peers/carol/Public/notes.txt", 3000);
             data.Shares["bob"] = new V2vShares
             {
-                DownloadPasswd = "bob-private", UploadPasswd = "bob-upload", Inbox = "peers/bob/Received",
+                DownloadPasswd = "bob-private", UploadPasswd = "bob-upload", RecvAutoPasswd = "bob-recv", Inbox = "peers/bob/Received",
                 Vfolders =
                 {
                     new V2vFolder { Name = "Public", IsPublic = true, Items = { "peers/bob/Public" } },
@@ -162,7 +164,7 @@ namespace CoreService
             };
             data.Shares["carol"] = new V2vShares
             {
-                DownloadPasswd = "carol-private", UploadPasswd = "carol-upload", Inbox = "peers/carol/Received",
+                DownloadPasswd = "carol-private", UploadPasswd = "carol-upload", RecvAutoPasswd = "carol-recv", Inbox = "peers/carol/Received",
                 Vfolders = { new V2vFolder { Name = "Public", IsPublic = true, Items = { "peers/carol/Public" } } },
             };
             data.NetResources.Add(new V2vNetResource { Remote = @"\\fileserver\docs" });

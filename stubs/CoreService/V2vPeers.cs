@@ -331,14 +331,15 @@ namespace CoreService
 
         // ---- files sent and offered ----
 
-        /// <summary>A file of this machine to a peer's received files.</summary>
+        /// <summary>A file of this machine to a peer's received files, sent with the peer's receive password.</summary>
         private uint Send(V2vClient c, BinaryReader br, BinaryWriter bw)
         {
             uint ip = U32(br);
-            string file = Str(br), peer;
+            string file = Str(br), passwd = Str(br), peer;
             V2vShares shares;
             lock (_lock) shares = PeerShares(c, ip, out peer);
             if (shares == null || ip == 0) return V2vCode.PEER_UNKNOWN;
+            if (passwd != shares.RecvAutoPasswd) return V2vCode.PASSWORD;
             string source = Store.Resolve(file);
             if (source == null || !File.Exists(source) && !Directory.Exists(source)) return V2vCode.FILE_NOT_EXISTED;
             string target = Path.Combine(HostPath(shares.Inbox), WindowsName(file));

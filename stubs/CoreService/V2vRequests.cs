@@ -68,6 +68,11 @@ namespace CoreService
                 },
                 [0x1030] = Send, [0x1031] = Accept, [0x1032] = Refuse,
                 [0x1033] = ResetAutoSendFile, [0x1034] = UploadFileData, [0x1035] = GetAutoSendPeers, [0x1036] = SetAutoSendPeers,
+                [0x1037] = (c, br, bw) => { lock (_lock) PackParser.pack(bw, SharesOf(c.Id).RecvAuto); return 0; },
+                [0x1038] = (c, br, bw) => { bool on = Bool(br); lock (_lock) { SharesOf(c.Id).RecvAuto = on; SaveData(); } return 0; },
+                [0x1039] = (c, br, bw) => { string passwd = Str(br); lock (_lock) { SharesOf(c.Id).RecvAutoPasswd = passwd; SaveData(); } return 0; },
+                [0x103A] = (c, br, bw) => { lock (_lock) PackParser.pack(bw, SharesOf(c.Id).NotifyRecvAuto); return 0; },
+                [0x103B] = (c, br, bw) => { bool on = Bool(br); lock (_lock) { SharesOf(c.Id).NotifyRecvAuto = on; SaveData(); } return 0; },
                 [0x103C] = (c, br, bw) => { PackProgress(bw, TransfersOf(c.Id)); return 0; },
                 [0x1042] = GetTaskState,
             };

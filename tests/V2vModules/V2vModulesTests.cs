@@ -46,7 +46,7 @@ namespace Syriren.Tests.V2vModules
             engine.ConnectAsync("127.0.0.1", (ushort)_service.Server.V2vPort);
             Assert.True(connected.Wait(10000));
             Assert.Equal(0u, engine.Auth(Syriren.Net.IPAddress.fromString("10.8.0.2"), "alice"));
-            Assert.Equal(0u, engine.send(Syriren.Net.IPAddress.fromString("10.8.0.3"), @"C:\" + name));
+            Assert.Equal(0u, engine.send(Syriren.Net.IPAddress.fromString("10.8.0.3"), @"C:\" + name, "bob-recv"));
             Dictionary<TRANS_SESSION_INDEX, COMPLETED_FILE_CONTENT[]> finished = null;
             for (int i = 0; i < 100 && (finished == null || finished.Count == 0); i++)
             {
@@ -120,6 +120,29 @@ namespace Syriren.Tests.V2vModules
             Assert.Contains("GET /ClientBin/Syriren.V2v.SendRecvFile.dll 200", output);
             Assert.Contains("tbTip TextBlock Text=\"发送成功\"", output);
             Assert.Equal(content, File.ReadAllBytes(Inbox("bob", "send.bin")));
+        }
+
+        [Fact]
+        public void SendRecvFile_AWrongReceivePasswordIsRefused()
+        {
+            Directory.CreateDirectory(Path.Combine(_service.Data, "drives", "C"));
+            File.WriteAllBytes(Path.Combine(_service.Data, "drives", "C", "send.bin"), new byte[1000]);
+            string output = HostProcess.Run(_host, true, "select menus#2 文件发送接收", "wait 3000", "type tbDest 10.8.0.3",
+                "type tbFile C:\\send.bin", "type tbPeerPd wrong", "click bSendFile", "wait 2000", "tree tbTip");
+            Assert.Contains("tbTip TextBlock Text=\"发送失败\"", output);
+            Assert.False(File.Exists(Inbox("bob", "send.bin")));
+        }
+
+        [Fact]
+        public void SendRecvFile_KeepsTheAutoReceiveSettingsAcrossARestart()
+        {
+            HostProcess.Run(_host, true, "select menus#2 文件发送接收", "wait 3000", "click bToggleOption", "type tbPasswd alice-recv",
+                "click bSetLocalPs", "wait 1000", "check cbAutoRecv", "wait 1000", "check cbAutoRecvNotify", "wait 1000");
+            CoreService.V2vShares alice = _service.Server.V2v.Data.Shares["alice"];
+            Assert.Equal("alice-recv", alice.RecvAutoPasswd);
+            string output = HostProcess.Run(_host, true, "select menus#2 文件发送接收", "wait 3000", "tree cbAutoRecv", "tree cbAutoRecvNotify");
+            Assert.Contains("cbAutoRecv CheckBox Content=\"自动接收\" IsChecked=True", output);
+            Assert.Contains("cbAutoRecvNotify CheckBox Content=\"自动接收时通知\" IsChecked=True", output);
         }
 
         [Fact]

@@ -6,9 +6,10 @@ namespace Syriren.Domain.V2v
 {
     /// <summary>
     /// The older static V2v API (029 SelfWrapper), joined onto the one V2v engine (V2v2.Self, see Link): each
-    /// call is the engine's request for it. Every call returns the engine's code (0 = success); a call made
-    /// before init has connected gives V2V_ERROR_CONNECTION_BROKEN, and one the engine holds no request for
-    /// gives V2V_ERROR_NOT_SUPPORT.
+    /// call is the engine's request for it (send carries the peer's receive password). Every call returns the
+    /// engine's code (0 = success); a call made before init has connected gives V2V_ERROR_CONNECTION_BROKEN, and
+    /// one the engine holds no request for (tracker IP, public/private share and browse, enumFolder, the service's
+    /// logon user) gives V2V_ERROR_NOT_SUPPORT.
     /// </summary>
     public static class Self
     {
@@ -56,11 +57,44 @@ namespace Syriren.Domain.V2v
 
         public static uint getTrackerIp(ref uint value) { return NOT_SUPPORT; }
         public static uint setTrackerIp(uint value) { return NOT_SUPPORT; }
-        public static uint getIsNotifyRecvAuto(ref bool value) { return NOT_SUPPORT; }
-        public static uint setIsNotifyRecvAuto(bool value) { return NOT_SUPPORT; }
-        public static uint getRecvAuto(ref bool value) { return NOT_SUPPORT; }
-        public static uint setRecvAuto(bool value) { return NOT_SUPPORT; }
-        public static uint setRecvAutoPasswd(string value) { return NOT_SUPPORT; }
+
+        public static uint getIsNotifyRecvAuto(ref bool value)
+        {
+            Syriren.Domain.V2v2.Self engine = Link.Engine;
+            if (engine == null) return BROKEN;
+            bool on;
+            uint ret = engine.GetIsNotifyRecvAuto(out on);
+            if (ret == ERROR.None) value = on;
+            return ret;
+        }
+
+        public static uint setIsNotifyRecvAuto(bool value)
+        {
+            Syriren.Domain.V2v2.Self engine = Link.Engine;
+            return engine == null ? BROKEN : engine.SetIsNotifyRecvAuto(value);
+        }
+
+        public static uint getRecvAuto(ref bool value)
+        {
+            Syriren.Domain.V2v2.Self engine = Link.Engine;
+            if (engine == null) return BROKEN;
+            bool on;
+            uint ret = engine.GetRecvAuto(out on);
+            if (ret == ERROR.None) value = on;
+            return ret;
+        }
+
+        public static uint setRecvAuto(bool value)
+        {
+            Syriren.Domain.V2v2.Self engine = Link.Engine;
+            return engine == null ? BROKEN : engine.SetRecvAuto(value);
+        }
+
+        public static uint setRecvAutoPasswd(string value)
+        {
+            Syriren.Domain.V2v2.Self engine = Link.Engine;
+            return engine == null ? BROKEN : engine.SetRecvAutoPasswd(value);
+        }
 
         /// <summary>The password of the private shares: the vfolders' download password.</summary>
         public static uint setPrivatePasswd(string value)
@@ -127,8 +161,8 @@ namespace Syriren.Domain.V2v
 
         public static uint send(SEND_FILE sendFile)
         {
-            ISend s = Link.Get<ISend>();
-            return s == null ? BROKEN : s.send(sendFile.destIp, sendFile.file);
+            Syriren.Domain.V2v2.Self engine = Link.Engine;
+            return engine == null ? BROKEN : engine.send(sendFile.destIp, sendFile.file, sendFile.destRecvPasswd);
         }
 
         /// <summary>Accepts (into the default save path) or refuses a file a peer offered (RECV_FILE.isAllow).</summary>
