@@ -47,9 +47,12 @@ namespace Syriren.Tests.Desktop
                                            "Syriren.Options.Lang.resources.dll", "Syriren.Options.dll" })
                 Assert.Contains("GET /ClientBin/" + dll + " 200", output);
             Assert.Contains("- PortMap", output);
-            // SelfControl's assemblies are not built: the program's own load-error pop names the first one
-            Assert.Contains("GET /ClientBin/Syriren.V2v.SelfControl.FileTree.dll 404", output);
-            Assert.Contains("MessageContent TextBlock Text=\"Error:Syriren.V2v.SelfControl.FileTree.dll\"", output);
+            // every assembly of SelfControl's list is served, so no load-error pop shows
+            foreach (string dll in new[] { "Syriren.V2v.SelfControl.FileTree.dll", "Syriren.V2v.SelfControl.FileViewer.dll",
+                                           "Syriren.V2v.SelfControl.Pub.dll", "Syriren.V2v.SelfControl.PageRoot.dll" })
+                Assert.Contains("GET /ClientBin/" + dll + " 200", output);
+            Assert.DoesNotContain(" 404", output);
+            Assert.DoesNotContain("MessageContent TextBlock Text=\"Error:", output);
         }
 
         [Fact]
@@ -57,8 +60,8 @@ namespace Syriren.Tests.Desktop
         {
             string output = HostProcess.Run(HostProcess.NewData(), true,
                 "tree TopMenuContainer", "select menus#2 端口映射", "wait 3000", "tree taskList",
-                "click taskList/StackPanel", "tree Syriren.Options.PortMap",
-                "click taskList/StackPanel", "tree Syriren.Options.PortMap",
+                "click taskList/StackPanel#2", "tree Syriren.Options.PortMap",
+                "click taskList/StackPanel#2", "tree Syriren.Options.PortMap",
                 "click TaskManager/Button", "tree Syriren.Options.PortMap");
             Assert.Contains("menuName TextBlock Text=\"工具\"", output);
             Assert.Contains("- TextBlock Text=\"Syriren.Options.PortMap\"", output);

@@ -35,11 +35,11 @@ namespace Syriren.Tests.Desktop
         /// <summary>Starts the desktop (debug: desktop mode), runs the commands, quits, and returns what the host printed.</summary>
         internal static string Run(string data, bool debug, params string[] commands)
         {
-            return RunWith(data, debug ? new[] { "--init", "debug=true" } : new string[0], commands);
+            return RunWith(data, debug, new string[0], commands);
         }
 
-        /// <summary>Starts the host with these options (e.g. --app, --query), runs the commands, quits, and returns what it printed.</summary>
-        internal static string RunWith(string data, string[] options, params string[] commands)
+        /// <summary>The same, with more options for the host (e.g. --service-data).</summary>
+        internal static string RunWith(string data, bool debug, string[] hostArgs, params string[] commands)
         {
             string repo = Repo();
             ProcessStartInfo psi = new ProcessStartInfo("dotnet")
@@ -49,7 +49,8 @@ namespace Syriren.Tests.Desktop
             foreach (string a in new[] { Path.Combine(repo, "stubs", "SilverlightHost", "bin", Configuration, "net10.0", "SilverlightHost.dll"),
                                          "--clientbin", Path.Combine(repo, "ClientBin"), "--port", "0", "--data", data })
                 psi.ArgumentList.Add(a);
-            foreach (string o in options) psi.ArgumentList.Add(o);
+            if (debug) { psi.ArgumentList.Add("--init"); psi.ArgumentList.Add("debug=true"); }
+            foreach (string a in hostArgs) psi.ArgumentList.Add(a);
             psi.Environment.Remove("SYRIREN_ISOSTORE");
             using (Process p = Process.Start(psi))
             {

@@ -99,6 +99,7 @@ namespace System.Windows.Controls
         {
             get
             {
+                if (TemplateRoot != null) yield return TemplateRoot;
                 foreach (object item in _items.Items.ToArray())
                 {
                     DependencyObject c;
@@ -187,6 +188,8 @@ namespace System.Windows.Controls
     {
         public static readonly DependencyProperty IsSelectedProperty = DependencyProperty.Register("IsSelected", typeof(bool), typeof(ListBoxItem), new PropertyMetadata(false, OnIsSelectedChanged));
         public bool IsSelected { get { return (bool)GetValue(IsSelectedProperty); } set { SetValue(IsSelectedProperty, value); } }
+        /// <summary>A click on the item (or on its content) selects it.</summary>
+        protected override void OnMouseLeftButtonDown(Input.MouseButtonEventArgs e) { IsSelected = true; }
         private static void OnIsSelectedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ListBoxItem li = (ListBoxItem)d;
