@@ -11,7 +11,6 @@ using System.Windows.Input;
 using SilverlightHost;
 using Syriren.Controls;
 using Syriren.FileSystem;
-using Syriren.Manage.Login;
 using Syriren.Tests.Desktop;
 using Syriren.Tests.Pub;
 using Syriren.V2v.FileTask;

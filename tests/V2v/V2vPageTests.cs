@@ -42,7 +42,7 @@ namespace Syriren.Tests.V2v
         {
             string query = "port=" + _service.Port + "&http=" + _service.Server.HttpPort;
             string[] options = debug ? new[] { "--query", query, "--init", "debug=true" } : new[] { "--query", query };
-            return HostProcess.RunWith(HostProcess.NewData(), options, commands.SelectMany(c => c).ToArray());
+            return HostProcess.RunWith(HostProcess.NewData(), false, options, commands.SelectMany(c => c).ToArray());
         }
 
         [Fact]
