@@ -40,9 +40,14 @@ namespace Syriren.Tests.V2v
 
         private string Run(bool debug, params string[][] commands)
         {
+            return RunIn(HostProcess.NewData(), debug, commands);
+        }
+
+        private string RunIn(string data, bool debug, params string[][] commands)
+        {
             string query = "port=" + _service.Port + "&http=" + _service.Server.HttpPort;
             string[] options = debug ? new[] { "--query", query, "--init", "debug=true" } : new[] { "--query", query };
-            return HostProcess.RunWith(HostProcess.NewData(), false, options, commands.SelectMany(c => c).ToArray());
+            return HostProcess.RunWith(data, false, options, commands.SelectMany(c => c).ToArray());
         }
 
         [Fact]
@@ -53,6 +58,42 @@ namespace Syriren.Tests.V2v
             Assert.Contains("tbAlias TextBlock Text=\"Alice\"", output);
             Assert.Contains("lstMenu ListBox", output);
             Assert.Contains("- ListBoxItem Content=\"bob\"", output);
+        }
+
+        [Fact]
+        public void SelfControl_AGroupWithoutTheV2vRightGetsTheWarningAndADisabledPage()
+        {
+            CoreService.Group group = _service.Server.Store.Data.Groups.Single(g => g.Uin == 100);
+            uint privilege = group.Privilege;
+            group.Privilege &= ~0x80u; // V2VABLE
+            string output;
+            try { output = Run(false, SignIn, new[] { "tree" }); }
+            finally { group.Privilege = privilege; }
+            Assert.Contains("Text=\"Your group has no right to use file transfer\"", output);
+            Assert.Contains("cclV2vContent ContentControl IsEnabled=False", output);
+        }
+
+        [Fact]
+        public void Logout_AsksUnlessToldNotToAndSignsOut()
+        {
+            string data = HostProcess.NewData();
+            string[] logout = { "click expLogOut", "click hybLogout", "wait 1000", "tree WinLogOutConfirm" };
+            string first = RunIn(data, false, SignIn, logout, new[] { "check cbDoNotConfirm", "click WinLogOutConfirm/btnOk", "wait 1500", "tree" });
+            Assert.Contains("cbDoNotConfirm CheckBox", first);
+            Assert.Contains("Text=\"Signing out...\"", first);
+            Assert.Contains("- Page IsEnabled=False", first);
+
+            string second = RunIn(data, false, SignIn, logout, new[] { "wait 1500", "tree" });
+            Assert.Contains("error: no element named WinLogOutConfirm", second);
+            Assert.Contains("- Page IsEnabled=False", second);
+        }
+
+        [Fact]
+        public void AccessPeerEntry_OpensTheSharingPageInAWindow()
+        {
+            string output = Run(true, SignIn, new[] { "select menus#2 文件共享下载", "wait 3000", "tree Syriren.V2v.AccessPeer.Page" });
+            Assert.Contains("Syriren.V2v.AccessPeer.Page Pop", output);
+            Assert.Contains("- ListBoxItem Content=\"carol\"", output.Substring(output.IndexOf("Syriren.V2v.AccessPeer.Page Pop")));
         }
 
         [Fact]
@@ -89,6 +130,52 @@ namespace Syriren.Tests.V2v
             Assert.True(File.Exists(Path.Combine(saved, "report.txt")));
             Assert.Contains("btnRename Button Content=\"Rename\" Visibility=Collapsed", output);
             Assert.Equal(64 * 1024, new FileInfo(Path.Combine(local, "report.txt")).Length);
+        }
+
+        [Fact]
+        public void Transfers_PauseResumeAndStopAndTheHistoryDeletesAFinishedOne()
+        {
+            string saved = Path.Combine(Drive, "SyrirenDownload");
+            foreach (string f in new[] { "movie.avi", "report.txt" }) if (File.Exists(Path.Combine(saved, f))) File.Delete(Path.Combine(saved, f));
+            int delay = CoreService.V2vServer.ChunkDelayMs;
+            CoreService.V2vServer.ChunkDelayMs = 150; // movie.avi (1 MB) takes about 5 s
+            string output;
+            try
+            {
+                output = Run(false, SignIn, BobsPublicFolder, new[]
+                {
+                    "check cbFile#3", "click btnDownload", "wait 1500", "click btnOk", "wait 1500", "check cbFile#3 false",
+                    "check cbFile#2", "click btnDownload", "wait 1500", "click btnOk", "wait 500", "click btnTransfers",
+                    "click lbRecvFilelist/Image#3", "wait 1000", "tree lbRecvFilelist", "wait 1000", "tree lbRecvFilelist",
+                    "click lbRecvFilelist/Image#3", "wait 1000", "tree lbRecvFilelist", "click lbRecvFilelist/Image#4", "wait 2000", "tree lbRecvFilelist",
+                    "click btnHistory", "wait 1000", "tree dgHistory", "select dgHistory 0", "key dgHistory Delete", "wait 500", "tree dgHistory",
+                });
+            }
+            finally { CoreService.V2vServer.ChunkDelayMs = delay; }
+            string[] lists = output.Split(new[] { "lbRecvFilelist ListBox" }, StringSplitOptions.None).Skip(1).ToArray();
+            string Progress(string list) { return list.Split('\n').Last(l => l.Contains("TextBlock Text=\"") && l.Contains("%")).Trim(); }
+            // paused: the movie's progress stays; resumed: it goes on; stopped: it leaves the list, the report stays
+            Assert.Equal(Progress(lists[0]), Progress(lists[1]));
+            Assert.NotEqual(Progress(lists[1]), Progress(lists[2]));
+            Assert.Contains("Items=1", lists[3].Split('\n')[0]);
+            Assert.Contains("HyperlinkButton Content=\"report.txt\"", lists[3]);
+            string[] history = output.Split(new[] { "dgHistory DataGrid" }, StringSplitOptions.None).Skip(1)
+                .Select(h => string.Join("|", h.Split('\n').Skip(1).TakeWhile(l => l.StartsWith("  [")))).ToArray();
+            Assert.Contains("Name=\"report.txt\"", history[0]);
+            Assert.Equal(history[0].Split('|').Length - 1, history[1].Split('|').Length);
+        }
+
+        [Fact]
+        public void Share_AddsAPublicReadOnlyShareFolderThatTheListShows()
+        {
+            string name = "Docs" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            string output = Run(false, SignIn, new[]
+            {
+                "click btnShares", "wait 1000", "click btnAddShare", "wait 1000", "type txtName " + name, "check rbPublicReadOnly",
+                "click WinAddVFolder/btnOk", "wait 1500", "tree WinAddShare", "click WinAddShare/btnCancel", "wait 1500", "tree lbShares",
+            });
+            Assert.Contains("- WinAddShare", output);
+            Assert.Contains("ListBoxItem Content=\"" + name + " (Public)\"", output);
         }
 
         [Fact]
