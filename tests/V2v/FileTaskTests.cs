@@ -69,8 +69,13 @@ namespace Syriren.Tests.V2v
                 StandInHost.Run(() =>
                 {
                     MessageBox.Handler = (text, caption, button) => { lock (Messages) Messages.Add(text); return MessageBoxResult.OK; };
-                    // a new start: no engine of an earlier one
+                    // a new start: no engine, user or sign-in of an earlier one in this process
                     SyrirenProxy.V2v.Engine = null;
+                    User.Clear();
+                    Syriren.Manage.MemberList.MemberTree.Clear();
+                    // (014's class Syriren.Manage.Login hides the namespace of LoginPage here)
+                    object login = System.Type.GetType("Syriren.Manage.Login.LoginPage, Syriren.Manage.Login").GetProperty("Current").GetValue(null);
+                    if (login != null) login.GetType().GetMethod("Clear").Invoke(login, null);
                 });
                 // the desktop loads the V2v page, which signs alice in; its menu opens the task page
                 foreach (string c in new[] { "SL.Call SelfControl", "wait 3000", "type tbID alice", "type pbPasswd alice123", "click btLogin" }) Host.Command(c);
