@@ -55,6 +55,8 @@ namespace Syriren.Tests.V2v
             {
                 // the event log is read from the service's HTTP port that 012 names (19293); the V2v port (which the
                 // engine wants in 4502-4532) from the top of the range, the core port from its bottom
+                // (another test's service may hold 19293 for a while: wait for it)
+                for (int i = 0; i < 300 && !IsFree(19293); i++) System.Threading.Thread.Sleep(100);
                 int http = IsFree(19293) ? 19293 : FreePort(), gw = 4532;
                 while (!IsFree(gw)) gw--;
                 for (int port = 4502; ; port++)
