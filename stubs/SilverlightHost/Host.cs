@@ -23,22 +23,25 @@ namespace SilverlightHost
         public string App = "Syriren:Syriren.App";
         public Dictionary<string, string> InitParams = new Dictionary<string, string>();
         public string DataFolder = "host-data";
+        /// <summary>The service stand-in's data folder, whose accounts the page's SyrirenLogin and account functions use.</summary>
+        public string ServiceData = "coreservice-data";
         public string Lang;
-        /// <summary>The query of the page's address, e.g. "?port=4510" (the core port the sign-in connects to).</summary>
-        public string Query = "";
+        /// <summary>The page address's query (without "?"), e.g. port=4510 for the core port the sign-in reads.</summary>
+        public string Query;
         /// <summary>Print each HTTP request served.</summary>
         public bool LogHttp = true;
 
         public const string Usage =
             "SilverlightHost [--clientbin <folder>] [--port <n>|0] [--app <Assembly>:<Type>] [--init k=v,k2=v2]\n" +
-            "                [--data <folder>] [--lang CN|EN] [--query <k=v&k2=v2>]\n" +
+            "                [--data <folder>] [--lang CN|EN] [--service-data <folder>] [--query k=v&k2=v2]\n" +
             "  --clientbin  the XAP folder to serve (default: ClientBin here or in a parent folder)\n" +
             "  --port       HTTP port on 127.0.0.1 (default 8080; 0 = any free port)\n" +
             "  --app        the Application class (default Syriren:Syriren.App, from Syriren.dll in ClientBin)\n" +
             "  --init       the plug-in's init parameters, e.g. debug=true\n" +
             "  --data       the page's data folder (page.json, isolated storage; default ./host-data)\n" +
             "  --lang       defines the page's LANG variable (otherwise it is undefined)\n" +
-            "  --query      the query of the page's address, e.g. port=4510 (the core port the sign-in uses)\n" +
+            "  --service-data  the service stand-in's data folder (its --data; default ./coreservice-data): the page's accounts\n" +
+            "  --query      the query of the page's address, e.g. port=4510 (the core port the sign-in reads)\n" +
             "  --quiet-http do not print the HTTP requests served";
 
         public static HostOptions Parse(string[] args)
@@ -59,7 +62,8 @@ namespace SilverlightHost
                     case "--app": o.App = next(); break;
                     case "--data": o.DataFolder = next(); break;
                     case "--lang": o.Lang = next(); break;
-                    case "--query": o.Query = "?" + next().TrimStart('?'); break;
+                    case "--service-data": o.ServiceData = next(); break;
+                    case "--query": o.Query = next(); break;
                     case "--quiet-http": o.LogHttp = false; break;
                     case "--help": case "-h": throw new ArgumentException("usage:");
                     case "--init":
@@ -94,12 +98,14 @@ namespace SilverlightHost
         private bool _isoStoreSet;
         private Action<Exception> _unhandled;
         private readonly UserActions _user;
+        private readonly Dialogs _dialogs;
 
         public Host(HostOptions options, TextWriter output)
         {
             _options = options ?? new HostOptions();
             _out = output;
             _user = new UserActions(this);
+            _dialogs = new Dialogs(this);
         }
 
         public string ClientBin { get; private set; }
@@ -159,7 +165,8 @@ namespace SilverlightHost
             string[] app = _options.App.Split(':');
             if (app.Length != 2) throw new ArgumentException("--app wants <Assembly>:<Type>, not " + _options.App);
             XapUri = new Uri(_web.BaseUri, "ClientBin/" + app[0] + ".xap");
-            _page = new PageScript(this, DataFolder, new Uri(_web.BaseUri, "index.html" + _options.Query), _options.Lang);
+            _page = new PageScript(this, DataFolder, new Uri(_web.BaseUri, "index.html" + (string.IsNullOrEmpty(_options.Query) ? "" : "?" + _options.Query)), _options.Lang);
+            _page.ServiceDataFolder = Path.GetFullPath(_options.ServiceData);
 
             lock (_resolveSync)
             {
@@ -369,13 +376,15 @@ namespace SilverlightHost
             "commands (a user acting on the page):\n" +
             "  <Object>.<Member> [args]   page script calls a scriptable member, e.g. SL.Call PortMap \"\"  /  SL.Call Language CN\n" +
             "  tree [name]                the visual tree (root visual and open popups): name, type, shown values\n" +
-            "  click <name>               click an element (buttons: Click; others: mouse down/up); dblclick <name>\n" +
-            "  type <name> <text>         focus a text box and type text (replaces its text)\n" +
+            "  click <name>               click an element (buttons: Click; others: focus a control, mouse down/up); dblclick <name>\n" +
+            "  type <name> <text>         focus a text box and type text (replaces its text); a slider: drag it to that value\n" +
             "  select <name> <index|text> select an item of a list/combo/tab control\n" +
             "  check <name> [true|false]  check or uncheck a check box / radio button\n" +
             "  key <name> <Key>           press and release a key (Enter, Delete, Escape, ..) on an element\n" +
             "  close <name>               close a window, pop or popup by name\n" +
             "  wait <ms>                  let timers run for a while\n" +
+            "  answer ok|cancel           the answer to the next message box (else OK)\n" +
+            "  pick <path>                the file the next file picker chooses (else Cancel)\n" +
             "  page                       the page's state (address, LANG, cookies, page-script calls)\n" +
             "  reload                     reload the page (the plug-in restarts)\n" +
             "  quit\n" +
@@ -424,6 +433,8 @@ namespace SilverlightHost
                 case "check": Need(a1, "check <name> [true|false]"); _user.Check(a1, rest == null || rest.ToLowerInvariant() != "false"); break;
                 case "key": Need(a1, "key <name> <Key>"); Need(rest, "key <name> <Key>"); _user.Press(a1, rest); break;
                 case "close": Need(a1, "close <name>"); _user.Close(a1); break;
+                case "answer": _dialogs.AddAnswer(a1); return;
+                case "pick": Need(a1, "pick <path>"); _dialogs.AddPick(rest == null ? a1 : a1 + " " + rest); return;
                 case "wait":
                     {
                         int ms = a1 == null ? 500 : int.Parse(a1, CultureInfo.InvariantCulture);

@@ -8,7 +8,6 @@ using System.Windows.Input;
 using SilverlightHost;
 using Syriren.Controls;
 using Syriren.Controls.DataBuilder;
-using Syriren.Manage.Login;
 using Syriren.Manage.MemberList;
 using Syriren.Tests.Desktop;
 using Xunit;
@@ -28,7 +27,9 @@ namespace Syriren.Tests.Manage
             {
                 User.Clear();
                 MemberTree.Clear();
-                LoginPage.Current.Clear();
+                // (014's class Syriren.Manage.Login hides the namespace of LoginPage here)
+                object login = ((FrameworkElement)Application.Current.RootVisual).FindName("pgLogin");
+                login.GetType().GetMethod("Clear").Invoke(login, null);
                 Grid root = (Grid)((FrameworkElement)Application.Current.RootVisual).FindName("LayoutRoot");
                 root.Children.Clear();
                 root.Children.Add(create());

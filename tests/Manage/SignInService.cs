@@ -34,7 +34,7 @@ namespace Syriren.Tests.Manage
         /// <summary>016's App in a host process of its own: runs the commands and returns what the host printed.</summary>
         public string Host(string data, params string[] commands)
         {
-            return HostProcess.RunWith(data, new[] { "--app", App, "--query", "port=" + Server.TcpPort }, commands);
+            return HostProcess.RunWith(data, false, new[] { "--app", App, "--query", "port=" + Server.TcpPort }, commands);
         }
 
         public void Dispose()

@@ -11,8 +11,6 @@ using System.Windows.Input;
 using SilverlightHost;
 using Syriren.Controls;
 using Syriren.FileSystem;
-using Syriren.Manage.Login;
-using Syriren.Manage.MemberList;
 using Syriren.Tests.Desktop;
 using Syriren.Tests.Pub;
 using Syriren.V2v.FileTask;
@@ -22,57 +20,88 @@ using Xunit;
 namespace Syriren.Tests.V2v
 {
     /// <summary>
-    /// 026's task module as its TestPage shows it (in 016's App, which the host stand-in starts): alice signs in, the
+    /// 026's task module as the V2v page opens it from its menu, in the desktop that the host stand-in starts (SL.Call
+    /// SelfControl): alice signs in, the
     /// V2v engine connects, and the user works the task page against a service stand-in of the test's own.
     /// </summary>
     [Collection("SilverlightStandIn")]
-    public class FileTaskTests : IDisposable
+    public class FileTaskTests : IClassFixture<FileTaskTests.Session>
     {
-        private readonly CoreService.Server _server = new CoreService.Server();
-        private readonly string _data = Path.Combine(Path.GetTempPath(), "filetask-test-" + Guid.NewGuid().ToString("N"));
+        private readonly CoreService.Server _server;
+        private readonly string _data;
         private readonly Host _host;
         private readonly Syriren.V2v.FileTask.Page _page;
-        private readonly List<string> _messages = new List<string>();
+        private readonly List<string> _messages;
 
-        public FileTaskTests()
+        public FileTaskTests(Session session)
         {
-            // the event log is read from the service's HTTP port that 012 names (19293); the V2v port (which the
-            // engine wants in 4502-4532) from the top of the range, the core port from its bottom
-            int http = IsFree(19293) ? 19293 : FreePort(), gw = 4532;
-            while (!IsFree(gw)) gw--;
-            for (int port = 4502; ; port++)
-            {
-                try { _server.Start(_data, port, http, gw); break; }
-                catch (Exception) when (port < gw - 1) { }
-            }
-            _host = new Host(HostOptions.Parse(new[] { "--clientbin", Path.Combine(HostProcess.Repo(), "ClientBin"), "--port", "0",
-                "--data", HostProcess.NewData(), "--app", "Syriren.Manage.MemberList:Syriren.Manage.MemberList.App",
-                "--query", "port=" + _server.TcpPort + "&http=" + _server.HttpPort }), null);
-            _host.Start();
-            StandInHost.Run(() =>
-            {
-                MessageBox.Handler = (text, caption, button) => { lock (_messages) _messages.Add(text); return MessageBoxResult.OK; };
-                User.Clear();
-                MemberTree.Clear();
-                LoginPage.Current.Clear();
-                Grid root = (Grid)((FrameworkElement)Application.Current.RootVisual).FindName("LayoutRoot");
-                root.Children.Clear();
-                root.Children.Add(new Syriren.V2v.FileTask.TestPage());
-            });
-            // the V2v engine the pages use is connected once the user's V2v data is ready, as the V2v page does
-            StandInHost.Run(() => User.Current.V2vInfoReady += (s, e) => Tools.EnsureHasV2vEngine(() => { }));
-            foreach (string c in new[] { "wait 3000", "type tbID alice", "type pbPasswd alice123", "click btLogin" }) _host.Command(c);
-            bool shown = PubApp.WaitFor(() => Syriren.V2v.FileTask.Page.Current != null && SyrirenProxy.V2v.Engine != null, 15000);
-            Assert.True(shown, "the task page did not show");
-            _page = StandInHost.Run(() => Syriren.V2v.FileTask.Page.Current);
+            _server = session.Server;
+            _data = session.Data;
+            _host = session.Host;
+            _page = session.Page;
+            _messages = session.Messages;
         }
 
-        public void Dispose()
+        /// <summary>One desktop for the jobs (the program keeps static state over a reload in one process).</summary>
+        public sealed class Session : IDisposable
         {
-            StandInHost.Run(() => MessageBox.Handler = null);
-            _host.Stop();
-            _server.Stop();
-            try { Directory.Delete(_data, true); } catch (IOException) { }
+            public readonly CoreService.Server Server = new CoreService.Server();
+            public readonly string Data = Path.Combine(Path.GetTempPath(), "filetask-test-" + Guid.NewGuid().ToString("N"));
+            public readonly Host Host;
+            public readonly Syriren.V2v.FileTask.Page Page;
+            public readonly List<string> Messages = new List<string>();
+
+            public Session()
+            {
+                // the event log is read from the service's HTTP port that 012 names (19293); the V2v port (which the
+                // engine wants in 4502-4532) from the top of the range, the core port from its bottom
+                // (another test's service may hold 19293 for a while: wait for it)
+                for (int i = 0; i < 300 && !IsFree(19293); i++) System.Threading.Thread.Sleep(100);
+                int http = IsFree(19293) ? 19293 : FreePort(), gw = 4532;
+                while (!IsFree(gw)) gw--;
+                for (int port = 4502; ; port++)
+                {
+                    try { Server.Start(Data, port, http, gw); break; }
+                    catch (Exception) when (port < gw - 1) { }
+                }
+                Host = new Host(HostOptions.Parse(new[] { "--clientbin", Path.Combine(HostProcess.Repo(), "ClientBin"), "--port", "0",
+                    "--data", HostProcess.NewData(), "--query", "port=" + Server.TcpPort + "&http=" + Server.HttpPort }), null);
+                Host.Start();
+                Syriren.V2v.FileTask.Page old = StandInHost.Run(() => Syriren.V2v.FileTask.Page.Current);
+                StandInHost.Run(() =>
+                {
+                    MessageBox.Handler = (text, caption, button) => { lock (Messages) Messages.Add(text); return MessageBoxResult.OK; };
+                    // a new start: no engine, user or sign-in of an earlier one in this process
+                    SyrirenProxy.V2v.Engine = null;
+                    User.Clear();
+                    Syriren.Manage.MemberList.MemberTree.Clear();
+                    // (014's class Syriren.Manage.Login hides the namespace of LoginPage here)
+                    object login = System.Type.GetType("Syriren.Manage.Login.LoginPage, Syriren.Manage.Login").GetProperty("Current").GetValue(null);
+                    if (login != null) login.GetType().GetMethod("Clear").Invoke(login, null);
+                });
+                // the desktop loads the V2v page, which signs alice in; its menu opens the task page
+                foreach (string c in new[] { "SL.Call SelfControl", "wait 3000", "type tbID alice", "type pbPasswd alice123", "click btLogin" }) Host.Command(c);
+                Assert.True(PubApp.WaitFor(() => SyrirenProxy.V2v.Engine != null && Find<FrameworkElement>(e => "V2vTaskHome".Equals(e.Tag)) != null, 15000), "the V2v page did not show");
+                Menu("V2vTaskHome");
+                Assert.True(PubApp.WaitFor(() => Syriren.V2v.FileTask.Page.Current != old, 5000), "the task page did not show");
+                Page = StandInHost.Run(() => Syriren.V2v.FileTask.Page.Current);
+            }
+
+            public void Dispose()
+            {
+                StandInHost.Run(() => MessageBox.Handler = null);
+                Host.Stop();
+                Server.Stop();
+                try { Directory.Delete(Data, true); } catch (IOException) { }
+            }
+        }
+
+        /// <summary>A click on the V2v page's menu item (or a home page's item) with this command.</summary>
+        private static void Menu(string command)
+        {
+            FrameworkElement item = null;
+            Assert.True(PubApp.WaitFor(() => (item = Find<FrameworkElement>(e => command.Equals(e.Tag))) != null, 5000), "no item " + command);
+            StandInHost.MouseUp(item, new Point());
         }
 
         private static bool IsFree(int port)
@@ -141,6 +170,7 @@ namespace Syriren.Tests.V2v
 
         private SendPage OpenTasks()
         {
+            Menu("V2vTaskHome");
             Click(_page, "hybTaskView");
             Assert.True(PubApp.WaitFor(() => Find<SendPage>() != null, 5000));
             return Find<SendPage>();
@@ -156,6 +186,9 @@ namespace Syriren.Tests.V2v
             {
                 Assert.True(PubApp.WaitFor(() => TreeItem(dlg, path) != null, 10000), "the tree does not show " + path);
                 StandInHost.MouseDown(StandInHost.Run(() => TreeItem(dlg, path)), new Point(), 1);
+                // a drive that does not open at the first click is clicked again, as a user would
+                if (path == "C:" && !PubApp.WaitFor(() => TreeItem(dlg, folder) != null, 3000))
+                    StandInHost.MouseDown(StandInHost.Run(() => TreeItem(dlg, path)), new Point(), 1);
             }
             Assert.True(PubApp.WaitFor(() => ((ListBox)((FrameworkElement)((Border)dlg.FindName("bdViewer")).Child).FindName("lbFile")).Items
                 .Cast<ListBoxItem>().Any(i => ((FileNode)i.Content).Info.Path.StartsWith(folder + "\\")), 10000), "the viewer does not show " + folder);
@@ -248,13 +281,15 @@ namespace Syriren.Tests.V2v
             Assert.Equal(ProgressString.Finished, StandInHost.Run(() => task.Progress));
             foreach (string peer in new[] { "bob", "carol" })
                 Assert.Equal("second " + folder.Substring(3), File.ReadAllText(Path.Combine(_data, "peers", peer, "Received", "b.txt")));
-            Click(_page, "hybTaskHistory");
+            Menu("LogHome");
+            Menu("V2vTaskHistory");
             ReceivePage history = Find<ReceivePage>();
             string[] names = StandInHost.Run(() => ((IEnumerable<Syriren.V2v.AccessPeer.HistoryInfo>)((Syriren.V2v.AccessPeer.History)history.FindName("hisTask")).ItemsSource)
                 .Where(h => h.Path.StartsWith(folder)).Select(h => h.Name + ">" + h.PeerIp).OrderBy(n => n).ToArray());
             Assert.Equal(new[] { "a.txt>Bob", "a.txt>Carol", "b.txt>Bob", "b.txt>Carol" }, names);
 
             // edit its name
+            Menu("V2vTaskHome");
             Click(_page, "hybTaskView");
             Select(task);
             Click(send, "imgEditTask");
@@ -289,6 +324,140 @@ namespace Syriren.Tests.V2v
             Click(send, "imageDel");
             Assert.Null(TaskNamed(send, "slow"));
             Assert.DoesNotContain("slow", EngineTaskNames());
+        }
+
+        [Fact]
+        public void NewTask_WithoutFiles_Peers_OrName_IsRefusedWithTheCodesMessage_AndOnePeerIsPicked()
+        {
+            string folder = Folder("refused-" + Guid.NewGuid().ToString("N").Substring(0, 6));
+            SendPage send = OpenTasks();
+            int before = EngineTaskNames().Length;
+            Click(send, "imgNewTask");
+            AddTask add = Find<AddTask>();
+            AddFiles(add, folder);
+            Click(add, "btnAddTask");
+            Assert.True(Shown(string.Format(Strings.addTaskTip3, "a.txt")), "no message for a file without peers");
+            PickPeers(add, "carol");
+            Assert.Equal(new[] { "carol" }, Peers(add));
+            Click(add, "btnAddTask");
+            Assert.True(Shown(Strings.addTaskTip4), "no message for an empty name");
+            _host.Command("type txtName no files");
+            MouseDown(add, "imgClearFile");
+            Click(add, "btnAddTask");
+            Assert.True(Shown(Strings.addTaskTip2), "no message for a task without files");
+            Assert.Equal(before, EngineTaskNames().Length);
+        }
+
+        [Fact]
+        public void V2vLog_ListsTheServicesEvents_NewestFirst()
+        {
+            Assert.Equal(19293, _server.HttpPort);
+            Menu("LogHome");
+            Menu("V2vTaskLog");
+            CoreEngineEvent log = Find<CoreEngineEvent>();
+            DataGrid grid = Named<DataGrid>(log, "dgEvent");
+            Assert.True(PubApp.WaitFor(() => grid.ItemsSource != null && grid.ItemsSource.Cast<object>().Any(), 10000), "no events listed");
+            string[] records = File.ReadAllText(_server.Store.PathOf(CoreService.Store.EventLog)).Replace("\r\n", "")
+                .Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] times = StandInHost.Run(() => grid.ItemsSource.Cast<CoreEngineEvent.Event>().Select(e => e.Time).ToArray());
+            Assert.True(times.Length >= 2 && times.Length <= records.Length);
+            Assert.Equal(records.Last().Split('\t')[0], times[0]);
+            string[] texts = StandInHost.Run(() => grid.ItemsSource.Cast<CoreEngineEvent.Event>().Select(e => e.Description).ToArray());
+            Assert.Contains(texts, t => t.Contains("alice"));
+        }
+
+        private static void Type(FrameworkElement scope, string name, string text)
+        {
+            StandInHost.Run(() =>
+            {
+                object e = scope.FindName(name);
+                if (e is PasswordBox) ((PasswordBox)e).Password = text;
+                else ((TextBox)e).Text = text;
+            });
+        }
+
+        private MapDriveSetting OpenDriveMapping()
+        {
+            MapDriveSetting old = Find<MapDriveSetting>();
+            Menu("ConfigHome");
+            Menu("DriveMapping");
+            MapDriveSetting m = null;
+            Assert.True(PubApp.WaitFor(() => (m = Find<MapDriveSetting>()) != null && m != old, 5000), "no drive mapping page");
+            return m;
+        }
+
+        private static TreeViewItem Resource(MapDriveSetting map, string name)
+        {
+            TreeViewItem found = null;
+            PubApp.WaitFor(() => (found = ResourceItem(map, name)) != null, 10000);
+            Assert.NotNull(found);
+            return found;
+        }
+
+        private static TreeViewItem ResourceItem(MapDriveSetting map, string name)
+        {
+            TreeView tree = (TreeView)((SyrirenFileTree)((Border)map.FindName("bFileSystem")).Child).Content;
+            return tree.Items.OfType<TreeViewItem>().SelectMany(r => new[] { r }.Concat(r.Items.OfType<TreeViewItem>()))
+                .FirstOrDefault(i => i.Header is FileNode && ((FileNode)i.Header).Name == name);
+        }
+
+        /// <summary>Connects a resource and maps it to a drive in WinConnectResource, as the Connect link opens it.</summary>
+        private void Connect(MapDriveSetting map, string remote, string drive, string user, string password)
+        {
+            Click(map, "bConnectResource");
+            WinConnectResource win = Find<WinConnectResource>();
+            Type(win, "tbResourceName", remote);
+            Type(win, "tbDriveName", drive);
+            Type(win, "tbUserName", user);
+            Type(win, "tbPasswd", password);
+            Click(win, "bConnect");
+        }
+
+        private string[] Mapped()
+        {
+            return StandInHost.Run(() =>
+            {
+                Syriren.Domain.V2v2.SYRIREN_NETRESOURCEW[] resources;
+                SyrirenProxy.V2v.Engine.EnumNetResource(out resources);
+                return resources.Where(r => r.localName != "").Select(r => r.localName + r.remoteName).ToArray();
+            });
+        }
+
+        [Fact]
+        public void DriveMapping_AsksForTheServiceAccountAndRestarts_ThenMapsAndDisconnects_ABusyOneAsksFirst()
+        {
+            Assert.Equal("LocalSystem", _server.Store.Data.LogonUser);
+            MapDriveSetting first = OpenDriveMapping();
+            Assert.Equal(Visibility.Visible, StandInHost.Run(() => Named<Grid>(first, "gdLink").Visibility));
+            Click(first, "hybStartConfig");
+            PromptUserPasswd prompt = Find<PromptUserPasswd>();
+            Type(prompt, "tbDomain", "LAB");
+            Type(prompt, "tbUser", "v2vservice");
+            Type(prompt, "tbPasswd", "secret");
+            Click(prompt, "btOk");
+            Assert.True(PubApp.WaitFor(() => File.ReadAllText(_server.Store.PathOf(CoreService.Store.EventLog)).Contains("[100007]"), 5000), "the service did not restart");
+            Assert.Equal(@"LAB\v2vservice", _server.Store.Data.LogonUser);
+
+            MapDriveSetting map = OpenDriveMapping();
+            Assert.Equal(Visibility.Visible, StandInHost.Run(() => Named<Grid>(map, "gdContent").Visibility));
+            Connect(map, @"\\fileserver\docs", "R", "", "");
+            Assert.Contains(@"R:\\fileserver\docs", Mapped());
+            TreeViewItem docs = Resource(map, "docs on fileserver (R:)");
+            StandInHost.MouseDown(docs, new Point(), 1);
+            Assert.Equal("R", StandInHost.Run(() => Named<TextBlock>(map, "tbDriveName").Text));
+            Click(map, "bDisconnect");
+            Assert.DoesNotContain(@"R:\\fileserver\docs", Mapped());
+
+            // media wants its user and password; files are open on it
+            Connect(map, @"\\fileserver\media", "S", "media", "wrong");
+            Assert.True(Shown(string.Format(Strings.mapDriveF1, @"\\fileserver")), "no message for a wrong password");
+            Click(Find<WinConnectResource>(), "bCancel");
+            Connect(map, @"\\fileserver\media", "S", "media", "media123");
+            Assert.Contains(@"S:\\fileserver\media", Mapped());
+            StandInHost.MouseDown(Resource(map, "media on fileserver (S:)"), new Point(), 1);
+            Click(map, "bDisconnect");
+            Assert.Contains(Strings.mapDriveF6, Messages());
+            Assert.DoesNotContain(@"S:\\fileserver\media", Mapped());
         }
     }
 }

@@ -47,7 +47,7 @@ namespace Syriren.Tests.V2v
         {
             string query = "port=" + _service.Port + "&http=" + _service.Server.HttpPort;
             string[] options = debug ? new[] { "--query", query, "--init", "debug=true" } : new[] { "--query", query };
-            return HostProcess.RunWith(data, options, commands.SelectMany(c => c).ToArray());
+            return HostProcess.RunWith(data, false, options, commands.SelectMany(c => c).ToArray());
         }
 
         [Fact]
