@@ -20,9 +20,9 @@ namespace Syriren.Tests
         public CoreServiceFixture()
         {
             int gw = 4532;
-            while (!IsFree(gw)) gw--;
             for (int port = 4502; ; port++)
             {
+                while (!IsFree(gw)) gw--;
                 try { Server.Start(Data, port, FreePort(), gw); return; }
                 catch (Exception) when (port < 4532) { }
             }
@@ -53,6 +53,13 @@ namespace Syriren.Tests
     /// <summary>One service stand-in for every test class that talks to it.</summary>
     [CollectionDefinition("CoreService")]
     public class CoreServiceCollection : ICollectionFixture<CoreServiceFixture> { }
+
+    /// <summary>
+    /// The in-process tests: they share the program's static state (SyrirenProxy, User, the stand-in's UI thread), so
+    /// they run one at a time; those that need the service stand-in get one of their own.
+    /// </summary>
+    [CollectionDefinition("SilverlightStandIn")]
+    public class SilverlightStandInCollection : ICollectionFixture<CoreServiceFixture> { }
 
     [Collection("CoreService")]
     public class CoreEngineTests

@@ -21,7 +21,7 @@ namespace Syriren.Tests.Controls
     /// The open-file dialog and the file tree as the modules open them, over the core engine of the signed-in user
     /// (SyrirenProxy.Login) and the service stand-in's drive C:.
     /// </summary>
-    [Collection("CoreService")]
+    [Collection("SilverlightStandIn")]
     public class FileDialogTests : IDisposable
     {
         private readonly CoreServiceFixture _service;

@@ -207,7 +207,7 @@ namespace Syriren.Tests.Pub
     }
 
     /// <summary>Through the core engine and the service stand-in the other engine tests share (CoreServiceFixture).</summary>
-    [Collection("CoreService")]
+    [Collection("SilverlightStandIn")]
     public class PubEngineTests
     {
         private readonly CoreServiceFixture _service;
