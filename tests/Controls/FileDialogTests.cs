@@ -141,15 +141,24 @@ namespace Syriren.Tests.Controls
         public void FileDialog_PicksTwoFiles()
         {
             SyrirenOpenFileDialog dlg = Open(d => d.SelectMode = Syriren.Controls.OpenFileDialog.SelectMode.Custom, () => { });
-            // through the tree: a click in the viewer of this mode starts the rubber band, which needs a layout
+            // through the tree; in the viewer a click of this mode starts the rubber band over the item's cell
             foreach (string path in new[] { "C:", @"C:\" + _folder, @"C:\" + _folder + @"\sub" })
             {
                 Assert.True(PubApp.WaitFor(() => TreeItem(dlg, path) != null, 10000), "the tree does not show " + path);
                 StandInHost.MouseDown(StandInHost.Run(() => TreeItem(dlg, path)), new Point(), 1);
             }
             Assert.True(PubApp.WaitFor(() => Item(dlg, @"C:\" + _folder + @"\sub\b.txt") != null, 10000), "the viewer does not show the files");
-            // both are selected as Ctrl+A would
-            StandInHost.Run(() => ((FileViewer)((Border)dlg.FindName("bdViewer")).Child).SelectAll());
+            // a click on a.txt, then a Ctrl+click on b.txt, each on what the item shows where it stands
+            foreach (string name in new[] { "a.txt", "b.txt" })
+            {
+                UIElement shown = StandInHost.Run(() => StandInHost.ChildrenOf(Item(dlg, @"C:\" + _folder + @"\sub\" + name))[0]);
+                Point at = StandInHost.Run(() => StandInHost.PositionOf(shown));
+                System.Windows.Input.Keyboard.Modifiers = name == "a.txt" ? System.Windows.Input.ModifierKeys.None : System.Windows.Input.ModifierKeys.Control;
+                StandInHost.MouseDown(shown, at, 1);
+                StandInHost.MouseUp(shown, at);
+                System.Windows.Input.Keyboard.Modifiers = System.Windows.Input.ModifierKeys.None;
+                Thread.Sleep(600);
+            }
             Press(dlg, "btnOk");
             Assert.Equal(new[] { "a.txt", "b.txt" }, dlg.Files.Select(f => f.Name).ToArray());
         }

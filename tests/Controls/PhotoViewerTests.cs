@@ -36,7 +36,8 @@ namespace Syriren.Tests.Controls
 
             // a click on the right half of the picture goes on, on the left half back; the last one can only go back
             Point at = StandInHost.PositionOf(image);
-            Point right = new Point(at.X + 1, at.Y + 1), left = new Point(at.X - 1, at.Y + 1);
+            double half = StandInHost.Run(() => ((FrameworkElement)image).ActualWidth / 2);
+            Point right = new Point(at.X + half + 1, at.Y + 1), left = new Point(at.X + half - 1, at.Y + 1);
             StandInHost.MouseEnter(image, right);
             StandInHost.MouseUp(image, right);
             Assert.Equal(string.Format(Strings.oneOfTwoImage, 2, 3), text("txtPosTip"));

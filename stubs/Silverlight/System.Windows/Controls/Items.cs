@@ -1,6 +1,7 @@
 // Silverlight stand-in: ItemsControl, Selector, ListBox, ComboBox and their items. Not Silverlight's code: items are
 // kept in Items or taken from ItemsSource; an item that is a UIElement is a child in the tree; a data item gets a
-// container (ListBoxItem, ...) holding the ItemTemplate's content with the item as DataContext.
+// container (ListBoxItem, ...) holding the ItemTemplate's content with the item as DataContext. The ItemsPanel's
+// panel is built as a child beside the items; an item's offset is its place in that panel.
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -23,12 +24,14 @@ namespace System.Windows.Controls
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(IEnumerable), typeof(ItemsControl), new PropertyMetadata(OnItemsSourceChanged));
         public static readonly DependencyProperty ItemTemplateProperty = DependencyProperty.Register("ItemTemplate", typeof(DataTemplate), typeof(ItemsControl), null);
         public static readonly DependencyProperty DisplayMemberPathProperty = DependencyProperty.Register("DisplayMemberPath", typeof(string), typeof(ItemsControl), null);
-        public static readonly DependencyProperty ItemsPanelProperty = DependencyProperty.Register("ItemsPanel", typeof(ItemsPanelTemplate), typeof(ItemsControl), null);
+        public static readonly DependencyProperty ItemsPanelProperty = DependencyProperty.Register("ItemsPanel", typeof(ItemsPanelTemplate), typeof(ItemsControl), new PropertyMetadata(OnItemsPanelChanged));
 
         private readonly ItemCollection _items = new ItemCollection();
         private readonly ItemContainerGenerator _generator;
         internal readonly Dictionary<object, DependencyObject> Containers = new Dictionary<object, DependencyObject>();
         private bool _fromSource;
+        /// <summary>The ItemsPanel's panel, a child beside the items (which stay the ItemsControl's children).</summary>
+        internal Panel ItemsHost;
 
         public ItemsControl()
         {
@@ -100,6 +103,7 @@ namespace System.Windows.Controls
             get
             {
                 if (TemplateRoot != null) yield return TemplateRoot;
+                if (ItemsHost != null) yield return ItemsHost;
                 foreach (object item in _items.Items.ToArray())
                 {
                     DependencyObject c;
@@ -116,6 +120,14 @@ namespace System.Windows.Controls
             INotifyCollectionChanged newN = e.NewValue as INotifyCollectionChanged;
             if (newN != null) newN.CollectionChanged += ic.SourceChanged;
             ic.Reload();
+        }
+
+        private static void OnItemsPanelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ItemsControl ic = (ItemsControl)d;
+            ic.DetachChild(ic.ItemsHost);
+            ic.ItemsHost = e.NewValue == null ? null : ((ItemsPanelTemplate)e.NewValue).Build() as Panel;
+            ic.AttachChild(ic.ItemsHost);
         }
 
         private void SourceChanged(object sender, NotifyCollectionChangedEventArgs e)

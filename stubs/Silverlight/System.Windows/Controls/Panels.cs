@@ -28,6 +28,8 @@ namespace System.Windows.Controls
         public UIElementCollection Children { get { return _children; } }
         public Brush Background { get { return (Brush)GetValue(BackgroundProperty); } set { SetValue(BackgroundProperty, value); } }
         public bool IsItemsHost { get { return (bool)GetValue(IsItemsHostProperty); } }
+        /// <summary>Where an ItemsControl's item of that index stands in this panel, its items host (a WrapPanel's cell).</summary>
+        internal virtual Point ItemOffset(int index) { return new Point(); }
         internal override IEnumerable<UIElement> VisualChildren { get { return _children.Items.ToArray(); } }
     }
 

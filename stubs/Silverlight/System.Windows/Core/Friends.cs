@@ -2,3 +2,4 @@
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("System.Windows.Controls")]
+[assembly: InternalsVisibleTo("Microsoft.Windows.Controls")]

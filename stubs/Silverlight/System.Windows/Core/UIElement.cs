@@ -1,5 +1,5 @@
 // Silverlight stand-in: UIElement and FrameworkElement. Not Silverlight's code: no layout and no drawing. A size is
-// Width/Height when set, else 0 (a vertical StackPanel: its visible children one under another; a UserControl: its
+// Width/Height when set, else the nearest sized ancestor's (Stretch; none through a StackPanel or Canvas) or 0 (a vertical StackPanel: its visible children one under another; a UserControl: its
 // content's), and an element's offset counts the children above it in a vertical StackPanel; Loaded is raised (on the dispatcher) when an element joins the tree under the root
 // visual or an open Popup; input events are raised when code or the host stand-in raises them, and bubble up.
 using System.Collections.Generic;
@@ -83,6 +83,8 @@ namespace System.Windows
                 if (fe != null) { x += fe.Margin.Left; y += fe.Margin.Top; }
                 StackPanel sp = u.TreeParent as StackPanel;
                 if (sp != null && sp.Orientation == Orientation.Vertical) y += sp.HeightBefore(u);
+                ItemsControl ic = u.TreeParent as ItemsControl;
+                if (ic != null && ic.ItemsHost != null) { Point o = ic.ItemsHost.ItemOffset(ic.ItemContainerGenerator.IndexFromContainer(u)); x += o.X; y += o.Y; }
                 TranslateTransform tt = u.RenderTransform as TranslateTransform;
                 if (tt != null) { x += tt.X; y += tt.Y; }
                 CompositeTransform ct = u.RenderTransform as CompositeTransform;
@@ -299,11 +301,20 @@ namespace System.Windows
         public Markup.XmlLanguage Language { get; set; }
         public TriggerCollection Triggers { get { return _triggers; } }
 
-        /// <summary>Width when set, else 0 (the stand-in does no layout).</summary>
+        /// <summary>Width when set, else the nearest sized ancestor's (the stand-in does no layout).</summary>
         public double ActualWidth { get { return StandInWidth; } }
         public double ActualHeight { get { return StandInHeight; } }
-        internal override double StandInWidth { get { double w = Width; return double.IsNaN(w) ? 0 : w; } }
-        internal override double StandInHeight { get { double h = Height; return double.IsNaN(h) ? StackedHeight : h; } }
+        internal override double StandInWidth { get { double w = Width; return double.IsNaN(w) ? Stretched(true) : w; } }
+        internal override double StandInHeight { get { double h = Height; return double.IsNaN(h) ? Math.Max(StackedHeight, Stretched(false)) : h; } }
+        /// <summary>What the default Stretch alignment gives an element without a size: the nearest ancestor's set size
+        /// (none through a StackPanel or Canvas, which give their children their own size).</summary>
+        private double Stretched(bool width)
+        {
+            if (width ? HorizontalAlignment != HorizontalAlignment.Stretch : VerticalAlignment != VerticalAlignment.Stretch) return 0;
+            for (FrameworkElement p = TreeParent as FrameworkElement; p != null && !(p is StackPanel) && !(p is Canvas); p = p.TreeParent as FrameworkElement)
+                if (!double.IsNaN(width ? p.Width : p.Height)) return width ? p.Width : p.Height;
+            return 0;
+        }
         /// <summary>The height without a Height of its own: 0, or what a vertical StackPanel or a UserControl holds.</summary>
         internal virtual double StackedHeight { get { return 0; } }
 
@@ -436,6 +447,7 @@ namespace System.Windows
             {
                 if (!IsLive) return;
                 if (Loaded != null) Loaded(this, new RoutedEventArgs { OriginalSource = this });
+                MeasureOverride(new Size(double.PositiveInfinity, double.PositiveInfinity)); // once, as a parent that leaves the size open
                 Size s = RenderSize;
                 if (SizeChanged != null && (s.Width != 0 || s.Height != 0)) SizeChanged(this, new SizeChangedEventArgs(new Size(), s));
                 if (LayoutUpdated != null) LayoutUpdated(this, EventArgs.Empty);
