@@ -179,13 +179,17 @@ namespace Syriren.Tests.V2v
         public void Share_AddsAPublicReadOnlyShareFolderThatTheListShows()
         {
             string name = "Docs" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            LocalFolder();
             string output = Run(false, SignIn, new[]
             {
                 "click btnShares", "wait 1000", "click btnAddShare", "wait 1000", "type txtName " + name, "check rbPublicReadOnly",
-                "click WinAddVFolder/btnOk", "wait 1500", "tree WinAddShare", "click WinAddShare/btnCancel", "wait 1500", "tree lbShares",
+                "click WinAddVFolder/btnOk", "wait 1500", "tree WinAddShare",
+                // drive C: in the picker's tree, then a click on its folder 0V2v in the viewer
+                "click WinAddShare/FileTreeItem#2", "wait 1500", "click WinAddShare/lbFile/ListBoxItem/Grid", "click WinAddShare/btnOk", "wait 1500", "tree lbShares",
             });
             Assert.Contains("- WinAddShare", output);
             Assert.Contains("ListBoxItem Content=\"" + name + " (Public)\"", output);
+            Assert.Equal(new[] { @"C:\0V2v" }, _service.Server.V2v.Data.Shares["alice"].Vfolders.Single(f => f.Name == name).Items);
         }
 
         [Fact]
