@@ -1,7 +1,9 @@
 // Silverlight stand-in: UIElement and FrameworkElement. Not Silverlight's code: no layout and no drawing. A size is
-// Width/Height when set, else the nearest sized ancestor's (Stretch; none through a StackPanel or Canvas) or 0 (a vertical StackPanel: its visible children one under another; a UserControl: its
-// content's), and an element's offset counts the children above it in a vertical StackPanel; Loaded is raised (on the dispatcher) when an element joins the tree under the root
-// visual or an open Popup; input events are raised when code or the host stand-in raises them, and bubble up.
+// Width/Height when set, else the nearest sized ancestor's (Stretch; none through a StackPanel or Canvas) or 0 (a
+// vertical StackPanel: its visible children one under another; a UserControl: its content's); MeasureOverride runs
+// once when an element joins the live tree. An element's offset counts the children above it in a vertical StackPanel
+// and an item's cell in its ItemsControl's panel; Loaded is raised (on the dispatcher) when an element joins the tree
+// under the root visual or an open Popup; input events are raised when code or the host stand-in raises them, and bubble up.
 using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
