@@ -159,8 +159,15 @@ namespace CoreService
         {
             lock (_lock)
             {
-                PackParser.pack(bw, (uint)Data.Mappings.Count);
-                foreach (V2vMapping m in Data.Mappings) { PackParser.pack(bw, m.Local); PackParser.pack(bw, m.Remote); }
+                // each resource of the data file: its connections (to a drive or none), or itself while it has none
+                List<V2vMapping> list = new List<V2vMapping>();
+                foreach (V2vNetResource r in Data.NetResources)
+                {
+                    List<V2vMapping> own = Data.Mappings.Where(m => m.Remote == r.Remote).ToList();
+                    list.AddRange(own.Count > 0 ? own : new List<V2vMapping> { new V2vMapping { Remote = r.Remote } });
+                }
+                PackParser.pack(bw, (uint)list.Count);
+                foreach (V2vMapping m in list) { PackParser.pack(bw, m.Local); PackParser.pack(bw, m.Remote); }
             }
             return 0;
         }

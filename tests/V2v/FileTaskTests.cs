@@ -440,6 +440,7 @@ namespace Syriren.Tests.V2v
 
             MapDriveSetting map = OpenDriveMapping();
             Assert.Equal(Visibility.Visible, StandInHost.Run(() => Named<Grid>(map, "gdContent").Visibility));
+            Resource(map, "media on fileserver");
             Connect(map, @"\\fileserver\docs", "R", "", "");
             Assert.Contains(@"R:\\fileserver\docs", Mapped());
             TreeViewItem docs = Resource(map, "docs on fileserver (R:)");
