@@ -12,10 +12,7 @@ namespace Syriren.Domain.V2v2
         #region ITask
         public uint IsTaskModuleEnabled(out bool enabled)
         {
-            bool value = false;
-            uint ret = Call(IS_TASK_MODULE_ENABLED, null, br => PackParser.parse(br, ref value));
-            enabled = value;
-            return ret;
+            return Get(IS_TASK_MODULE_ENABLED, out enabled);
         }
 
         public uint EnableTaskModule(bool enabled)
@@ -89,10 +86,7 @@ namespace Syriren.Domain.V2v2
 
         public uint GetTaskingMode(out bool timeFirst)
         {
-            bool value = false;
-            uint ret = Call(GET_TASKING_MODE, null, br => PackParser.parse(br, ref value));
-            timeFirst = value;
-            return ret;
+            return Get(GET_TASKING_MODE, out timeFirst);
         }
 
         public uint SetTaskingMode(bool timeFirst)
@@ -240,10 +234,7 @@ namespace Syriren.Domain.V2v2
         /// <summary>Whether files sent to this user are received without asking.</summary>
         public uint GetRecvAuto(out bool on)
         {
-            bool value = false;
-            uint ret = Call(GET_RECV_AUTO, null, br => PackParser.parse(br, ref value));
-            on = value;
-            return ret;
+            return Get(GET_RECV_AUTO, out on);
         }
 
         public uint SetRecvAuto(bool on)
@@ -260,10 +251,7 @@ namespace Syriren.Domain.V2v2
         /// <summary>Whether this user is told of a file received without asking.</summary>
         public uint GetIsNotifyRecvAuto(out bool on)
         {
-            bool value = false;
-            uint ret = Call(GET_NOTIFY_RECV_AUTO, null, br => PackParser.parse(br, ref value));
-            on = value;
-            return ret;
+            return Get(GET_NOTIFY_RECV_AUTO, out on);
         }
 
         public uint SetIsNotifyRecvAuto(bool on)

@@ -76,6 +76,23 @@ namespace Syriren.Domain.V2v2
             return Call(type, packer, null);
         }
 
+        /// <summary>A request without payload whose reply is one value (left at its default when the call fails).</summary>
+        private uint Get(ushort type, out bool value)
+        {
+            bool v = false;
+            uint ret = Call(type, null, br => PackParser.parse(br, ref v));
+            value = v;
+            return ret;
+        }
+
+        private uint Get(ushort type, out string value)
+        {
+            string v = null;
+            uint ret = Call(type, null, br => PackParser.parse(br, ref v));
+            value = v;
+            return ret;
+        }
+
         /// <summary>Sends an asynchronous request; parser reads its reply before arg completes. The reply waits
         /// for the parser to be noted, since OnCallbackProcess takes the same lock.</summary>
         private void CallAsync(ushort type, AsyncArgs arg, PayloadPacker packer, PayloadParser parser, int millisecondsTimeout)
@@ -200,10 +217,7 @@ namespace Syriren.Domain.V2v2
         #region IControl
         public uint GetDefaultSavePath(out string path)
         {
-            string value = null;
-            uint ret = Call(GET_DEFAULT_SAVE_PATH, null, br => PackParser.parse(br, ref value));
-            path = value;
-            return ret;
+            return Get(GET_DEFAULT_SAVE_PATH, out path);
         }
 
         public uint SetDefaultSavePath(string path)
@@ -213,10 +227,7 @@ namespace Syriren.Domain.V2v2
 
         public uint GetTaskDefaultSavePath(out string path)
         {
-            string value = null;
-            uint ret = Call(GET_TASK_SAVE_PATH, null, br => PackParser.parse(br, ref value));
-            path = value;
-            return ret;
+            return Get(GET_TASK_SAVE_PATH, out path);
         }
 
         public uint SetTaskDefaultSavePath(string path)
@@ -283,10 +294,7 @@ namespace Syriren.Domain.V2v2
 
         public uint GetDBInitFinished(out bool finished)
         {
-            bool value = false;
-            uint ret = Call(GET_DB_INIT_FINISHED, null, br => PackParser.parse(br, ref value));
-            finished = value;
-            return ret;
+            return Get(GET_DB_INIT_FINISHED, out finished);
         }
 
         public uint GetFileSize(string file, out UInt64 size)
