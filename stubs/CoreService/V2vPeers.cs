@@ -209,9 +209,11 @@ namespace CoreService
                 if (folder == null) return V2vCode.VFOLDER_NOT_EXIST;
                 if (!folder.AllowUpload) return V2vCode.NO_PRIVILEGE;
                 if (ip != 0 && passwd != shares.UploadPasswd) return V2vCode.PASSWORD;
-                string root = folder.Items.Select(HostPath).FirstOrDefault(p => p != null && Directory.Exists(p));
-                if (root == null || parts.Skip(1).Contains("..")) return V2vCode.FILE_NOT_EXISTED;
-                target = Path.Combine(new[] { root }.Concat(parts.Skip(1)).Concat(new[] { WindowsName(file) }).ToArray());
+                // the vfolder itself is its first folder; a path inside it is resolved as browsing resolves it
+                string dir = parts.Length == 1 ? folder.Items.Select(HostPath).FirstOrDefault(p => p != null && Directory.Exists(p))
+                    : InFolder(folder, string.Join("\\", parts.Skip(1)));
+                if (dir == null || !Directory.Exists(dir)) return V2vCode.FILE_NOT_EXISTED;
+                target = Path.Combine(dir, WindowsName(file));
             }
             string source = Store.Resolve(file);
             if (source == null || !File.Exists(source) && !Directory.Exists(source)) return V2vCode.FILE_NOT_EXISTED;

@@ -74,18 +74,24 @@ namespace Syriren.Tests.V2v
         }
 
         [Fact]
-        public void Logout_AsksUnlessToldNotToAndSignsOut()
+        public void Logout_AsksUnlessToldNotToSignsOutAndBringsTheSignInBackForAnotherUser()
         {
             string data = HostProcess.NewData();
             string[] logout = { "click expLogOut", "click hybLogout", "wait 1000", "tree WinLogOutConfirm" };
-            string first = RunIn(data, false, SignIn, logout, new[] { "check cbDoNotConfirm", "click WinLogOutConfirm/btnOk", "wait 1500", "tree" });
-            Assert.Contains("cbDoNotConfirm CheckBox", first);
-            Assert.Contains("Text=\"Signing out...\"", first);
-            Assert.Contains("- Page IsEnabled=False", first);
+            string first = RunIn(data, false, SignIn, logout, new[] { "click WinLogOutConfirm/btnCancel", "wait 1000", "tree Page#2" },
+                logout, new[] { "check cbDoNotConfirm", "click WinLogOutConfirm/btnOk", "wait 2000", "tree MainPage" },
+                new[] { "type tbID bob", "type pbPasswd bob123", "click btLogin", "wait 5000", "tree Page#2" });
+            string[] parts = first.Split(new[] { "\n- Page\n", "\n- MainPage\n" }, StringSplitOptions.None);
+            Assert.Contains("cbDoNotConfirm CheckBox", parts[0]);
+            Assert.Contains("tbID TextBlock Text=\"alice\"", parts[1]);
+            Assert.Contains("- LoginPage", parts[2]);
+            Assert.DoesNotContain("Signing out...", parts[2]);
+            Assert.Contains("tbID TextBlock Text=\"bob\"", parts[3]);
+            Assert.Contains("- ListBoxItem Content=\"alice\"", parts[3]);
 
-            string second = RunIn(data, false, SignIn, logout, new[] { "wait 1500", "tree" });
+            string second = RunIn(data, false, SignIn, logout, new[] { "wait 2000", "tree MainPage" });
             Assert.Contains("error: no element named WinLogOutConfirm", second);
-            Assert.Contains("- Page IsEnabled=False", second);
+            Assert.Contains("- LoginPage", second);
         }
 
         [Fact]
@@ -193,16 +199,17 @@ namespace Syriren.Tests.V2v
         }
 
         [Fact]
-        public void Upload_AFileIntoBobsShareThatTakesUploads()
+        public void Upload_AFileIntoTheOpenFolderOfBobsShareThatTakesUploads()
         {
             LocalFolder();
+            // \\bob\Private\Private is the folder peers/bob/Private, beside plan.txt
             string target = Path.Combine(_service.Data, "peers", "bob", "Private", "up.txt");
             if (File.Exists(target)) File.Delete(target);
 
             Run(false, SignIn, new[]
             {
                 "select lbPeers bob", "wait 1000", "select lbFiles Private", "click btnOpen", "wait 1500", "type tbInputBox bob-private",
-                "click bInputOk", "wait 1500", "click btnUpload", "wait 1500", "click FileTreeItem#2", "wait 1000", "click FileTreeItem#3",
+                "click bInputOk", "wait 1500", "select lbFiles Private", "click btnOpen", "wait 1500", "click btnUpload", "wait 1500", "click FileTreeItem#2", "wait 1000", "click FileTreeItem#3",
                 "wait 1000", "click lbFile/ListBoxItem#2/Grid", "click SyrirenOpenFileDialog/btnOk", "wait 1500",
                 "type tbInputBox bob-upload", "click bInputOk", "wait 3000",
             });
