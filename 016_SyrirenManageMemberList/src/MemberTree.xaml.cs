@@ -197,6 +197,8 @@ namespace Syriren.Manage.MemberList
                 this.Data.Group.SortedPeers.NotiryOnlineChanged(uin, online);
                 this.Data.SortedMembers.NotiryOnlineChanged(uin, online);
                 this.Data.SortedPeers.NotiryOnlineChanged(uin, online);
+                // the moved member's item is a new one
+                UpdateDisplayOnline(DisplayOnlineOnly);
             }
             ));
         }
@@ -247,6 +249,12 @@ namespace Syriren.Manage.MemberList
 
         private void UpdateDisplayOnline(bool displayOnlineOnly)
         {
+            this.EachMemberItem(item =>
+            {
+                Member member = item.DataContext as Member;
+                if (member != null)
+                    item.Visibility = displayOnlineOnly && !member.Online ? Visibility.Collapsed : Visibility.Visible;
+            });
         }
 
         private void EachMemberItem(MemberItemAction action)
@@ -258,8 +266,10 @@ namespace Syriren.Manage.MemberList
         }
         private void EachMemberItem(TreeViewItem parent, MemberItemAction action)
         {
-            foreach (TreeViewItem item in parent.Items)
+            foreach (object member in parent.Items)
             {
+                // a member bound through ItemsSource is shown by the item's container
+                TreeViewItem item = (TreeViewItem)parent.ItemContainerGenerator.ContainerFromItem(member);
                 if (item.Items.Count > 0)
                     this.EachMemberItem(item, action);
                 else

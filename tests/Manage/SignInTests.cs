@@ -56,10 +56,32 @@ namespace Syriren.Tests.Manage
             }
         }
 
-        /// <summary>The alias (first text) of each member item in the n-th printed tree of itemMyGroup.</summary>
+        [Fact]
+        public void OnlineOnly_HidesOfflineMembers_FollowsOnlineChanges_AndOffShowsAll()
+        {
+            using (SignInService svc = new SignInService())
+            {
+                Task<string> run = Task.Run(() => svc.Host(HostProcess.NewData(), SignInService.SignInAlice.Concat(new[] {
+                    "click btMenu", "click btDisplayOnlineOnly", "tree itemMyGroup", "wait 9000", "tree itemMyGroup",
+                    "click btMenu", "click btDisplayOnlineOnly", "tree itemMyGroup" }).ToArray()));
+                CoreService.Account alice = svc.Server.Store.FindId("alice");
+                for (int i = 0; i < 300 && alice.LastTime == 0; i++) Thread.Sleep(100);
+                Thread.Sleep(5000);
+                svc.Server.Command("online carol on");
+                string output = run.Result;
+
+                Assert.Equal(new[] { "Administrator", "Alice" }, Aliases(output, 0));
+                Assert.Equal(new[] { "Administrator", "Alice", "Carol" }, Aliases(output, 1));
+                Assert.Equal(new[] { "Administrator", "Alice", "Carol", "Bob" }, Aliases(output, 2));
+            }
+        }
+
+        /// <summary>The alias (first text) of each shown member item in the n-th printed tree of itemMyGroup.</summary>
         private static string[] Aliases(string output, int n)
         {
             string tree = output.Split(new[] { "itemMyGroup TreeViewItem" }, StringSplitOptions.None)[n + 1];
+            // a hidden item's texts are left out
+            tree = System.Text.RegularExpressions.Regex.Replace(tree, @"- TreeViewItem[^\n]*Visibility=Collapsed\n(\s+- (StackPanel|TextBlock)[^\n]*\n)*", "");
             return tree.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("- TextBlock")).Where((l, i) => i % 2 == 0)
                 .Select(l => l.Length > "- TextBlock Text=\"".Length ? l.Substring("- TextBlock Text=\"".Length).TrimEnd('"') : "").ToArray();
         }
