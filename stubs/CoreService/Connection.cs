@@ -442,7 +442,12 @@ namespace CoreService
         {
             bool enabled = false;
             PackParser.parse(br, ref enabled);
-            Changed("remote control " + (enabled ? "on" : "off"), () => Data.RemoteControl = enabled);
+            // switched off, the control password is the default again (the client sends none then)
+            Changed("remote control " + (enabled ? "on" : "off"), () =>
+            {
+                Data.RemoteControl = enabled;
+                if (!enabled) Data.ControlPassword = ServiceData.DefaultControlPassword;
+            });
             return null;
         }
 

@@ -42,7 +42,9 @@ namespace CoreService
     /// <summary>Everything coreservice.json holds; times are seconds since 1970 (UTC).</summary>
     public class ServiceData
     {
-        public string ControlPassword = "admin";
+        /// <summary>The control password the service starts with, and falls back to when remote control is switched off.</summary>
+        public const string DefaultControlPassword = "admin";
+        public string ControlPassword = DefaultControlPassword;
         public bool RemoteControl;
         public uint LogLevel = 2;
         public string LogonUser = "LocalSystem";

@@ -191,6 +191,23 @@ namespace Syriren.Tests.ControlPanel
         }
 
         [Fact]
+        public void RemoteAccessSwitchedOff_TheNextStartPassesWithoutAPrompt()
+        {
+            using (CoreServiceFixture service = new CoreServiceFixture())
+            {
+                service.Server.Store.Data.RemoteControl = true;
+                service.Server.Store.Data.ControlPassword = "secret7";
+                string data = HostProcess.NewData();
+                Run(service, data, "type pbAuthPasswd secret7", "click btSubmit", "wait 1000", "check rbDisable", "click btOk", "wait 500");
+                Assert.False(service.Server.Store.Data.RemoteControl);
+
+                string again = Run(service, data, "wait 1000", "tree");
+                Assert.DoesNotContain("WinPromptPasswdAndAuth", again);
+                Assert.NotNull(Line(again, "rbDisable RadioButton", "IsChecked=True"));
+            }
+        }
+
+        [Fact]
         public void SearchFiltersTheSections_AndAMenuEntryScrollsToItsSection()
         {
             using (CoreServiceFixture service = new CoreServiceFixture())
