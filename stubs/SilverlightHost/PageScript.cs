@@ -240,6 +240,8 @@ namespace SilverlightHost
                 if (!c.Contains(".")) throw new InvalidOperationException("ReferenceError: " + c + " is not defined");
                 return null;
             }
+            // a browser would show the script's error: the page prints what it cannot run
+            _host.Print("page: cannot evaluate " + code);
             throw new InvalidOperationException("The page script cannot evaluate: " + code);
         }
 

@@ -267,9 +267,13 @@ namespace SilverlightHost
                 if (b == null && e is Control) StandInHost.Focus(e); // a click into a box moves the focus there
                 Point at = StandInHost.PositionOf(e);
                 StandInHost.MouseEnter(e, at);
-                StandInHost.MouseDown(e, at, count);
-                StandInHost.MouseUp(e, at);
-                if (b != null) StandInHost.Click(b);
+                // a double-click is two presses, ClickCount 1 then 2, each with its release, as a browser sends them
+                for (int n = 1; n <= count; n++)
+                {
+                    StandInHost.MouseDown(e, at, n);
+                    StandInHost.MouseUp(e, at);
+                    if (b != null) StandInHost.Click(b);
+                }
                 return (count == 2 ? "double-clicked " : "clicked ") + name;
             });
             _host.Print(said);
