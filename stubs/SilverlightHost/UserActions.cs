@@ -106,10 +106,9 @@ namespace SilverlightHost
             into.Add(new string(' ', depth * 2) + Line(e, children.Count == 0));
             Popup p = e as Popup;
             if (p != null && !p.IsOpen) return;
-            foreach (UIElement c in children) Walk(c, depth + 1, into);
-            if (children.Count == 0)
+            if (children.Count == 0 || e.GetType().Name == "DataGrid")
             {
-                // items a control shows without elements of the stand-in's tree (e.g. grid rows)
+                // items a control shows without elements of the stand-in's tree, and a grid's items above its rows
                 IEnumerable items = Prop(e, "ItemsSource") as IEnumerable;
                 if (items != null && !(items is string))
                 {
@@ -117,6 +116,7 @@ namespace SilverlightHost
                     foreach (object o in items) into.Add(new string(' ', (depth + 1) * 2) + "[" + (i++) + "] " + Describe(o));
                 }
             }
+            foreach (UIElement c in children) Walk(c, depth + 1, into);
         }
 
         /// <summary>"name Type Text="..." IsChecked=True ..." (name "-" when the element has none).</summary>

@@ -228,7 +228,7 @@ namespace Syriren.Tests.ControlPanel
         }
 
         [Fact]
-        public void LogLevelLinks_ListTheServiceEventsNewestFirst_AndItsLogFiles()
+        public void LogLevelLinks_ListTheServiceEventsNewestFirst_AndItsLogFilesToDownload()
         {
             // the engine asks the service's HTTP port 19293 (012 CoreEngine.HttpHost), so this service takes it
             CoreService.Server server = new CoreService.Server();
@@ -241,14 +241,21 @@ namespace Syriren.Tests.ControlPanel
             }
             try
             {
+                File.WriteAllText(Path.Combine(data, "service", "log", "older.log"), "an older log");
                 string output = Run(server.TcpPort, data, "select cbGWMode 1", "click btApply",
-                    "click btGoEvent", "wait 1500", "tree dgEvent", "click btGoLog", "wait 500", "tree dgLog");
+                    "click btGoEvent", "wait 1500", "tree dgEvent", "click btGoLog", "wait 500", "tree dgLog", "click dgLog/HyperlinkButton#2");
 
                 string[] events = output.Split('\n').Where(l => l.Contains("Description=")).ToArray();
                 Assert.Contains("设置已修改：core settings", events[0]);
                 Assert.Contains("控制密码验证通过", events[1]);
                 Assert.Contains("核心服务已启动，端口 " + server.TcpPort, events.Last());
                 Assert.NotNull(Line(output, "Name=\"coreservice.log\""));
+                // each file's row: name, size and date, and its download link opens the file's address
+                Assert.NotNull(Line(output, "TextBlock Text=\"12.00B\""));
+                string url = "http://127.0.0.1:19293/log/older.log";
+                Assert.NotNull(Line(output, "page: navigate " + url));
+                using (var http = new System.Net.Http.HttpClient())
+                    Assert.Equal("an older log", http.GetStringAsync(url).Result);
             }
             finally { server.Stop(); }
         }

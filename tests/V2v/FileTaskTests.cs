@@ -327,6 +327,45 @@ namespace Syriren.Tests.V2v
         }
 
         [Fact]
+        public void AdvancedView_EachFilesSendToCellPicksItsPeer_AndTheTaskSendsEachFileToItsPeer()
+        {
+            string folder = Folder("adv-" + Guid.NewGuid().ToString("N").Substring(0, 6));
+            SendPage send = OpenTasks();
+            Click(send, "imgNewTask");
+            AddTask add = Find<AddTask>();
+            _host.Command("type txtName per file");
+            AddFiles(add, folder);
+            Click(add, "hybGoAdvancedView");
+            DataGrid grid = Named<DataGrid>(add, "dgFileList");
+            TaskItem[] items = StandInHost.Run(() => grid.ItemsSource.Cast<TaskItem>().ToArray());
+            string[] peers = { "bob", "carol" };
+            for (int i = 0; i < 2; i++)
+            {
+                // the row's first cell is the "sendTo" column's; a click opens its PeerPicker
+                _host.Command("click dgFileList/DataGridRow#" + (i + 1) + "/DataGridCell");
+                _host.Command("type dgFileList/txtPeer " + peers[i]);
+                _host.Command("key dgFileList/txtPeer Enter");
+                Assert.Equal(new[] { peers[i] }, StandInHost.Run(() => items[i].Peers.Select(p => p.Peer.ID).ToArray()));
+                Assert.Null(StandInHost.Run(() => Descendants(grid).OfType<Syriren.Manage.MemberList.PeerPicker>().FirstOrDefault()));
+            }
+            Click(add, "btnAddTask");
+
+            Assert.True(PubApp.WaitFor(() => TaskNamed(send, "per file") != null && TaskNamed(send, "per file").ScheduleStatus == Strings.taskDone, 15000), "the task did not finish " + Pops());
+            // each peer has its own file of this folder, and not the other one
+            string Received(string peer, string file)
+            {
+                string path = Path.Combine(_data, "peers", peer, "Received", file);
+                return File.Exists(path) ? File.ReadAllText(path) : "";
+            }
+            string[] names = StandInHost.Run(() => items.Select(t => t.Name).ToArray());
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.Equal(File.ReadAllText(_server.Store.Resolve(folder + "\\" + names[i])), Received(peers[i], names[i]));
+                Assert.DoesNotContain(folder.Substring(3), Received(peers[i], names[1 - i]));
+            }
+        }
+
+        [Fact]
         public void NewTask_WithoutFiles_Peers_OrName_IsRefusedWithTheCodesMessage_AndOnePeerIsPicked()
         {
             string folder = Folder("refused-" + Guid.NewGuid().ToString("N").Substring(0, 6));

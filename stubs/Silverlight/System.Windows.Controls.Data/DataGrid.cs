@@ -1,7 +1,8 @@
 // Silverlight stand-in: System.Windows.Controls.DataGrid and its columns (Silverlight SDK, System.Windows.Controls.Data.dll).
-// Not Silverlight's code: no rows are built and nothing is drawn. Items are taken from ItemsSource; with
-// AutoGenerateColumns one text column per public property of the item type is made (AutoGeneratingColumn may rename
-// or cancel it) each time ItemsSource changes; SelectedItem(s) are stored; ScrollIntoView records the item.
+// Not Silverlight's code: nothing is drawn. Items are taken from ItemsSource; with AutoGenerateColumns one text column
+// per public property of the item type is made (AutoGeneratingColumn may rename or cancel it) each time ItemsSource
+// changes; a row with its cells is built for each item (DataGridParts.cs); SelectedItem(s) are stored; ScrollIntoView
+// records the item.
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -37,6 +38,7 @@ namespace System.Windows.Controls
             {
                 if (e.NewItems != null) foreach (DataGridColumn c in e.NewItems) c.OwningGrid = this;
                 if (e.OldItems != null) foreach (DataGridColumn c in e.OldItems) c.OwningGrid = null;
+                BuildRows();
             };
         }
 
@@ -76,8 +78,8 @@ namespace System.Windows.Controls
         }
 
         public bool BeginEdit() { return !IsReadOnly && SelectedItem != null; }
-        public bool CommitEdit() { return true; }
-        public bool CancelEdit() { return true; }
+        public bool CommitEdit() { EndEdit(); return true; }
+        public bool CancelEdit() { EndEdit(); return true; }
 
         protected virtual void OnAutoGeneratingColumn(DataGridAutoGeneratingColumnEventArgs e)
         {
@@ -108,12 +110,14 @@ namespace System.Windows.Controls
             if (now != null) now.CollectionChanged += g.ItemsChanged;
             if (g.SelectedItem != null && g.IndexOf(g.SelectedItem) < 0) g.SelectedItem = null;
             if (g.AutoGenerateColumns) g.GenerateColumns(e.NewValue as IEnumerable);
+            g.BuildRows();
         }
 
-        /// <summary>A selected item that leaves the collection is no longer selected.</summary>
+        /// <summary>A selected item that leaves the collection is no longer selected; the rows are built again.</summary>
         private void ItemsChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
             if (SelectedItem != null && IndexOf(SelectedItem) < 0) SelectedItem = null;
+            BuildRows();
         }
 
         private static void OnSelectedItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -186,9 +190,19 @@ namespace System.Windows.Controls
         public Style HeaderStyle { get; set; }
         internal DataGrid OwningGrid { get; set; }
 
-        /// <summary>The content a cell of this column shows for an item (the value the Binding's path names).</summary>
+        /// <summary>The element of this column's cell in the item's row (a new one when the grid has no such row).</summary>
         public FrameworkElement GetCellContent(object dataItem)
         {
+            DataGridCell cell = OwningGrid == null ? null : OwningGrid.CellOf(dataItem, this);
+            return cell != null ? cell.Content as FrameworkElement : CellElement(dataItem);
+        }
+
+        /// <summary>What a cell of this column shows for an item: a template column its CellTemplate (the item its
+        /// DataContext), another the value the Binding's path names, as text.</summary>
+        internal FrameworkElement CellElement(object dataItem)
+        {
+            DataGridTemplateColumn t = this as DataGridTemplateColumn;
+            if (t != null) return t.CellTemplate == null ? null : Content(t.CellTemplate, dataItem);
             DataGridBoundColumn b = this as DataGridBoundColumn;
             object v = dataItem;
             if (b != null && b.Binding != null && b.Binding.Path != null && !string.IsNullOrEmpty(b.Binding.Path.Path) && dataItem != null)
@@ -197,6 +211,13 @@ namespace System.Windows.Controls
                 v = p == null ? null : p.GetValue(dataItem, null);
             }
             return new TextBlock { Text = v == null ? "" : v.ToString(), DataContext = dataItem };
+        }
+
+        internal static FrameworkElement Content(DataTemplate template, object dataItem)
+        {
+            FrameworkElement fe = template.LoadContent() as FrameworkElement;
+            if (fe != null) fe.DataContext = dataItem;
+            return fe;
         }
     }
 

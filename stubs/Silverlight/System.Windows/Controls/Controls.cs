@@ -166,6 +166,13 @@ namespace System.Windows.Controls
         public static readonly DependencyProperty TargetNameProperty = DependencyProperty.Register("TargetName", typeof(string), typeof(HyperlinkButton), null);
         public Uri NavigateUri { get { return (Uri)GetValue(NavigateUriProperty); } set { SetValue(NavigateUriProperty, value); } }
         public string TargetName { get { return (string)GetValue(TargetNameProperty); } set { SetValue(TargetNameProperty, value); } }
+
+        /// <summary>After the Click handlers, a link with an address is opened through the hosting page.</summary>
+        protected override void OnClick()
+        {
+            base.OnClick();
+            if (NavigateUri != null && Browser.HtmlPage.IsEnabled) Browser.HtmlPage.Window.Navigate(NavigateUri, TargetName);
+        }
     }
 
     public class CheckBox : ToggleButton { }

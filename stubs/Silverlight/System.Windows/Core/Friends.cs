@@ -3,3 +3,4 @@ using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("System.Windows.Controls")]
 [assembly: InternalsVisibleTo("Microsoft.Windows.Controls")]
+[assembly: InternalsVisibleTo("System.Windows.Controls.Data")]
