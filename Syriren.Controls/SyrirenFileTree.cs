@@ -24,6 +24,8 @@ namespace Syriren.Controls
         private FileNode _currentFolder;
         /// <summary>The listed files of each folder item that has been listed.</summary>
         private readonly Dictionary<TreeViewItem, List<FileNode>> _files = new Dictionary<TreeViewItem, List<FileNode>>();
+        /// <summary>The callers waiting for each folder item's listing that has been asked for and not answered yet.</summary>
+        private readonly Dictionary<TreeViewItem, Action<List<FileNode>>> _pending = new Dictionary<TreeViewItem, Action<List<FileNode>>>();
 
         public SyrirenFileTree() : this(string.Empty, null) { }
 
@@ -57,6 +59,7 @@ namespace Syriren.Controls
             {
                 _dataProvider = value;
                 _files.Clear();
+                _pending.Clear();
                 ResetItems(_root);
                 if (value != null) Load(_root, list => _root.IsExpanded = true);
             }
@@ -168,14 +171,21 @@ namespace Syriren.Controls
         /// <summary>
         /// Lists the folder of item from the provider (the root through GetRoot) and shows its folders (and its files,
         /// unless OnlyShowFolder) as its items; then runs done on the UI thread. A folder that cannot be listed keeps
-        /// its items and raises FolderOpenFailed.
+        /// its items and raises FolderOpenFailed. While a listing of item is pending, done waits for its reply; a reply
+        /// meant for an earlier data provider is dropped.
         /// </summary>
         private void Load(TreeViewItem item, Action<List<FileNode>> done)
         {
             if (_dataProvider == null) return;
+            Action<List<FileNode>> waiting;
+            if (_pending.TryGetValue(item, out waiting)) { _pending[item] = waiting + done; return; }
+            _pending[item] = done;
+            IFileSystemDataProvider provider = _dataProvider;
             FileNode node = (FileNode)item.Header;
             GetFilesCallback cb = (list, ok, state) => Dispatcher.BeginInvoke(() =>
             {
+                if (provider != _dataProvider || !_pending.TryGetValue(item, out done)) return;
+                _pending.Remove(item);
                 if (!ok)
                 {
                     item.IsExpanded = false;
