@@ -26,7 +26,8 @@ namespace Syriren
                     this.DataGridRows = rows;
                     // The item getter is taken by its position in the reflected method list of the
                     // items source, not by name, and it is later called with a single int index.
-                    this.GetDataGridRow = ((DataGrid)Element as DataGrid).ItemsSource.GetType().GetMethods()[3];
+                    if (((DataGrid)Element).ItemsSource != null)
+                        this.GetDataGridRow = ((DataGrid)Element as DataGrid).ItemsSource.GetType().GetMethods()[3];
                     this.Scroll = MouseWheelHelper.FindScrollbar(Element as DataGrid);
                 }
             }
@@ -90,9 +91,9 @@ namespace Syriren
             if (client == null) return;
             double mouseDelta = 0;
             ScriptObject eventObj = args.EventObject;
-            if (eventObj.GetProperty("detail") != null)
+            if (eventObj.GetProperty("detail") != null && (double)eventObj.GetProperty("detail") != 0)
             {
-                mouseDelta = (double)eventObj.GetProperty("detail");
+                mouseDelta = -(double)eventObj.GetProperty("detail");
             }
             else if (eventObj.GetProperty("wheelDelta") != null)
             {
@@ -136,7 +137,8 @@ namespace Syriren
 
             // Rows that fit in the view. A NaN RowHeight is treated as 25, so a 500-high bar gives
             // 20 rows.
-            int vpRow = (int)(scrollBar.ActualHeight / (Double.IsNaN(grid.RowHeight) ? 25 : grid.RowHeight));
+            double rowHeight = Double.IsNaN(grid.RowHeight) ? 25 : grid.RowHeight;
+            int vpRow = (int)(scrollBar.ActualHeight / rowHeight);
             if (client.GetDataGridRow == null)
             {
                 MethodInfo[] methods = grid.ItemsSource.GetType().GetMethods();
@@ -153,12 +155,12 @@ namespace Syriren
 
             // Clamps the bar so it never rests past the last full page. Example: 100 rows of 25
             // and a grid 500 high allow at most 2500 - 500 = 2000.
-            if (scrollBar.Value >= rowNum * grid.RowHeight - grid.ActualHeight)
-                scrollBar.Value = rowNum * grid.RowHeight - grid.ActualHeight;
+            if (scrollBar.Value >= rowNum * rowHeight - grid.ActualHeight)
+                scrollBar.Value = rowNum * rowHeight - grid.ActualHeight;
             int firstRow;
             if (mouseDelta > 0)
             {
-                firstRow = (int)(scrollBar.Value / grid.RowHeight);
+                firstRow = (int)(scrollBar.Value / rowHeight);
                 if (firstRow > rowNum - 1)
                 {
                     firstRow = rowNum - vpRow;
@@ -173,11 +175,11 @@ namespace Syriren
                 if (firstStyledRow < vpRow)
                     scrollBar.Value = 0;
                 else
-                    scrollBar.Value = firstStyledRow * grid.RowHeight;
+                    scrollBar.Value = firstStyledRow * rowHeight;
             }
             else
             {
-                firstRow = (int)((scrollBar.Value + grid.ActualHeight) / grid.RowHeight);
+                firstRow = (int)((scrollBar.Value + grid.ActualHeight) / rowHeight);
                 if (firstRow > rowNum - 1) firstRow = rowNum - 1;
 
                 // From the very top, the count starts at the first row below the view, so the
@@ -192,13 +194,13 @@ namespace Syriren
 
                 // When fewer than a view's worth of rows remain below, the bar jumps to the end.
                 if ((rowNum - firstStyledRow) < vpRow)
-                    scrollBar.Value = rowNum * grid.RowHeight; 
+                    scrollBar.Value = rowNum * rowHeight; 
                 else
-                    scrollBar.Value = (firstStyledRow - vpRow) * grid.RowHeight;
+                    scrollBar.Value = (firstStyledRow - vpRow) * rowHeight;
             }
             // Maximum is reset after every scroll so the bar range matches the known row count and
             // not the grid's own estimate.
-            scrollBar.Maximum = rowNum * grid.RowHeight;
+            scrollBar.Maximum = rowNum * rowHeight;
         }
 
         /// <summary>
