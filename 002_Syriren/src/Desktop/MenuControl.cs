@@ -36,9 +36,9 @@ namespace Syriren.Desktop
 
         private void menuBorder_SizeChanged(object sender, EventArgs e)
         {
-            // Index is the menu's position among menuList keys. Add throws if the border resizes a
-            // second time, since that index is already present.
-            topMenu.menusWidth.Add(topMenu.menuList.Keys.ToList().IndexOf(name), this);
+            // Index is the menu's position among menuList keys. A later resize overwrites the
+            // entry already stored at that index.
+            topMenu.menusWidth[topMenu.menuList.Keys.ToList().IndexOf(name)] = this;
             // Layout runs only once every menu has reported a size, so margins are computed with
             // all widths known.
             if (topMenu.menusWidth.Count == topMenu.menuList.Count)
@@ -46,8 +46,9 @@ namespace Syriren.Desktop
                 double width = 0;
                 for (int i = 0; i < topMenu.menuList.Count; i++)
                 {
-                    // Each margin is the previous menu's width only, not a running total: with
-                    // widths 40 and 50 the margins are 0, 40, 50.
+                    // The horizontal panel already adds up the margins of the zero-width menus, so
+                    // each margin is the previous menu's width: with widths 40 and 50 the margins
+                    // are 0, 40, 50.
                     topMenu.menusWidth[i].Margin = new Thickness(width, 0, 0, 0);
                     width = topMenu.menusWidth[i].menuBorder.ActualWidth;
                 }
