@@ -42,10 +42,11 @@ namespace Syriren.Tests.Desktop
             // the load-error pop closes itself after 2 s: look for it a few times
             string[] lookForThePop = Enumerable.Repeat(new[] { "wait 250", "tree LoadDllError" }, 8).SelectMany(c => c).ToArray();
             string output = HostProcess.Run(HostProcess.NewData(), false,
-                new[] { "SL.Call PortMap", "wait 3000", "tree winContent", "SL.Call SelfControl" }.Concat(lookForThePop).ToArray());
+                new[] { "SL.Call PortMap", "wait 3000", "SL.Call SaveIso", "tree winContent", "SL.Call SelfControl" }.Concat(lookForThePop).ToArray());
             foreach (string dll in new[] { "System.Windows.Controls.dll", "System.Windows.Controls.Data.dll", "Syriren.Options.Lang.dll",
                                            "Syriren.Options.Lang.resources.dll", "Syriren.Options.dll" })
                 Assert.Contains("GET /ClientBin/" + dll + " 200", output);
+            // a call that loads no module (SaveIso) leaves the loaded page in place
             Assert.Contains("- PortMap", output);
             // every assembly of SelfControl's list is served, so no load-error pop shows
             foreach (string dll in new[] { "Syriren.V2v.SelfControl.FileTree.dll", "Syriren.V2v.SelfControl.FileViewer.dll",

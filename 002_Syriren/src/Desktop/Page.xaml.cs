@@ -106,7 +106,8 @@ namespace Syriren.Desktop
         public void Call(string page, string parms)
         {            
             //Load here
-            this.SetContent(new Syriren.UI.Loading());
+            if (page == "PortMap" || page == "AccessGateway" || page == "SelfControl" || page == "Login" || page == "Logout")
+                this.SetContent(new Syriren.UI.Loading());
             switch (page)
             {
                 case "PortMap":
