@@ -50,7 +50,7 @@ namespace Syriren.Controls.FileTree
         /// </summary>
         private TreeViewItem FindNearbyFileTreeItem(TreeViewItem now, bool next)
         {
-            TreeViewItem parent = now.Parent as TreeViewItem;
+            ItemsControl parent = now.Parent as ItemsControl;
             TreeViewItem nowItem = null;
 
             if (next && now.IsExpanded && now.Items.Count > 0)   //如果展开，下一个节点直接取第一个子节点
@@ -59,9 +59,9 @@ namespace Syriren.Controls.FileTree
             }
             else
             {
-                // The walk stops at the first ancestor that is not a TreeViewItem, so a top-level
-                // node never looks at the TreeView's own items.
-                for (; parent != null; parent = parent.Parent as TreeViewItem)
+                // The walk includes the TreeView itself, so a top-level node looks at the TreeView's
+                // own items; it stops above the first ancestor that is not a TreeViewItem.
+                for (; parent != null; parent = parent is TreeViewItem ? parent.Parent as ItemsControl : null)
                 {
                     int idx = GetGenerator(parent).IndexFromContainer(now);
                     if (next && idx < parent.Items.Count - 1)
@@ -80,11 +80,11 @@ namespace Syriren.Controls.FileTree
                     {
                         // With no earlier sibling, the parent itself is the node above, so it is
                         // returned without walking further up.
-                        return parent;
+                        return parent as TreeViewItem;
                     }
                     // Going down with no later sibling, climb one level and try the parent's next
                     // sibling instead.
-                    now = parent;
+                    now = parent as TreeViewItem;
                 }
                 if (!next && nowItem != null)
                 {
