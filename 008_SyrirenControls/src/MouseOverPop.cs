@@ -23,7 +23,8 @@ namespace Syriren.Controls
       // Pop up window for design time
       if (System.ComponentModel.DesignerProperties.IsInDesignTool)
       {
-        _lastOpened.ElementPopParent.IsOpen = true;
+        if (_lastOpened != null && _lastOpened.ElementPopParent != null)
+          _lastOpened.ElementPopParent.IsOpen = true;
       }
 
 
@@ -131,10 +132,10 @@ namespace Syriren.Controls
     public void OpenAndRaiseEvent()
     {
       // _lastOpened is static and shared by every instance, which keeps only one popup open.
-      // Closing the other one here does not raise its Closed event.
+      // Closing the other one here raises its Closed event.
       if (_lastOpened != null && _lastOpened != this && _lastOpened.ElementPopParent != null && _lastOpened.ElementPopParent.IsOpen)
       {
-        _lastOpened.ElementPopParent.IsOpen = false;
+        _lastOpened.CloseAndRaiseEvent();
       }
 
       // Checking IsOpen first means repeated MouseEnter events raise Opened only once per opening.
