@@ -330,6 +330,11 @@ namespace Syriren.Controls
         _itemsSource = value;
         lstTB.ItemsSource = value;
         _TBListTotalWidth = value.Count * ItemToatalWidth;
+        if (!DesignerProperties.IsInDesignTool)
+        {
+          DetachArrorw();
+          AttachArrow();
+        }
       }
     }
 

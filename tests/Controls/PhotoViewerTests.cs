@@ -20,10 +20,11 @@ namespace Syriren.Tests.Controls
             Assert.NotNull(PubApp.LayoutRoot);
             string[] names = { "a.png", "b.png", "c.png" };
             string downloaded = null;
+            Func<string[], List<PhotoItem>> photos = ns => ns.Select(n => new PhotoItem { Name = n, Photo = new Uri("http://127.0.0.1:8080/ClientBin/photos/" + n) }).ToList();
             SyrirenPhotoViewer viewer = StandInHost.Run(() =>
             {
                 var v = new SyrirenPhotoViewer();
-                v.ItemsSource = names.Select(n => new PhotoItem { Name = n, Photo = new Uri("http://127.0.0.1:8080/ClientBin/photos/" + n) }).ToList();
+                v.ItemsSource = photos(names);
                 v.Download += n => downloaded = n;
                 PubApp.LayoutRoot.Children.Add(v);
                 v.SelectIndex = 0;
@@ -54,6 +55,14 @@ namespace Syriren.Tests.Controls
 
             StandInHost.Click(StandInHost.Run(() => (HyperlinkButton)viewer.FindName("hybDownload")));
             Assert.Equal("b.png", downloaded);
+
+            // hovering a one-picture list takes the arrow away; a new list of three brings it back
+            StandInHost.Run(() => { viewer.ItemsSource = photos(new[] { "a.png" }); viewer.SelectIndex = 0; });
+            StandInHost.MouseEnter(image, right);
+            StandInHost.Run(() => { viewer.ItemsSource = photos(names); viewer.SelectIndex = 0; });
+            StandInHost.MouseEnter(image, right);
+            StandInHost.MouseUp(image, right);
+            Assert.Equal(string.Format(Strings.oneOfTwoImage, 2, 3), text("txtPosTip"));
             StandInHost.Run(() => { viewer.Clear(); PubApp.LayoutRoot.Children.Remove(viewer); });
         }
     }
