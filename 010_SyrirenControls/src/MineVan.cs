@@ -375,7 +375,7 @@ namespace Syriren.Controls
             {
                 if (_lastOpened.ElementPopParent.IsOpen)
                 {
-                    _lastOpened.ElementPopParent.IsOpen = false;
+                    _lastOpened.CloseAndRaiseEvent();
                 }
             }
             // The IsOpen guard keeps Expanded from being raised twice for a popup that is already
