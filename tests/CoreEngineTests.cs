@@ -97,6 +97,8 @@ namespace Syriren.Tests
             Assert.True(engine.Ready);
             Assert.True(engine.IsLocalAccess);
             engine.Close();
+            // once closed, the engine reads as not ready
+            Assert.False(engine.Ready);
         }
 
         [Fact]

@@ -45,8 +45,7 @@ namespace Syriren.Domain.Coree
 
             public bool Set(int current, int previous)
             {
-                System.Threading.Interlocked.CompareExchange(ref _current, current, previous);
-                return _current == current;
+                return System.Threading.Interlocked.CompareExchange(ref _current, current, previous) == previous;
             }
         };
 
@@ -843,17 +842,17 @@ namespace Syriren.Domain.Coree
         protected virtual void Clear()
         {
             _destHost = null;
-            _state = null;
+            _state.Set(STATE.Initial);
             _socket = null;
             _socketSyncHelper = null;
 
             if (null != _authSession)
             {
                 _authSession.Clear();
-                _authSession = null;
+                _authSession = new AuthSession();
             }
 
-            _userSessions = null;
+            _userSessions = new Dictionary<uint, ISession>();
         }
 
         public void Close()
