@@ -39,14 +39,13 @@ namespace Syriren.Domain.Coree
             }
 
             /// <summary>
-            /// Moves to current only if the value is still previous; the result is re-read
-            /// afterwards, so it is also true when the value already equalled current.
+            /// Moves to current only if the value is still previous; the result is true only
+            /// when this call found previous and made the move.
             /// </summary>
             public bool Set(int current, int previous)
             {
-                Interlocked.CompareExchange(ref _current,
-                    current, previous);
-                return _current == current;
+                return Interlocked.CompareExchange(ref _current,
+                    current, previous) == previous;
             }
         }
 
@@ -212,7 +211,7 @@ namespace Syriren.Domain.Coree
             if (e != null)
                 _asyncDispatcher.Add(this, e);
             return _coreEngine.sendAsync(payloadType,
-                _session.Index, e.Index, packer);
+                _session.Index, e != null ? e.Index : (ushort)0, packer);
         }
 
         protected void CompleteAsyncOp(ushort type,
