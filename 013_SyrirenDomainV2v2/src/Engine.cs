@@ -34,10 +34,9 @@ namespace Syriren.Domain.V2v2
             public int Current { get { return _current; } }
             public void Set(int current) { _current = current; }
             /// <summary>
-            /// Returns true when the state ends up equal to current, even if another thread set
-            /// that value rather than this call.
+            /// Returns true only when this call changed the state from previous to current.
             /// </summary>
-            public bool Set(int current, int previous) { Interlocked.CompareExchange(ref _current, current, previous); return _current == current; }
+            public bool Set(int current, int previous) { return Interlocked.CompareExchange(ref _current, current, previous) == previous; }
         }
         #endregion
 
@@ -50,8 +49,8 @@ namespace Syriren.Domain.V2v2
         private bool _isSelfControl = false;
 
         /// <summary>
-        /// Clear sets this to null, so any use of the engine after the socket has closed would
-        /// throw.
+        /// Clear sets this back to Initial, so the engine reads as not ready after the socket has
+        /// closed.
         /// </summary>
         private volatile STATE _state;
 
@@ -107,7 +106,7 @@ namespace Syriren.Domain.V2v2
         protected virtual void Clear()
         {
             _destHost = null;
-            _state = null;
+            _state.Set(STATE.Initial);
             _socket.OnClosed -= _socket_OnClosed;
             _socket = null;
             _socketSyncHelper = null;
