@@ -127,7 +127,7 @@ namespace Syriren.Manage.MemberList
                 size.Height = 300;
 
             RootTree.Width = size.Width;
-            RootTree.Height = size.Height - 30;
+            RootTree.Height = Math.Max(0, size.Height - 30);
 
 
             base.MeasureOverride(size);
@@ -192,7 +192,15 @@ namespace Syriren.Manage.MemberList
             {
                 // The flag and all four sorted views must be updated together, or the lists
                 // disagree about who is online.
-                this.Data.Members[uin].Online = online;
+                try
+                {
+                    this.Data.Members[uin].Online = online;
+                }
+                catch (KeyNotFoundException)
+                {
+                    LogHelper.Log("unknown online uin, may be a trust member", LogType.Info, LogLevel.Verbose);
+                    return;
+                }
                 this.Data.Group.SortedMembers.NotiryOnlineChanged(uin, online);
                 this.Data.Group.SortedPeers.NotiryOnlineChanged(uin, online);
                 this.Data.SortedMembers.NotiryOnlineChanged(uin, online);
