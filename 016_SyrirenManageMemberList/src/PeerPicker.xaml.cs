@@ -170,6 +170,7 @@ namespace Syriren.Manage.MemberList
             dataGrid.VerticalScrollBarVisibility = ScrollBarVisibility.Auto;
             dataGrid.HorizontalScrollBarVisibility = ScrollBarVisibility.Auto;
             (this.dataGrid.RenderTransform as TranslateTransform).Y = 0;
+            this.dataGrid.MaxHeight = DefaultPopupMaxHeight;
 
 
             //2.进行推算 渲染高度。
