@@ -46,9 +46,9 @@ namespace Syriren.Options {
         }
 
         private void Button_Click(object sender, RoutedEventArgs e) {
-            // Works on the parsed portMap in place; the array is changed before the page reports
-            // success, and a reload replaces it either way.
-            JsonArray ja = this.parentPage.portMap["rulesSet"] as JsonArray;
+            // Works on a copy of the parsed portMap array, so the in-memory rules only change
+            // through a reload after the page reports success.
+            JsonArray ja = new JsonArray((IEnumerable<JsonValue>)(this.parentPage.portMap["rulesSet"] as JsonArray));
             int selectCount = this.rules.SelectedItems.Count;
             JsonValue[] tar = new JsonValue[selectCount];
             // Selected rows are mapped to JSON entries by position in rulesSet, which matches the
@@ -95,9 +95,9 @@ namespace Syriren.Options {
                     new Pop("remoteIperrer", 1, Strings.error_ip, 0, null, null);
                     return;
                 }
-                JsonArray ja = this.parentPage.portMap["rulesSet"] as JsonArray;
-                // The new rule is appended to the in-memory array and the whole array is sent as a
-                // JSON string.
+                JsonArray ja = new JsonArray((IEnumerable<JsonValue>)(this.parentPage.portMap["rulesSet"] as JsonArray));
+                // The new rule is appended to a copy of the in-memory array and the whole array is
+                // sent as a JSON string.
                 ja.Add(new JsonObject {
                     new KeyValuePair<string,JsonValue>("localIp", lip),
                     new KeyValuePair<string,JsonValue>("localPort", lport),

@@ -45,9 +45,12 @@ namespace Syriren.Tests.Desktop
                 "type lip 127.0.0.1", "type lport abc", "type rip 10.0.0.9", "type rport 90", "click RulesSet/StackPanel/Button", "tree ruleAddError",
                 "close ruleAddError", "type lport 8090", "type rip", "click RulesSet/StackPanel/Button", "tree ruleAddError",
                 "type rip 127.0.0.1", "click RulesSet/StackPanel/Button", "tree remoteIperrer",
-                "type rip 10.0.0.9", "click RulesSet/StackPanel/Button", "tree rules#1");
+                "type rip 10.0.0.9", "type lport 70000", "click RulesSet/StackPanel/Button",
+                "type lport 8090", "click RulesSet/StackPanel/Button", "tree rules#1");
             Assert.Equal(2, output.Split('\n').Count(l => l.Contains("MessageContent TextBlock Text=\"Wrong input format. Check the IP addresses and ports\"")));
             Assert.Contains("MessageContent TextBlock Text=\"The remote IP cannot be an IP of this computer\"", output);
+            // the page refuses port 70000, and that rule is not sent again with the next one
+            Assert.Contains("page: SetPortMap false", output);
             Assert.Equal(1, output.Split('\n').Count(l => l.Contains("page: SetPortMap true")));
             Assert.Equal("[0] {localIp=\"127.0.0.1\", localPort=8081, remoteIp=\"10.0.0.5\", remotePort=80}|" +
                          "[1] {localIp=\"127.0.0.1\", localPort=8090, remoteIp=\"10.0.0.9\", remotePort=90}", Rows(output, "rules").Last());
