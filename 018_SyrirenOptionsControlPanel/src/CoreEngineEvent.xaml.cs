@@ -50,6 +50,7 @@ namespace Syriren.Options.ControlPanel
         private void wc_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
             WorkType wt = (WorkType)e.UserState;
+            if (e.Error != null || e.Cancelled) return;
 
             if (wt == WorkType.GetEventDesc)
             {

@@ -228,6 +228,17 @@ namespace Syriren.Tests.ControlPanel
         }
 
         [Fact]
+        public void LogLevelLinks_WhenTheEventsCannotBeDownloaded_ListNoneAndRaiseNoError()
+        {
+            using (CoreServiceFixture service = new CoreServiceFixture())
+            {
+                string output = Run(service, HostProcess.NewData(), "click btGoEvent", "wait 1500", "tree dgEvent");
+                Assert.NotNull(Line(output, "dgEvent DataGrid"));
+                Assert.DoesNotContain("error: ", output);
+            }
+        }
+
+        [Fact]
         public void LogLevelLinks_ListTheServiceEventsNewestFirst_AndItsLogFilesToDownload()
         {
             // the engine asks the service's HTTP port 19293 (012 CoreEngine.HttpHost), so this service takes it
