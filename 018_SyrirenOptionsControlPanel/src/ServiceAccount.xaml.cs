@@ -105,7 +105,7 @@ namespace Syriren.Options.ControlPanel
             else
                 newData = new Data(tbUser.Text);
 
-            if (_oldData.HasChanged(newData))
+            if (_oldData != null && _oldData.HasChanged(newData))
             {
                 uint ret;
                 if(newData.IsDefault)
