@@ -513,11 +513,12 @@ namespace Syriren
             WindowStyle = WindowStyle.Close;
             if (WindowStyleChanged != null)
                 WindowStyleChanged(this, new WindowStyleChangedEventArgs(this.WindowStyle, Syriren.WindowStyle.Close));
+            Application.Current.Host.Content.Resized -= new EventHandler(Content_Resized);
             if (ParentPage != null)
             {
                 // The parent is reactivated only if this page is still in its canvas. This keeps a
                 // repeated Close from uncovering the parent twice.
-                if (ParentPage.childrenCanvas.Children.Contains(this))
+                if (ParentPage.childrenCanvas != null && ParentPage.childrenCanvas.Children.Contains(this))
                 {
                     ParentPage.childrenCanvas.Children.Remove(this);
                     ParentPage.UIActive();
@@ -596,9 +597,9 @@ namespace Syriren
                 {
                     _page.OnWindowStyleChanged(e);
                 });
-                // The handler stays attached even after the child closes. The try block absorbs
+                // The handler is detached when the child quits. The try block absorbs
                 // failures from re-centring a removed child.
-                _page.SizeChanged += new SizeChangedEventHandler((d, e) =>
+                SizeChangedEventHandler sizeHandler = new SizeChangedEventHandler((d, e) =>
                 {
                     try
                     {
@@ -607,6 +608,8 @@ namespace Syriren
                     }
                     catch { }
                 });
+                _page.SizeChanged += sizeHandler;
+                page.Quit += (s, e) => _page.SizeChanged -= sizeHandler;
                 // The child is hidden until its Loaded handler positions it, so it never appears
                 // at the canvas origin. ParentPage is set directly here, bypassing BindParentPage.
                 page.Visibility = System.Windows.Visibility.Collapsed;
