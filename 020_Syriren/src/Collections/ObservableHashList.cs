@@ -101,11 +101,17 @@ namespace Syriren.Collections
         {
             // The old item's key is removed before the new one is stored, so replacing with a new
             // key leaves no stale entry.
-            _hashDic.Remove(GetKeyFromData(base[index]));
+            TKey oldKey = GetKeyFromData(base[index]);
+            TKey newKey = GetKeyFromData(item);
+            if (_hashDic.ContainsKey(newKey) && !_hashDic.Comparer.Equals(oldKey, newKey))
+            {
+                throw new AddingDuplicateException();
+            }
+            _hashDic.Remove(oldKey);
             base.SetItem(index, item);
-            // Indexer assignment overwrites silently, so a key equal to another item's replaces
-            // that entry without an error.
-            _hashDic[GetKeyFromData(item)] = item;
+            // A key equal to another item's is rejected above, so the indexer only stores the
+            // new entry.
+            _hashDic[newKey] = item;
         }
     }
 }
