@@ -173,6 +173,7 @@ namespace Syriren.Data
                     }
                     CheckTimer.Start();
                 };
+                CheckTimer.Start();
             }
         }
         /// <summary>
@@ -239,6 +240,7 @@ namespace Syriren.Data
                         result = HtmlPage.Window.Invoke(Next.function, Next.parms);
 
                     }
+                    Next.result = result;
                     // Asynchronous script packets stay Current until something calls Completed.
                     // Until then the queue does not move on.
                     if (!Next.asynchronous)
@@ -250,10 +252,6 @@ namespace Syriren.Data
                 {
                     Completed(false);
                 }
-
-                // The result is set after Completed, so a CompletedDo for a synchronous call sees
-                // the previous result, not this one.
-                Next.result = result;
             }
         }
         /// <summary>
