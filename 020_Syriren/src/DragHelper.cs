@@ -157,11 +157,15 @@ namespace Syriren
                                     {
                                         // The interface call inside goes to _lastDragOverElement,
                                         // not to the element passed in. So the old target gets the
-                                        // out call here, while args already name the new element.
+                                        // out call here, with its own args naming the old element.
                                         UpdateDragOverState(
                                             false,
                                             _draggingElement,
-                                            args);
+                                            new DragEventArgs(
+                                                _lastPos,
+                                                _draggingElement,
+                                                _lastDragOverElement,
+                                                _startTag));
                                     }
 
                                     // Assign only after the out call and before the enter call.
@@ -194,7 +198,7 @@ namespace Syriren
                         }
 
                         // No target is under the pointer, so leave the last one.
-                        if (_lastDragOverElement != null)
+                        if (_lastDragOverElement != null && !frameworkElementCollection.Contains(_lastDragOverElement))
                         {
                             DragEventArgs args = new DragEventArgs(
                                     _lastPos,
