@@ -65,7 +65,21 @@ namespace Syriren
         private void ResponseReady(IAsyncResult asyncResult)
         {
             HttpWebRequest request = asyncResult.AsyncState as HttpWebRequest;
-            WebResponse response = request.EndGetResponse(asyncResult);
+            WebResponse response;
+            try
+            {
+                response = request.EndGetResponse(asyncResult);
+            }
+            catch (WebException e)
+            {
+                if (e.Response != null)
+                {
+                    e.Response.Close();
+                }
+                // No body to read; the handler still runs and finds result unset.
+                Basic.SyncContext.Post(s => completed.Invoke(this, null), null);
+                return;
+            }
             // The response callback runs on a background thread; reading and the completion
             // callback are marshalled so that handlers can touch UI elements.
             Basic.SyncContext.Post(ExtractResponse, response);
