@@ -5,6 +5,7 @@ using Syriren;
 using System.IO.IsolatedStorage;
 using System.Windows.Browser;
 using System.Globalization;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Threading;
 using System.Windows;
@@ -139,9 +140,9 @@ namespace Syriren
                     IsolatedStorageSettings.ApplicationSettings["Language"] = Syriren.Lang.EN;
                     IsolatedStorageSettings.ApplicationSettings.Save();
                     HtmlPage.Window.Alert("Your computer doesn't install chinese font.");
-                    // The URL is upper-cased before the replace, so "?lang=cn" also matches; only
-                    // a leading "?LANG=CN" is rewritten.
-                    HtmlPage.Window.Navigate(new Uri(HtmlPage.Document.DocumentUri.ToString().ToUpper().Replace("?LANG=CN", "?Lang=EN")));
+                    // The language parameter is matched case-insensitively in any position and
+                    // rewritten; the rest of the URL is kept as is.
+                    HtmlPage.Window.Navigate(new Uri(Regex.Replace(HtmlPage.Document.DocumentUri.ToString(), "([?&])LANG=CN(?=&|#|$)", "$1Lang=EN", RegexOptions.IgnoreCase)));
                 };
             }
             _timer1.Start();
