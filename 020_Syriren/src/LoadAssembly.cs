@@ -177,7 +177,7 @@ namespace Syriren
                     object[] cArgs = parms as object[];
                     if (cArgs == null)
                     {
-                        if (string.IsNullOrEmpty(parms as string))
+                        if (parms is string && string.IsNullOrEmpty((string)parms))
                         {
                             return asmDll.CreateInstance(typeName);
                         }
