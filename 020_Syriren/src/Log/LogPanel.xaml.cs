@@ -218,6 +218,9 @@ namespace Syriren.Log
                 if (_logType == null && _logLevel == _maxLevel)
                     return;
 
+                if (_logType == e.Type)
+                    _typeItems.Add(e);
+
                 //e passed type and level check
                 if ((_logType == null || _logType == e.Type) && _logLevel >= e.Level)
                 {
