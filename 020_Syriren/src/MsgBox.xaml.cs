@@ -23,6 +23,7 @@ namespace Syriren
         private DispatcherTimer _tmr;
         private Popup _popup;
         private bool _closePending;
+        private bool _closed;
         private string _group;
         private Syriren.Log.MoveManager _moveManager;
         public int TimeLeft
@@ -305,6 +306,9 @@ namespace Syriren
 
             // The count, the group entry and the Closed event are handled at once, even when
             // fading. A new Show for the same group then opens a fresh box.
+            if (_closed)
+                return;
+            _closed = true;
             _totalCount--;
             if (!string.IsNullOrEmpty(_group))
             {
