@@ -116,7 +116,8 @@ namespace Syriren
             {
                 if (PopType.Check(type, 1024))
                 {
-                    popName += "_";
+                    while (Find(popName) != null)
+                        popName += "_";
                 }
                 else
                 {
@@ -277,6 +278,7 @@ namespace Syriren
 
             // The interval is given in seconds and converted to milliseconds.
             Timer.Interval = new TimeSpan(0, 0, 0, 0, interval * 1000);
+            Timer.Tick -= new EventHandler(AutoClose);
             Timer.Tick -= new EventHandler(TimerOut);
             Timer.Tick += new EventHandler(TimerOut);
             Timer.Start();
@@ -417,6 +419,7 @@ namespace Syriren
         {
             if (Timer != null)
                 Timer.Stop();
+            if (IsClosing) return;
 
             fadeOut.Stop();
             Storyboard.SetTarget(fadeOutAnimation, this);
