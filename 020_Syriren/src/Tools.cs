@@ -82,6 +82,8 @@ namespace Syriren
 
         private static bool _connectPending = false;
 
+        private static readonly List<Action> _pendingCallbacks = new List<Action>();
+
         public static BrowserCookies Cookies { get; private set; } = new BrowserCookies();
 
         /// <summary>
@@ -635,20 +637,40 @@ namespace Syriren
                             if (ret != ERROR.None) throw new Exception(string.Format("Auth failed, ret: {0}", ret));
                             SyrirenProxy.V2v.Engine = _engine;
                             callback.Invoke();
+                            Action[] queued;
+                            lock (_pendingCallbacks)
+                            {
+                                queued = _pendingCallbacks.ToArray();
+                                _pendingCallbacks.Clear();
+                            }
+                            foreach (var cb in queued) cb();
                         };
                         _connectPending = true;
                         _engine.ConnectAsync(GetHost(), port);
                     }
                     else
                     {
-                        callback();
+                        InvokeWhenConnected(callback);
                     }
                 });
             }
             else
             {
-                callback();
+                InvokeWhenConnected(callback);
             }
+        }
+
+        private static void InvokeWhenConnected(Action callback)
+        {
+            lock (_pendingCallbacks)
+            {
+                if (SyrirenProxy.V2v.Engine == null && _connectPending)
+                {
+                    _pendingCallbacks.Add(callback);
+                    return;
+                }
+            }
+            callback();
         }
 
         #endregion
