@@ -72,9 +72,9 @@ namespace Syriren.V2v.SelfControl
             ScriptObject eventObj = args.EventObject;
             // DOMMouseScroll reports detail, where a positive value means scrolling down;
             // onmousewheel reports wheelDelta, where a positive value means up.
-            if (eventObj.GetProperty("detail") != null)
+            if (eventObj.GetProperty("detail") != null && (double)eventObj.GetProperty("detail") != 0)
             {
-                delta = ((double)eventObj.GetProperty("detail"));
+                delta = -((double)eventObj.GetProperty("detail"));
             }
             else if (eventObj.GetProperty("wheelDelta") != null)
             {
