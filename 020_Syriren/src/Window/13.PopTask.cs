@@ -149,7 +149,8 @@ namespace Syriren.Window
             pop.IsActive = active;
 
             // UIDo is raised with the pop as sender and null args.
-            uiDo(pop, null);
+            EventHandler handler = uiDo;
+            if (handler != null) handler(pop, null);
         }
 
         public void HideAll()
