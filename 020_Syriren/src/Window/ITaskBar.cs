@@ -118,8 +118,8 @@ namespace Syriren.Window
         /// </summary>
         public void UpdateUI(Pop pop)
         {
-            // Throws NullReferenceException when nothing is subscribed to UIDo.
-            UIDo(pop, null); 
+            // Does nothing when nothing is subscribed to UIDo.
+            UIDo?.Invoke(pop, null); 
         }
         /// <summary>
         /// 隐藏所有任务
