@@ -235,9 +235,9 @@ namespace Syriren.Window
         {
             if (ContentPage == null) return;
 
-            // Show resets IsAlone, so a flag 512 set through SetType before this call does not
-            // reach IsAlone here.
-            IsAlone = false;
+            // IsAlone follows flag 512 of the window type, including a flag set through SetType
+            // before this call.
+            IsAlone = PopType.Check(_type, 512);
             Size = WindowSize.Auto;
             // A window is treated as part of the desktop only when a taskbar exists. Hiding,
             // taskbar entries and saved layout all depend on this.
@@ -299,11 +299,12 @@ namespace Syriren.Window
                 }
                 else
                 {
-                    // Flag 1024 allows duplicates: a "_" is appended to get a new name. Without
+                    // Flag 1024 allows duplicates: "_" is appended until the name is new. Without
                     // it, the existing window is activated instead.
                     if (PopType.Check(_type, 1024))
                     {
-                        name += "_";
+                        while (Find(name) != null)
+                            name += "_";
                         Create();
                     }
                     else
@@ -1119,7 +1120,7 @@ namespace Syriren.Window
             {
                 if (Children != null)
                 {
-                    foreach (Pop child in Children)
+                    foreach (Pop child in Children.ToList())
                     {
                         child._Kill(false);
                     }
