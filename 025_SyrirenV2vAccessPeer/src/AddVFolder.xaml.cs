@@ -55,8 +55,8 @@ namespace Syriren.V2v.AccessPeer
         }
 		private void btnOk_Click(object sender, RoutedEventArgs e)
 		{
-			// Result is assigned before the checks; on a failed check the window stays open with
-			// Result set, and only Cancel resets it to null.
+			// Result is assigned before the checks; a failed check resets it to null and leaves
+			// the window open.
 			Result = new AddVFolderResult();
 			// A default folder is required only while its field is shown, i.e. read-write was
 			// chosen and no subfolder exists.
@@ -64,6 +64,7 @@ namespace Syriren.V2v.AccessPeer
 			{
 				//提示错误
 				MsgBox.Error(Syriren.V2v.Resources.Strings.selectShareFolder);
+				Result = null;
 				return;
 			}
 			Result.FirstShare = txtDefFolder.Text.Trim();
@@ -71,6 +72,7 @@ namespace Syriren.V2v.AccessPeer
 			if (string.IsNullOrEmpty(Result.Name))
 			{
 				tbErrorName.Visibility = Visibility.Visible;
+				Result = null;
 				return;
 			}
 			// Read-write always forces Private; only read-only choices follow the radio buttons.
