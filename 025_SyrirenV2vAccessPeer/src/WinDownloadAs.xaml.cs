@@ -283,6 +283,8 @@ namespace Syriren.V2v.AccessPeer
                             }
                             else
                             {
+                                IsEnabled=true; // 启用操作
+                                MsgBox.Close("PeerGetFileSizeAsync");
                                 // This code means a directory in the request no longer exists on
                                 // the peer.
                                 if(error==0xFE000004) // 访问地址簿中对应目录不存在
