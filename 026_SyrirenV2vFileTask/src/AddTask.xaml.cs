@@ -209,7 +209,7 @@ namespace Syriren.V2v.FileTask
             var peerList = firstItem.Peers.Select(info => info.Peer.Uin).ToList();
             for (int i = 1; i < _taskItemList.Count; ++i)
             {
-                if (_taskItemList[i].Peers.Count == 0)
+                if (_taskItemList[i].Peers.Count != firstItem.Peers.Count)
                     if (firstItem.Peers.Count > 0)
                         return false;
 
@@ -779,7 +779,7 @@ namespace Syriren.V2v.FileTask
                         _currentFileList.Add(new FileNode(name, item.FilePath, flag));
                     }
                     // Only the first item's peers are shown; CanShowInBasicView has already
-                    // required the others to fit within them.
+                    // required the others to have the same peers.
                     if (_taskItemList.Count > 0)
                         foreach (var item in _taskItemList[0].Peers)
                         {
@@ -825,7 +825,7 @@ namespace Syriren.V2v.FileTask
 
         private void imgDelPeer_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            foreach (Member m in lstPeerList.SelectedItems)
+            foreach (Member m in lstPeerList.SelectedItems.Cast<Member>().ToList())
             {
                 _currentPeerList.Remove(m);
             }
@@ -872,7 +872,7 @@ namespace Syriren.V2v.FileTask
         }
         private void imgDelFile_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            foreach (FileNode node in lstFile.SelectedItems)
+            foreach (FileNode node in lstFile.SelectedItems.Cast<FileNode>().ToList())
             {
                 _currentFileList.Remove(node);
             }

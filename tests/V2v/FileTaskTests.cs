@@ -366,6 +366,28 @@ namespace Syriren.Tests.V2v
         }
 
         [Fact]
+        public void AdvancedView_AFileForFewerPeersThanTheFirst_CannotGoToTheBasicView()
+        {
+            string folder = Folder("subset-" + Guid.NewGuid().ToString("N").Substring(0, 6));
+            SendPage send = OpenTasks();
+            Click(send, "imgNewTask");
+            AddTask add = Find<AddTask>();
+            AddFiles(add, folder);
+            Click(add, "hybGoAdvancedView");
+            string[] peers = { "bob;carol", "bob" };
+            for (int i = 0; i < 2; i++)
+            {
+                _host.Command("click dgFileList/DataGridRow#" + (i + 1) + "/DataGridCell");
+                _host.Command("type dgFileList/txtPeer " + peers[i]);
+                _host.Command("key dgFileList/txtPeer Enter");
+            }
+            // the basic view shows one peer list for all files, so it would send the second file to carol too
+            Click(add, "hybGoBasicView");
+            Assert.True(Shown(Strings.addTaskTip1), "the basic view was not refused");
+            StandInHost.Run(() => Assert.Equal(Visibility.Visible, Named<Grid>(add, "gdAdvancedView").Visibility));
+        }
+
+        [Fact]
         public void NewTask_WithoutFiles_Peers_OrName_IsRefusedWithTheCodesMessage_AndOnePeerIsPicked()
         {
             string folder = Folder("refused-" + Guid.NewGuid().ToString("N").Substring(0, 6));
