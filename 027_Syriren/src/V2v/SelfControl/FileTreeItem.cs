@@ -78,7 +78,7 @@ namespace Syriren.V2v.SelfControl
 		/// <returns>如果找到，则返回附近节点，如果找不到返回 null</returns>
 		private TreeViewItem FindNearbyFileTreeItem(TreeViewItem now, bool next)
 		{
-			TreeViewItem upper = now.Parent as TreeViewItem;       // 记录上级
+			ItemsControl upper = now.Parent as ItemsControl;       // 记录上级
 			TreeViewItem nearby = null;
 
 			// Going down into an expanded node means its first child is next in visible order.
@@ -112,10 +112,12 @@ namespace Syriren.V2v.SelfControl
 
 					// Moving up from a first child selects the parent itself.
 					if (!next)  // 如果是向上搜索，且上级节点的前一个节点为空，则找到的下一个节点为上级节点
-						return upper;
+						return upper as TreeViewItem;
 
-					now = upper;
-					upper = upper.Parent as TreeViewItem;
+					now = upper as TreeViewItem;
+					if (now == null)
+						break;
+					upper = now.Parent as ItemsControl;
 				}
 
 				// 查找结束，如果是向上搜索且找到了下一个节点且该节点已展开，则最后一个可见节点为该节点下的最后子节点
