@@ -432,7 +432,7 @@ namespace Syriren.V2v.SelfControl
             else if (key == "SPACE")
                 key = " ";
 
-            Regex r = new Regex("[ A-Z0-9]");
+            Regex r = new Regex("^[ A-Z0-9]$");
 
 
             if (r.IsMatch(key))
