@@ -251,10 +251,6 @@ namespace Syriren.V2v.SelfControl
 
                             Arg.isRealLoad = true;
                             Arg.Success = true;
-                            // FirstLoadCompleted is raised only on success, so a waiting handler
-                            // is never called if the shared load fails.
-                            if (FirstLoadCompleted != null)
-                                FirstLoadCompleted(null, Arg);
                         }
                     }
                     else
@@ -265,6 +261,10 @@ namespace Syriren.V2v.SelfControl
                     // Clearing the loading mark after a failure lets a later request try the path
                     // again.
                     if (!Arg.Success) DllInfo.cancelDllLoading(path);//载入出错
+                    // FirstLoadCompleted is raised on success and on failure, so a waiting
+                    // handler is always called once the shared load ends.
+                    if (FirstLoadCompleted != null)
+                        FirstLoadCompleted(null, Arg);
                     if (callback != null) callback(null, Arg);
                 };
                 // Marked as loading before the async read starts, so a second request that arrives
@@ -319,7 +319,16 @@ namespace Syriren.V2v.SelfControl
                     {
                         // Clears the loading marks once the whole list ends, whether it succeeded
                         // or failed.
+                        bool pending = !e.Success && DllInfo.IsLoading(DllList[i]) && DllInfo.QueryLoadingID(DllList[i]) == loadingID;
                         DllInfo.cancelDllLoading(DllList[i]);
+                        if (pending && FirstLoadCompleted != null)
+                        {
+                            LoadDllEventArgs failArg = new LoadDllEventArgs();
+                            failArg.Name = DllList[i];
+                            failArg.Success = false;
+                            failArg.isRealLoad = false;
+                            FirstLoadCompleted(null, failArg);
+                        }
                     }
                     if (callback != null) callback(sender, e);
                 });
