@@ -104,8 +104,8 @@ namespace Syriren.V2v.SendRecvFile
             bw.RunWorkerCompleted -= curRunWorkerCompletedEventHandler;
 
             InitParam param = e.Result as InitParam;
-            // On failure nothing else is set up, so ftv stays null and the file picker button and
-            // Debug_Click would throw.
+            // On failure nothing else is set up, so ftv stays null, the file picker button does
+            // nothing and Debug_Click would throw.
             if (param.ret == 0)
             {
                 tbTip.Text = "初始化成功";
@@ -143,6 +143,7 @@ namespace Syriren.V2v.SendRecvFile
 
         private void bFilePath_Click(object sender, RoutedEventArgs e)
         {
+            if (ftv == null) return;
             if (ftv.Visibility == Visibility.Visible)
             {
                 ftv.Visibility = Visibility.Collapsed;
