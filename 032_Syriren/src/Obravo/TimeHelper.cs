@@ -43,10 +43,11 @@ namespace Syriren.Obravo
         //系统时间转换为v2v时间
         public static int sysTimeTov2vTime(DateTime sysTime)
         {
-            // Anything before the local epoch gives -1. Fractional seconds are truncated.
-            if (sysTime < BaseTime.ToLocalTime())
+            // Anything before the epoch gives -1. Fractional seconds are truncated.
+            DateTime utcTime = sysTime.ToUniversalTime();
+            if (utcTime < BaseTime)
                 return -1;
-            int ret = (int)(sysTime - BaseTime.ToLocalTime()).TotalSeconds;
+            int ret = (int)(utcTime - BaseTime).TotalSeconds;
             return ret < 0 ? -1 : ret;
         }
         //时间差转换为“小时:分钟:秒钟”
