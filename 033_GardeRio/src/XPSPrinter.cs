@@ -29,7 +29,7 @@ namespace GardeRio
                 }
                 catch (PrintJobException ex)
                 {
-                    System.Console.Write(ex.InnerException.Message);
+                    System.Console.Write((ex.InnerException ?? ex).Message);
                     return;
                 }
 
