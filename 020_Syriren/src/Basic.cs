@@ -53,10 +53,10 @@ namespace Syriren
         /// </summary>
         public static int sysTimeTov2vTime(DateTime sysTime)
         {
-            // The epoch is compared in local time so that it matches the local times made by
-            // v2vTimeToSysTime.
-            if (sysTime < TimeHelper.BaseTime.ToLocalTime()) return -1;
-            int v2vT = (int)(sysTime - TimeHelper.BaseTime.ToLocalTime()).TotalSeconds;
+            // The time is compared in UTC with its own offset, so that it matches the local times
+            // made by v2vTimeToSysTime.
+            if (sysTime.ToUniversalTime() < TimeHelper.BaseTime) return -1;
+            int v2vT = (int)(sysTime.ToUniversalTime() - TimeHelper.BaseTime).TotalSeconds;
             return v2vT < 0 ? -1 : v2vT;
         }
 

@@ -478,13 +478,13 @@ namespace Syriren
         public static int sysTimeTov2vTime(DateTime sysTime)
         {
             int nums;
-            if (sysTime < BaseTime.ToLocalTime())
+            if (sysTime.ToUniversalTime() < BaseTime)
             {
                 return -1;
             }
             else
             {
-                var dt = sysTime - BaseTime.ToLocalTime();
+                var dt = sysTime.ToUniversalTime() - BaseTime;
                 nums = (int)dt.TotalSeconds;
                 return (nums < 0) ? -1 : nums;
             }

@@ -42,12 +42,12 @@ namespace Syriren.V2v.AccessPeer
 
         public static int sysTimeTov2vTime(DateTime sysTime)
         {
-            // The comparison is made against the epoch in local time, because the input is taken
-            // as a local time.
-            if (sysTime < BaseTime.ToLocalTime())
+            // The input is taken as a local time and compared with the epoch in UTC, each date with
+            // its own offset.
+            if (sysTime.ToUniversalTime() < BaseTime)
                 return -1;
             // The cast truncates fractional seconds, so 90.9 seconds becomes 90.
-            int second = (int)(sysTime - BaseTime.ToLocalTime()).TotalSeconds;
+            int second = (int)(sysTime.ToUniversalTime() - BaseTime).TotalSeconds;
             return ((second < 0) ? -1 : second);
         }
 

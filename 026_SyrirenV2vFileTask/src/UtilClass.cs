@@ -46,8 +46,8 @@ namespace Syriren.V2v.FileTask
         {
             // The inverse of v2vTimeToSysTime for local times. Fractions of a second are cut off,
             // and anything before the base gives -1.
-            if (sysTime < BaseTime.ToLocalTime()) return -1;
-            int seconds = (int)(sysTime - BaseTime.ToLocalTime()).TotalSeconds;
+            if (sysTime.ToUniversalTime() < BaseTime) return -1;
+            int seconds = (int)(sysTime.ToUniversalTime() - BaseTime).TotalSeconds;
             return seconds < 0 ? -1 : seconds;
         }
 

@@ -52,8 +52,8 @@ namespace Syriren.V2v.SelfControl
         public static int sysTimeTov2vTime(DateTime sysTime)
         {
             // Times before the base, or too far after it to fit in an int, give -1.
-            if (sysTime < BaseTime.ToLocalTime()) return -1;
-            int val = (int)(sysTime - (BaseTime.ToLocalTime())).TotalSeconds;
+            if (sysTime.ToUniversalTime() < BaseTime) return -1;
+            int val = (int)(sysTime.ToUniversalTime() - BaseTime).TotalSeconds;
             if (val < 0)
                 return -1;
             else
