@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Syriren.Tests
 {
-    // Runs 033_GardeRio's GardeRio.exe under mono as a user does, with the System.Printing
+    // Runs GardeRio's GardeRio.exe under mono as a user does, with the System.Printing
     // stand-in (stubs/Printing) spooling into a temp folder. Build Syriren.sln first.
     public class GardeRioTests
     {
@@ -21,7 +21,7 @@ namespace Syriren.Tests
             while (dir != null && !File.Exists(Path.Combine(dir.FullName, "Syriren.sln")))
                 dir = dir.Parent;
             Assert.NotNull(dir);
-            string exe = Path.Combine(dir.FullName, "033_GardeRio", "bin", Configuration, "net48", "GardeRio.exe");
+            string exe = Path.Combine(dir.FullName, "GardeRio", "bin", Configuration, "net48", "GardeRio.exe");
             Assert.True(File.Exists(exe), exe + " is missing: build Syriren.sln first");
             return exe;
         }
