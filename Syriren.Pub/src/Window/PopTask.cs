@@ -69,7 +69,7 @@ namespace Syriren.Window
         // 相应属性
         /// <summary>
         /// 使用全局变量，<br/>
-        /// 置于vnn/window/13.PopTask.cs
+        /// 置于vnn/window/PopTask.cs
         /// </summary>
         public static PopTask TaskComlun
         {
