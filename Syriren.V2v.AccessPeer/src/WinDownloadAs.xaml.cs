@@ -231,11 +231,11 @@ namespace Syriren.V2v.AccessPeer
         private string GetPathFromV2vPath(string v2vPath)
         {
             // eg. \\id1\c\虚位以待.mkv
-            string type;
-            string account;
+            string host;
+            string vfolder;
             string path;
 
-            if (!V2vDataProvider.GetHostTypeAndPath(v2vPath, out type, out account, out path))
+            if (!V2vDataProvider.GetHostTypeAndPath(v2vPath, out host, out vfolder, out path))
                 return null;
 
             return path;
@@ -248,7 +248,7 @@ namespace Syriren.V2v.AccessPeer
         // 3 磁盘剩余空间检查（包含了已存在文件的大小）
         private void TryDownload(WaitCallback callback)
         {
-            string type, account, path;
+            string account, vfolder, path;
             if ( _files.Where((node) => node.IsDirectory).Count() == 0)
             {
                 UInt64 needSize = CalcTotalSize(_files);
@@ -258,13 +258,13 @@ namespace Syriren.V2v.AccessPeer
 
             // 取第一个目录的Account 和 ip
             var idStr = _files[0].Info.Path;
-            if(!V2vDataProvider.GetHostTypeAndPath(idStr,out type,out account,out path))
+            if(!V2vDataProvider.GetHostTypeAndPath(idStr,out account,out vfolder,out path))
             {
                 callback(false);
                 return;
             }
 
-            string ip = User.Current.Members.GetMember(type,Collections.IndexType.Account).IP;
+            string ip = User.Current.Members.GetMember(account,Collections.IndexType.Account).IP;
 
             var paths = _files.Select((node)=>GetPathFromV2vPath(node.Info.Path)).ToArray();
             var getfileArg = new PeerGetFileSizeArg(IPAddress.fromString(ip),paths);

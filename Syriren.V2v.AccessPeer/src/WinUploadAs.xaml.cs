@@ -188,15 +188,15 @@ namespace Syriren.V2v.AccessPeer
         }
 
         /// <summary>
-        /// Returns null when the path cannot be split into host type, type and path; only the path
+        /// Returns null when the path cannot be split into host, type and path; only the path
         /// part is kept.
         /// </summary>
         private string GetPathFromV2vPath(string v2vPath)
         {
-            string hostType;
+            string host;
             string type;
             string path;
-            if (!V2vDataProvider.GetHostTypeAndPath(v2vPath, out hostType, out type, out path))
+            if (!V2vDataProvider.GetHostTypeAndPath(v2vPath, out host, out type, out path))
                 return null;
             return path;
         }

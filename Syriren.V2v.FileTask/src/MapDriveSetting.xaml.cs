@@ -159,15 +159,15 @@ namespace Syriren.V2v.FileTask
                             flag |= 262144u;
                         }
 
-                        string str1, str2, str3, name;
+                        string remote, localName, host, name;
 
-                        str1 = resource[i].remoteName.TrimEnd('\\');
-                        str2 = resource[i].localName;
-                        str3 = str1.TrimStart('\\');
-                        str3 = str3.Split('\\')[0];
-                        name = Strings.diskOfName.Replace("%1", str1.Substring(str1.LastIndexOf('\\') + 1)).Replace("%2", str3);
+                        remote = resource[i].remoteName.TrimEnd('\\');
+                        localName = resource[i].localName;
+                        host = remote.TrimStart('\\');
+                        host = host.Split('\\')[0];
+                        name = Strings.diskOfName.Replace("%1", remote.Substring(remote.LastIndexOf('\\') + 1)).Replace("%2", host);
 
-                        if (str2 != string.Empty) name += " (" + str2.ToUpper() + ")";
+                        if (localName != string.Empty) name += " (" + localName.ToUpper() + ")";
 
                         files.Add(new FileNode(name, resource[i].remoteName, flag, FileNodeType.FileNodePeer));
                     }
@@ -190,10 +190,10 @@ namespace Syriren.V2v.FileTask
 
         void PopAccountWin()
         {
-            PromptUserPasswd foo = new PromptUserPasswd();
+            PromptUserPasswd prompt = new PromptUserPasswd();
             SyrirenChildWindow win = new SyrirenChildWindow();
             win.Title = Strings.changeCoreUser;
-            win.Content = foo;
+            win.Content = prompt;
             win.OverlayBrush = null;
             win.FontSize = 13.333;
 
@@ -216,12 +216,12 @@ namespace Syriren.V2v.FileTask
                 }
             };
 
-            foo.OnCancel += (e, m) =>
+            prompt.OnCancel += (e, m) =>
             {
                 win.Close();
             };
 
-            foo.OnOk += (e, m) =>
+            prompt.OnOk += (e, m) =>
             {
                 cancel = false;
                 win.Close();

@@ -680,9 +680,9 @@ namespace Syriren.V2v.FileTask {
             ChangedToolboxButtonState(imgEditTask, dgTaskList.SelectedItems.Count == 1);
 
             // True when anything is selected.
-            bool isLessOne = dgTaskList.SelectedItems.Count > 0;
+            bool anySelected = dgTaskList.SelectedItems.Count > 0;
 
-            if (isLessOne) {
+            if (anySelected) {
                 if (dgTaskList.SelectedItems.Count == 1) {
                     Task task = dgTaskList.SelectedItem as Task;
                     if (task != null) {
@@ -718,8 +718,8 @@ namespace Syriren.V2v.FileTask {
             } else {
                 // With nothing selected, only pause and resume change; stop and delete keep their
                 // previous state.
-                ChangedToolboxButtonState(imgPause, isLessOne);
-                ChangedToolboxButtonState(imgResume, isLessOne);
+                ChangedToolboxButtonState(imgPause, anySelected);
+                ChangedToolboxButtonState(imgResume, anySelected);
             }
         }
 
@@ -1035,7 +1035,7 @@ namespace Syriren.V2v.FileTask {
         }
 
         private void imageDel_MouseLeftButtonDown(object sender, RoutedEventArgs e) {
-            bool succ = false;
+            bool anyFailed = false;
 
             // The whole selection is checked first. Any paused, working or idle task stops the
             // delete before anything is removed.
@@ -1068,11 +1068,11 @@ namespace Syriren.V2v.FileTask {
                 // A failed removal leaves the task in the list and leads to one summary error
                 // after the loop.
                 if (err != Code.Enm.NoError)
-                    succ = true;
+                    anyFailed = true;
                 else 
                     Tasks.Remove(task);
             }
-            if (succ) {
+            if (anyFailed) {
                 MsgBox.Error(Strings.delTaskF2);
             }
         }

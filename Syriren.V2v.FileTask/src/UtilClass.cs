@@ -71,43 +71,43 @@ namespace Syriren.V2v.FileTask
         /// </summary>
         public static double StrSize2Byte(string size) //convert size with unit to bytes
         {
-            System.Text.RegularExpressions.Regex r = new System.Text.RegularExpressions.Regex(@"(\d+(?:[.]\d+)?)(b|(?:kb)|(?:mb)|(?:gb)|(?:tb))");
-            System.Text.RegularExpressions.Match wp = r.Match(size.ToLower());
-            double wLen;
-            if (wp.Success)
+            System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"(\d+(?:[.]\d+)?)(b|(?:kb)|(?:mb)|(?:gb)|(?:tb))");
+            System.Text.RegularExpressions.Match match = regex.Match(size.ToLower());
+            double bytes;
+            if (match.Success)
             {
-                string weight = wp.Groups[1].ToString();
-                string unit = wp.Groups[2].ToString();
-                double v1 = double.Parse(weight);
-                double v2 = 0;
+                string number = match.Groups[1].ToString();
+                string unit = match.Groups[2].ToString();
+                double value = double.Parse(number);
+                double power = 0;
                 switch (unit)
                 {
                     case "b":
-                        v2 = 0;
+                        power = 0;
                         break;
                     case "kb":
-                        v2 = 1;
+                        power = 1;
                         break;
                     case "mb":
-                        v2 = 2;
+                        power = 2;
                         break;
                     case "gb":
-                        v2 = 3;
+                        power = 3;
                         break;
                     case "tb":
-                        v2 = 4;
+                        power = 4;
                         break;
                     default:
                         throw new ArgumentException("strSize2Byte : Unit Error");
                 }
-                wLen = v1 * Math.Pow(1024,v2) ;
+                bytes = value * Math.Pow(1024,power) ;
             }
             else 
             {
-                wLen = 0;
+                bytes = 0;
             }
 
-            return wLen;
+            return bytes;
         }
 
         /// <summary>
@@ -116,43 +116,43 @@ namespace Syriren.V2v.FileTask
         /// </summary>
         public static double strSpeed2Byte(string speed) //convert speed with unit to bytes per second
         {
-            System.Text.RegularExpressions.Regex r = new System.Text.RegularExpressions.Regex(@"(\d+(?:[.]\d+)?)(b|(?:kb)|(?:mb)|(?:gb)|(?:tb))[/]s");
-            System.Text.RegularExpressions.Match wp = r.Match(speed.ToLower());
-            double wLen;
-            if (wp.Success)
+            System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(@"(\d+(?:[.]\d+)?)(b|(?:kb)|(?:mb)|(?:gb)|(?:tb))[/]s");
+            System.Text.RegularExpressions.Match match = regex.Match(speed.ToLower());
+            double bytes;
+            if (match.Success)
             {
-                string weight = wp.Groups[1].ToString();
-                string unit = wp.Groups[2].ToString();
-                double v1 = double.Parse(weight);
-                double v2 = 0;
+                string number = match.Groups[1].ToString();
+                string unit = match.Groups[2].ToString();
+                double value = double.Parse(number);
+                double power = 0;
                 switch (unit)
                 {
                     case "b":
-                        v2 = 0;
+                        power = 0;
                         break;
                     case "kb":
-                        v2 = 1;
+                        power = 1;
                         break;
                     case "mb":
-                        v2 = 2;
+                        power = 2;
                         break;
                     case "gb":
-                        v2 = 3;
+                        power = 3;
                         break;
                     case "tb":
-                        v2 = 4;
+                        power = 4;
                         break;
                     default:
                         throw new Exception("strSpeed2Byte : Unit Error");
                 }
-                wLen = v1 * Math.Pow(1024, v2);
+                bytes = value * Math.Pow(1024, power);
             }
             else
             {
-                wLen = 0;
+                bytes = 0;
             }
 
-            return wLen;
+            return bytes;
         }
     }
 }

@@ -20,10 +20,10 @@ namespace Syriren.V2v.SelfControl
         {
             // Seconds times 10,000,000 ticks, in ulong arithmetic since tSeconds is uint, so it
             // cannot overflow; 90 gives 900,000,000 ticks, that is 00:01:30 after the base.
-            DateTime base_time = BaseTime + new TimeSpan(tSeconds * UnitScale);
-            base_time = base_time.ToLocalTime();
+            DateTime time = BaseTime + new TimeSpan(tSeconds * UnitScale);
+            time = time.ToLocalTime();
 
-            return base_time.ToLongTimeString();
+            return time.ToLongTimeString();
         }
         public static string v2vTimeToString(int tSeconds)
         {
