@@ -41,7 +41,7 @@ namespace Syriren.Controls
         /// </summary>
         public object PopContent
         {
-            get { return (object)GetValue(PopContentProperty); }
+            get { return GetValue(PopContentProperty); }
             set { SetValue(PopContentProperty, value); }
         }
 
@@ -159,8 +159,7 @@ namespace Syriren.Controls
 
         private static void OnPopContentPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            MineVan target = (MineVan)obj;
-            target.OnPopContentChanged(e.OldValue, e.NewValue);
+            ((MineVan)obj).OnPopContentChanged(e.OldValue, e.NewValue);
         }
 
         /// <summary>

@@ -27,13 +27,13 @@ namespace Syriren.Domain.Coree
         public const UInt16 STATUS_ENABLED = 1;
         public const UInt16 STATUS_DISABLED = 2;
 
-        public const UInt16 WEBFOLDER = (UInt16)1;
-        public const UInt16 REMOTE_CTL = (UInt16)2;
-        public const UInt16 WEB_MEETING = (UInt16)3;
-        public const UInt16 V2V_GW = (UInt16)4;
-        public const UInt16 TEAM_SPEAK = (UInt16)5;
-        public const UInt16 REMOTE_WEBUI = (UInt16)6;
-        public const UInt16 V2V_P2P = (UInt16)7;
+        public const UInt16 WEBFOLDER = 1;
+        public const UInt16 REMOTE_CTL = 2;
+        public const UInt16 WEB_MEETING = 3;
+        public const UInt16 V2V_GW = 4;
+        public const UInt16 TEAM_SPEAK = 5;
+        public const UInt16 REMOTE_WEBUI = 6;
+        public const UInt16 V2V_P2P = 7;
 
         /// <summary>
         /// Each element takes at least one byte, so a count larger than the bytes left cannot be
@@ -459,7 +459,7 @@ namespace Syriren.Domain.Coree
                 String adminId = "";
                 String adminPs = "";
                 // The reply layout is status, uin, admin id, admin password.
-                PackParser.parse(payloadBuffer, offset, (Int32)header.dataLength, (br) => {
+                PackParser.parse(payloadBuffer, offset, header.dataLength, (br) => {
                     PackParser.parse(br, out status);
                     PackParser.parse(br, out uin);
                     PackParser.parse(br, ref adminId);

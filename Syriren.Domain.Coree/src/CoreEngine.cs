@@ -938,7 +938,7 @@ namespace Syriren.Domain.Coree
 
             if (null == _socket)
             {
-                _socket = new PayloadTcpSocketAsnyc(this, 48);
+                _socket = new PayloadTcpSocketAsnyc(this, PayloadHeader.LENGTH);
                 _socketSyncHelper = new SocketSyncHelper(_socket);
                 _socket.OnConnected += _socket_OnConnected;
                 _socket.OnClosed += _socket_OnClosed;
@@ -1224,14 +1224,14 @@ namespace Syriren.Domain.Coree
                 }
                 else
                 {
-                    if (false == _socketSyncHelper.setReply(payloadHeader, packet, offset + 48))
+                    if (false == _socketSyncHelper.setReply(payloadHeader, packet, offset + PayloadHeader.LENGTH))
                     {
                         if (payloadHeader.type != 0x5064)
                             LogHelper.Log(string.Format("COREE: {0:X} recv sync type 0x{1:X}, wakeup caller failed, try Async complete...",
                                     GetHashCode(),
                                     payloadHeader.type), LogType.ERROR);
 
-                        OnCallbackProcess(payloadHeader, packet, offset + 48);
+                        OnCallbackProcess(payloadHeader, packet, offset + PayloadHeader.LENGTH);
                     }
                     else
                     {
@@ -1247,7 +1247,7 @@ namespace Syriren.Domain.Coree
                                 GetHashCode(),
                                 payloadHeader.type), LogType.INFORM);
 
-                OnCallbackProcess(payloadHeader, packet, offset + 48);
+                OnCallbackProcess(payloadHeader, packet, offset + PayloadHeader.LENGTH);
             }
         }
 

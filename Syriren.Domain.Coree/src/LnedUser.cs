@@ -400,7 +400,7 @@ namespace Syriren.Domain.Coree
 
             uint ret;
             byte[] payload;
-            send(PacketType.PT_USER_ONLINE, (PayloadPacker)null,
+            send(PacketType.PT_USER_ONLINE, null,
                out ret, out payload);
             if (ret == ErrorCode.SL_SUCCESS)
             {
@@ -542,7 +542,7 @@ namespace Syriren.Domain.Coree
             byte[] payload;
 
             // The echo reply carries two status bytes, login and service, in that order.
-            send(PacketType.PT_ECHO, (PayloadPacker)null, out ret, out payload);
+            send(PacketType.PT_ECHO, null, out ret, out payload);
             if (ret == ErrorCode.SL_SUCCESS)
             {
                 bool _lned = false;
@@ -647,7 +647,7 @@ namespace Syriren.Domain.Coree
 
                 // This notice is expected to carry only one reason code; a debug build stops on
                 // any other.
-                Debug.Assert(reason == 0xF000F002u);
+                Debug.Assert(reason == (uint)ON_QUIT_REASON.VNS_RELOGIN);
                 AsyncDispatcher.MainThreadDispatcher.BeginInvoke(new Action(delegate()
                 {
                     if (OnQuit != null)

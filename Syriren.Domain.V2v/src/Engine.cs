@@ -166,11 +166,10 @@ namespace Syriren.Domain.V2v2
             if (false == SetState(STATE.Connecting, STATE.Initial))
                 throw new InvalidOperationException("Closed the connection first");
 
-            // The socket is built only once per engine and reused on later connects. 48 matches
-            // PayloadHeader.LENGTH.
+            // The socket is built only once per engine and reused on later connects.
             if (null == _socket)
             {
-                _socket = new PayloadTcpSocketAsnyc(this, 48);
+                _socket = new PayloadTcpSocketAsnyc(this, PayloadHeader.LENGTH);
                 _socketSyncHelper = new SocketSyncHelper(_socket);
 
                 _socket.OnConnected += _socket_OnConnected;

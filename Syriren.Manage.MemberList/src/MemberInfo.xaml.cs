@@ -12,7 +12,7 @@ namespace Syriren.Manage.MemberList
         {
             InitializeComponent();
 
-            (this.FakeIn as Storyboard).Completed+=new EventHandler(FakeIn_Completed);
+            this.FakeIn.Completed+=new EventHandler(FakeIn_Completed);
         }
 
         bool _autoHeight;

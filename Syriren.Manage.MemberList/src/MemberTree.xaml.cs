@@ -322,11 +322,11 @@ namespace Syriren.Manage.MemberList
             this.AccountController = ac;
             User.Current.ID = id;
 
-            (ac as ILned).BindDatabase(User.Current);
-            (ac as IBasic).OnLoginProgress -= new LoginProgressEventHandler(ac_OnLoginProgress);
-            (ac as IBasic).OnLoginProgress += new LoginProgressEventHandler(ac_OnLoginProgress);
-            (ac as IBasic).OnQuit -= new Action<uint>(ac_OnQuit);
-            (ac as IBasic).OnQuit += new Action<uint>(ac_OnQuit);
+            ac.BindDatabase(User.Current);
+            ac.OnLoginProgress -= new LoginProgressEventHandler(ac_OnLoginProgress);
+            ac.OnLoginProgress += new LoginProgressEventHandler(ac_OnLoginProgress);
+            ac.OnQuit -= new Action<uint>(ac_OnQuit);
+            ac.OnQuit += new Action<uint>(ac_OnQuit);
         }
 
         void ac_OnQuit(uint obj)
@@ -555,10 +555,10 @@ namespace Syriren.Manage.MemberList
 
         private void btGroupInfo_Click(object sender, RoutedEventArgs e)
         {
-            var vm = new GroupInfoPage();
-            vm.DataContext = Data.Group;
+            var groupInfoPage = new GroupInfoPage();
+            groupInfoPage.DataContext = Data.Group;
 
-            Syriren.Window.Pop pop = new Syriren.Window.Pop(vm);
+            Syriren.Window.Pop pop = new Syriren.Window.Pop(groupInfoPage);
             pop.Show();
             CloseMenu();
         }

@@ -179,26 +179,26 @@ namespace Syriren.Manage.MemberList
             var root = this.PositionParent == null ? Application.Current.RootVisual as FrameworkElement : this.PositionParent;
             // Space below the picker inside the root, e.g. root 600 high with the picker at 450
             // leaves 150.
-            var hMem = root.ActualHeight - loc;
+            var spaceBelow = root.ActualHeight - loc;
 
-            if (hMem < DefaultPopupMaxHeight)
+            if (spaceBelow < DefaultPopupMaxHeight)
             {
                 // Space above the picker, e.g. picker at 450 and 30 high leaves 420.
-                var hFree = loc - this.ActualHeight;
-                if (hFree < DefaultPopupMaxHeight)
+                var spaceAbove = loc - this.ActualHeight;
+                if (spaceAbove < DefaultPopupMaxHeight)
                 {
                     // Neither side fits 400, so the larger side is used and the grid is clipped to
                     // it.
-                    if (hMem > hFree)
+                    if (spaceBelow > spaceAbove)
                     {
-                        this.dataGrid.MaxHeight = hMem;
+                        this.dataGrid.MaxHeight = spaceBelow;
                     }
                     else
                     {
                         // Shifting up by picker height plus the free height puts the grid's top at
                         // the root's top edge.
-                        this.dataGrid.MaxHeight = hFree;
-                        (this.dataGrid.RenderTransform as TranslateTransform).Y = -(this.ActualHeight + hFree);
+                        this.dataGrid.MaxHeight = spaceAbove;
+                        (this.dataGrid.RenderTransform as TranslateTransform).Y = -(this.ActualHeight + spaceAbove);
                     }
                 }
                 else

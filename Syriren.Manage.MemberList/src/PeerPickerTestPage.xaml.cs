@@ -32,17 +32,17 @@ namespace Syriren.Manage.MemberList
 
         private LogPop _logWin;
         private MemberTree mt;
-        private static Grid r;
+        private static Grid _rootGrid;
 
         public static Grid RootGrid
         {
             get
             {
-                return r;
+                return _rootGrid;
             }
             private set
             {
-                r = value;
+                _rootGrid = value;
             }
         }
 

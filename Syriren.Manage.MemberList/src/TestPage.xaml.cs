@@ -26,12 +26,12 @@ namespace Syriren.Manage.MemberList
 
 
 
-            _logWin = new Syriren.Log.LogPop(this.LayoutRoot as Panel,400,double.NaN);
+            _logWin = new Syriren.Log.LogPop(this.LayoutRoot,400,double.NaN);
             _logWin.IsOpen = true;
 
             mt = new MemberTree();
 
-            RootGrid = (Grid)this.LayoutRoot;
+            RootGrid = this.LayoutRoot;
         }
 
         void pgLogin_AuthPassed(object sender, AuthPassedEventArgs e)

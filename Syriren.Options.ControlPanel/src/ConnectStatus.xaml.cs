@@ -91,7 +91,7 @@ namespace Syriren.Options.ControlPanel
                     if (_info.nat_type >= 1 && 
                         _info.nat_type <= 5)
                     {
-                        return _natTypes[(int)_info.nat_type];
+                        return _natTypes[_info.nat_type];
                     }
                     else
                     {

@@ -69,7 +69,7 @@ namespace Syriren.Options.ControlPanel
             var succ = res == CORE_RET_VAL.SUCCESS;
             if(succ)
             {
-                _oldLevel = (uint)(int)level;
+                _oldLevel = (uint)level;
                 // The slider shows the engine level plus one, e.g. engine level 0 sits at slider
                 // position 1.
                 this.slider.Value = _oldLevel + 1;

@@ -73,10 +73,10 @@ namespace Syriren.Options.ControlPanel
             // returns early shows no error.
             UpdateErrorState(true);
 
-            var tmp = new Data();
+            var newData = new Data();
             // IsChecked.Value throws if the checkbox is in its null (indeterminate) state.
-            tmp.OnlyUseTCP = this.cbTCPOnly.IsChecked.Value;
-            if (tmp.HasChanged(_oldData))
+            newData.OnlyUseTCP = this.cbTCPOnly.IsChecked.Value;
+            if (newData.HasChanged(_oldData))
             {
                 LocalSettings settings;
                 // Re-reads the full settings so only _onlyUseTcp changes; every other field is
@@ -86,7 +86,7 @@ namespace Syriren.Options.ControlPanel
                 {
                     throw new LoadSettingException(SettingGroups.TCPRelayOnly);
                 }
-                settings._onlyUseTcp = tmp.OnlyUseTCP;
+                settings._onlyUseTcp = newData.OnlyUseTCP;
                 res = engine.Option.SetSettings(settings);
                 var succ = res == CORE_RET_VAL.SUCCESS;
                 UpdateErrorState(succ);
@@ -94,7 +94,7 @@ namespace Syriren.Options.ControlPanel
                 {
                     // The baseline moves only on success, so after a failed save the next Save
                     // still sees a change and retries.
-                    _oldData = tmp;
+                    _oldData = newData;
                 }
 
                 return succ;

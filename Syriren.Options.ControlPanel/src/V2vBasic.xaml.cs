@@ -87,7 +87,7 @@ namespace Syriren.Options.ControlPanel
             // a path change counts. An unchanged value is never written and reports success.
             if (newData.HasChanged(_oldData))
             {
-                uint err = (uint)this._v2vEngine.SetDefaultSavePath(newData.SavePath);
+                uint err = this._v2vEngine.SetDefaultSavePath(newData.SavePath);
 
                 bool succ = (err == 0u);
 

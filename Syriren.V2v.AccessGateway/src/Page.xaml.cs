@@ -22,7 +22,7 @@ namespace Syriren.V2v.AccessGateway
     {
         /// <summary>The bytes of one uploadFileData: a packet body holds at most 65535.</summary>
         private const int PIECE = 32 * 1024;
-        private const ushort DEFAULT_PORT = 4518;
+        private const ushort DEFAULT_PORT = CONSTS.V2V_TCP_INT_PORT;
 
         private readonly ObservableCollection<PeerResult> _results = new ObservableCollection<PeerResult>();
         private readonly BackgroundWorker _bwCB = new BackgroundWorker();

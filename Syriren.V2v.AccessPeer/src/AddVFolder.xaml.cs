@@ -15,7 +15,7 @@ namespace Syriren.V2v.AccessPeer
 	{
 		AddVFolderResult _baseValue;
 		public AddVFolderResult Result { get;private set; }
-        public WinAddVFolder():this((AddVFolderResult)null)
+        public WinAddVFolder():this(null)
         {
         }
 		/// <summary>

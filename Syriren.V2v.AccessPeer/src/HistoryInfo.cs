@@ -135,7 +135,7 @@ namespace Syriren.V2v.AccessPeer
 				case 302:
 					rev = Syriren.V2v.Resources.Strings.winEDiskTooFragmented;
 					break;
-				case 999:
+				case Self.TIMEOUT:
 					rev = Syriren.V2v.Resources.Strings.timeout;	//time out
 					break;
 				case 0xFE000001://v2v cannot be binded

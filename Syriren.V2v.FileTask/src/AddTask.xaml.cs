@@ -507,9 +507,9 @@ namespace Syriren.V2v.FileTask
                     _baseTask.Update(newTask);
                     switch (_baseTask.InternalScheduleStatus)
                     {
-                        case 1:
-                        case 2:
-                        case 3:
+                        case V2vTaskState.working:
+                        case V2vTaskState.paused:
+                        case V2vTaskState.idle:
                             MsgBox.Info(Syriren.V2v.Resources.Strings.addTaskTip7);
                             break;
                     }

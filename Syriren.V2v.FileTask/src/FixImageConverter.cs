@@ -19,8 +19,7 @@ namespace Syriren.V2v.FileTask
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             Uri uri = new Uri("images/Task_computer.png", UriKind.Relative);
-            BitmapImage b = new BitmapImage(uri);
-            return b;
+            return new BitmapImage(uri);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

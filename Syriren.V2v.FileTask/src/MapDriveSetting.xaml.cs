@@ -421,7 +421,7 @@ namespace Syriren.V2v.FileTask
                 }
                 else
                 {
-                    if (ret == 2401 /* Files or directories have opened on the resource. */)
+                    if (ret == CONSTS.ERROR_OPEN_FILES /* Files or directories have opened on the resource. */)
                     {
                         if (MessageBox.Show(Strings.mapDriveF6, Strings.warn, MessageBoxButton.OKCancel) == MessageBoxResult.OK)
                         {

@@ -415,7 +415,7 @@ namespace Syriren.V2v.FileTask {
                     info.CompletedSize = new SizeString(Tools.ByteSizeToString(s.completedSize));
                     info.Speed = new SizeString(speed);
                     info.Progress = new ProgressString(progress);
-                    info.Status = ReceivePage.GetState((UInt16)s.transStatus);
+                    info.Status = ReceivePage.GetState(s.transStatus);
                 }
                 // For example, peers at 100, 300 and 0 B/s give effective 2 and an average of 200.
                 if (info.Speed.Bytes > 0.0001) {
@@ -426,7 +426,7 @@ namespace Syriren.V2v.FileTask {
 
                 // The speed is cleared after it has already been added to speedAcc, so the item
                 // speed of this round still includes it.
-                if (s.transStatus == 6) {
+                if (s.transStatus == FILE_TRANS_STATUS.FILE_TRANS_STATUS_PAUSED) {
                     info.Speed = SizeString.Empty;
                 }
             }
@@ -486,9 +486,9 @@ namespace Syriren.V2v.FileTask {
                     effective--;
                 }
 
-                // As with status 6 above, the speed is cleared only after it has been counted into
+                // As with the paused status above, the speed is cleared only after it has been counted into
                 // this round's average.
-                if (prog.state == 6) {
+                if (prog.state == FILE_TRANS_STATUS.FILE_TRANS_STATUS_PAUSED) {
                     info.Speed = SizeString.Empty;
                 }
             }

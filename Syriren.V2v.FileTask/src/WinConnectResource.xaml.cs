@@ -170,7 +170,7 @@ namespace Syriren.V2v.FileTask
                 DialogResult = true;
             }
             else 
-                if (ret == 1326)
+                if (ret == Syriren.Domain.V2v2.CONSTS.ERROR_LOGON_FAILURE)
                 {
                     string hostName = MapDriveSetting.getHostName(remoteName);
                     string alert = string.Format(Strings.mapDriveF1,hostName);
@@ -178,7 +178,7 @@ namespace Syriren.V2v.FileTask
                     if (SettingChanged != null) SettingChanged(); 
                 }
                 else
-                    if (ret == 5)
+                    if (ret == Syriren.Domain.V2v2.CONSTS.ERROR_ACCESS_DENIED)
                     {
                        MsgBox.Error(Strings.mapDriveF2);
                     }

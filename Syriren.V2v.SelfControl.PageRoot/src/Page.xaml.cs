@@ -319,7 +319,7 @@ namespace Syriren.V2v
                     }
                     else
                     {
-                        (PageAccessPeer as Syriren.V2v.AccessPeer.Page).GoPosition(AccessPeerPosition.Home);
+                        PageAccessPeer.GoPosition(AccessPeerPosition.Home);
                         page = PageAccessPeer;
                     }
                     break;
@@ -332,7 +332,7 @@ namespace Syriren.V2v
                     }
                     else
                     {
-                        (PageAccessPeer as Syriren.V2v.AccessPeer.Page).GoPosition(AccessPeerPosition.Download);
+                        PageAccessPeer.GoPosition(AccessPeerPosition.Download);
                         page = PageAccessPeer;
                     }
                     break;
@@ -345,7 +345,7 @@ namespace Syriren.V2v
                     }
                     else
                     {
-                        (PageAccessPeer as Syriren.V2v.AccessPeer.Page).GoPosition(AccessPeerPosition.Share);
+                        PageAccessPeer.GoPosition(AccessPeerPosition.Share);
                         page = PageAccessPeer;
                     }
                     break;
@@ -358,7 +358,7 @@ namespace Syriren.V2v
                     }
                     else
                     {
-                        (PageAccessPeer as Syriren.V2v.AccessPeer.Page).GoPosition(AccessPeerPosition.Log);
+                        PageAccessPeer.GoPosition(AccessPeerPosition.Log);
                         page = PageAccessPeer;
                     }
                     break;
@@ -368,7 +368,7 @@ namespace Syriren.V2v
                     {
                         PageFileTask = new Syriren.V2v.FileTask.Page();
                     }
-                    (PageFileTask as Syriren.V2v.FileTask.Page).GoPosition(FileTaskPosition.TaskHome);
+                    PageFileTask.GoPosition(FileTaskPosition.TaskHome);
                     page = PageFileTask;
                     break;
 
@@ -377,7 +377,7 @@ namespace Syriren.V2v
                     {
                         PageFileTask = new Syriren.V2v.FileTask.Page();
                     }
-                    (PageFileTask as Syriren.V2v.FileTask.Page).GoPosition(FileTaskPosition.TaskView);
+                    PageFileTask.GoPosition(FileTaskPosition.TaskView);
                     page = PageFileTask;
                     break;
 
@@ -386,7 +386,7 @@ namespace Syriren.V2v
                     {
                         PageFileTask = new Syriren.V2v.FileTask.Page();
                     }
-                    (PageFileTask as Syriren.V2v.FileTask.Page).GoPosition(FileTaskPosition.TaskHistory);
+                    PageFileTask.GoPosition(FileTaskPosition.TaskHistory);
                     page = PageFileTask;
                     break;
 
@@ -395,7 +395,7 @@ namespace Syriren.V2v
                     {
                         PageFileTask = new Syriren.V2v.FileTask.Page();
                     }
-                    (PageFileTask as Syriren.V2v.FileTask.Page).GoPosition(FileTaskPosition.V2vLog);
+                    PageFileTask.GoPosition(FileTaskPosition.V2vLog);
                     page = PageFileTask;
                     (page as Syriren.V2v.FileTask.Page).RefreshLog();
                     break;
@@ -487,7 +487,7 @@ namespace Syriren.V2v
         {
             popLogOut.IsOpen = false;
             if (SyrirenProxy.Login.AccountController != null)
-                ((Syriren.Domain.Coree.IBasic)SyrirenProxy.Login.AccountController).QuitAsync(false);
+                SyrirenProxy.Login.AccountController.QuitAsync(false);
         }
 
         private void hybLogout_Click(object sender, RoutedEventArgs e)

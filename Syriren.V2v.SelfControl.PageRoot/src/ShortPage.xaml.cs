@@ -15,7 +15,7 @@ namespace Syriren.V2v.SelfControl
     /// </summary>
     public partial class ShortPage : UserControl, IV2VCBObserver
     {
-        private const ushort DEFAULT_PORT = 4518;
+        private const ushort DEFAULT_PORT = CONSTS.V2V_TCP_INT_PORT;
 
         private readonly ObservableCollection<TransferRow> _transfers = new ObservableCollection<TransferRow>();
         private readonly V2vCallBack _callback;

@@ -88,7 +88,7 @@ namespace Syriren.V2v.SendRecvFile
 
             InitParam param = new InitParam();
             ushort port = Syriren.Data.Ajax.GetV2vPort(this);
-            param.port = port == 0 ? (ushort)4518 : port;
+            param.port = port == 0 ? CONSTS.V2V_TCP_INT_PORT : port;
             param.host = "127.0.0.1";
 
             bw.DoWork += curDoWorkEventHandler;

@@ -45,9 +45,7 @@ namespace Syriren.Controls.FileTree
                     Uri Uri = new Uri(ImageUrl, UriKind.Relative);
                     // A new bitmap is built on every conversion, so identical default icons are
                     // not shared.
-                    BitmapImage BitmapImage = new BitmapImage(Uri);
-
-                    return BitmapImage;
+                    return new BitmapImage(Uri);
                 }
                 else
                 {
