@@ -139,7 +139,7 @@ namespace Syriren
                     string errStr = "Error:" + CurDll;
                     try
                     {
-                        new Pop("LoadDllError", 1, errStr, 0, null, null);
+                        new Pop("LoadDllError", PopType.ButtonClose, errStr, 0, null, null);
                     }
                     catch
                     {

@@ -57,11 +57,11 @@ namespace Syriren
 
         #region  窗口事件
         public Pop(string message)
-            : this(null, 1, message, 0, null, null)
+            : this(null, PopType.ButtonClose, message, 0, null, null)
         {
         }
         public Pop(string PopName, string message)
-            : this(PopName, 1, message, 0, null, null)
+            : this(PopName, PopType.ButtonClose, message, 0, null, null)
         {
         }
         #endregion
@@ -329,7 +329,7 @@ namespace Syriren
 
             // Flag 16 keeps the pop open, and a positive interval adds a timeout; without flag 16
             // the pop closes after 2 seconds.
-            if (PopType.Check(_popType, 16))
+            if (PopType.Check(_popType, PopType.Stay))
             {
                 if (interval > 0)
                     TimerDo(interval);
@@ -339,7 +339,7 @@ namespace Syriren
 
             SetPopZIndex(ZIndex);
 
-            CloseButton.Visibility = PopType.Check(_popType, 1) ?
+            CloseButton.Visibility = PopType.Check(_popType, PopType.ButtonClose) ?
                 Visibility.Visible : Visibility.Collapsed;
             MinButton.Visibility = PopType.Check(_popType, 32) ?
                 Visibility.Visible : Visibility.Collapsed;
@@ -349,11 +349,11 @@ namespace Syriren
             // A custom element replaces the default message, progress and button panel.
             if (element == null)
             {
-                progressPanel.Visibility = PopType.Check(_popType, 2) ?
+                progressPanel.Visibility = PopType.Check(_popType, PopType.ProgressBar) ?
                     Visibility.Visible : Visibility.Collapsed;
-                button_ok.Visibility = PopType.Check(_popType, 4) ?
+                button_ok.Visibility = PopType.Check(_popType, PopType.ButtonOk) ?
                     Visibility.Visible : Visibility.Collapsed;
-                button_cancel.Visibility = PopType.Check(_popType, 8) ?
+                button_cancel.Visibility = PopType.Check(_popType, PopType.ButtonCancel) ?
                     Visibility.Visible : Visibility.Collapsed;
                 MessageContent.Text = message;
 

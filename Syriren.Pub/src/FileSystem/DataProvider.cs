@@ -42,16 +42,16 @@ namespace Syriren.FileSystem
                     {
                         // The high 16 bits of Flag hold the drive type; type 5 is shown as CD-ROM
                         // below.
-                        if ((!this.ShowCDROW) && e.Info.Flag >> 16 == 5) continue;
+                        if ((!this.ShowCDROW) && e.Info.Flag >> 16 == FileFlag.DRIVE_CDROM) continue;
                         string typeString;
                         switch (e.Info.Flag >> 16)
                         {
                             // With network shares shown, remote drives keep their plain name.
-                            case 4: typeString = ShowNetShare ? null : Syriren.Resources.Lang.Strings.remoteDrive; break;
-                            case 3: typeString = Syriren.Resources.Lang.Strings.fixDrive; break;
-                            case 2: typeString = Syriren.Resources.Lang.Strings.removableDrive; break;
-                            case 5: typeString = Syriren.Resources.Lang.Strings.cdROM; break;
-                            case 6: typeString = Syriren.Resources.Lang.Strings.ramDisk; break;
+                            case FileFlag.DRIVE_REMOTE: typeString = ShowNetShare ? null : Syriren.Resources.Lang.Strings.remoteDrive; break;
+                            case FileFlag.DRIVE_FIXED: typeString = Syriren.Resources.Lang.Strings.fixDrive; break;
+                            case FileFlag.DRIVE_REMOVABLE: typeString = Syriren.Resources.Lang.Strings.removableDrive; break;
+                            case FileFlag.DRIVE_CDROM: typeString = Syriren.Resources.Lang.Strings.cdROM; break;
+                            case FileFlag.DRIVE_RAMDISK: typeString = Syriren.Resources.Lang.Strings.ramDisk; break;
                             default: typeString = null; break;
                         }
                         // "%1" in the resource string is replaced by the upper-cased drive name.
@@ -143,7 +143,7 @@ namespace Syriren.FileSystem
                         UInt32 type = FileList[i].Info.Flag >> 16;
                         // Remote drives (type 4) are dropped when network shares are shown, and
                         // kept otherwise.
-                        if (type != 4 || !ShowNetShare)
+                        if (type != FileFlag.DRIVE_REMOTE || !ShowNetShare)
                         {
                             rootList.Add(FileList[i]);
                         }

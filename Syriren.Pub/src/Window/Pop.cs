@@ -177,7 +177,7 @@ namespace Syriren.Window
             _type = type;
             // Flag 512 marks a child that is activated, hidden and given a taskbar entry on its
             // own, independent of its root window.
-            IsAlone = PopType.Check(type, 512);
+            IsAlone = PopType.Check(type, PopType.Alone);
         }
         public void SetName(string title, object icon)
         {
@@ -237,7 +237,7 @@ namespace Syriren.Window
 
             // IsAlone follows flag 512 of the window type, including a flag set through SetType
             // before this call.
-            IsAlone = PopType.Check(_type, 512);
+            IsAlone = PopType.Check(_type, PopType.Alone);
             Size = WindowSize.Auto;
             // A window is treated as part of the desktop only when a taskbar exists. Hiding,
             // taskbar entries and saved layout all depend on this.
@@ -252,7 +252,7 @@ namespace Syriren.Window
 
             // Flag 128 makes the window modal. It goes into a separate container over the whole
             // layout, which is created on first use.
-            isBlock = PopType.Check(_type, 128);
+            isBlock = PopType.Check(_type, PopType.Block);
 
             if (isBlock)
             {
@@ -268,7 +268,7 @@ namespace Syriren.Window
                     LayoutRoot.Children.Add(BlockPopsContainer);
                 }
                 // Modal windows cannot be minimized, so flag 64 is cleared.
-                _type = _type & ~64;
+                _type = _type & ~PopType.ButtonMin;
             }
 
             if (string.IsNullOrEmpty(name) && !string.IsNullOrEmpty(App.Name))
@@ -398,7 +398,7 @@ namespace Syriren.Window
                 {
                     // Default size is 800 by 600. A position of -1 means "centre"; see
                     // MainGrid_SizeChanged.
-                    SetPosition(800, 600, -1, -1);
+                    SetPosition(800, 600, WindowPosition.Center, WindowPosition.Center);
                 }
 
                 Base.Name = base.Name;
@@ -413,7 +413,7 @@ namespace Syriren.Window
                 Time = DateTime.Now;
 
                 // With no type given, a default combination of flags is used.
-                if (_type <= 0) _type = 18529;
+                if (_type <= 0) _type = PopType.Default;
 
                 if (MainGrid == null)
                 {
@@ -450,11 +450,11 @@ namespace Syriren.Window
 
                 // Only root windows, and children with flag 512, get a taskbar entry. Flag 8192
                 // makes the window a service instead of a task.
-                if (RootPop == null || PopType.Check(_type, 512))
+                if (RootPop == null || PopType.Check(_type, PopType.Alone))
                 {
                     if (_inDesktop)
                     {
-                        if (CheckType(8192)) TaskBar.AddService(this);
+                        if (CheckType(PopType.Service)) TaskBar.AddService(this);
                         else TaskBar.AddTask(this);
                     }
                 }
@@ -539,18 +539,18 @@ namespace Syriren.Window
 
                 MainGrid.IsHitTestVisible = true;
 
-                bool CanSnapshot = CheckType(16384);
+                bool CanSnapshot = CheckType(PopType.Shortcut);
                 // Maximize and resize are offered only when at least one dimension of the page is
                 // not fixed.
-                bool CanMaxSize = CheckType(32)
+                bool CanMaxSize = CheckType(PopType.ButtonMax)
                     && (!_contentPageHasWidth || !_contentPageHasHeight);
                 // Only root windows, or children with flag 512, can be minimized.
-                bool CanMinSize = CheckType(64)
+                bool CanMinSize = CheckType(PopType.ButtonMin)
                     && (RootPop == null || IsAlone);
-                bool CanClosed = CheckType(1);
-                bool CanClose = CheckType(4);
-                bool CanCancel = CheckType(8);
-                bool CanSizeChange = CheckType(2048)
+                bool CanClosed = CheckType(PopType.ButtonClose);
+                bool CanClose = CheckType(PopType.ButtonOk);
+                bool CanCancel = CheckType(PopType.ButtonCancel);
+                bool CanSizeChange = CheckType(PopType.SizeChangeButton)
                     && (!_contentPageHasWidth || !_contentPageHasHeight); ;
 
                 if (CanMaxSize)
@@ -589,7 +589,7 @@ namespace Syriren.Window
 
                 // Service windows (flag 8192) start hidden, without animation. All others are
                 // activated.
-                if (CheckType(8192))
+                if (CheckType(PopType.Service))
                 {
                     Hide(true);
                 }
@@ -734,8 +734,8 @@ namespace Syriren.Window
             if (IsMax && !_contentPageHasWidth) Base.Left = 0;
             else
             {
-                if (Base.Left == -1) Base.Left = (PopsContainer.ActualWidth - Base.Width) / 2;
-                else if (Base.Left == -3) Base.Left = PopsContainer.ActualWidth - Base.Width;
+                if (Base.Left == WindowPosition.Center) Base.Left = (PopsContainer.ActualWidth - Base.Width) / 2;
+                else if (Base.Left == WindowPosition.Right) Base.Left = PopsContainer.ActualWidth - Base.Width;
                 else if (Base.Left > PopsContainer.ActualWidth - _templateSpan_x - 20) Base.Left = PopsContainer.ActualWidth - _templateSpan_x - 20;
                 else if (Base.Left < 0) Base.Left = 0;
 
@@ -746,8 +746,8 @@ namespace Syriren.Window
                 Base.Top = 0;
             else
             {
-                if (Base.Top == -1) Base.Top = (PopsContainer.ActualHeight - Base.Height) / 2;
-                else if (Base.Top == -4) Base.Top = PopsContainer.ActualHeight - Base.Height;
+                if (Base.Top == WindowPosition.Center) Base.Top = (PopsContainer.ActualHeight - Base.Height) / 2;
+                else if (Base.Top == WindowPosition.Bottom) Base.Top = PopsContainer.ActualHeight - Base.Height;
                 else if (Base.Top < 0) Base.Top = 0;
                 else if (Base.Top > PopsContainer.ActualHeight - _templateSpan_y) Base.Top = PopsContainer.ActualHeight - _templateSpan_y;
 
@@ -787,7 +787,7 @@ namespace Syriren.Window
                 if (_left)
                 {
                     if (PopsContainer.ActualWidth < MainGrid.ActualWidth &&
-                        (!_contentPageHasWidth || !CheckType(2048)))
+                        (!_contentPageHasWidth || !CheckType(PopType.SizeChangeButton)))
                     {
                         MainGrid.SetValue(FrameworkElement.WidthProperty, PopsContainer.ActualWidth);
                         Base.Width = PopsContainer.ActualWidth;
@@ -802,7 +802,7 @@ namespace Syriren.Window
                 if (_top)
                 {
                     if (PopsContainer.ActualHeight < MainGrid.ActualHeight &&
-                        (!_contentPageHasHeight || !CheckType(2048)))
+                        (!_contentPageHasHeight || !CheckType(PopType.SizeChangeButton)))
                     {
                         MainGrid.SetValue(FrameworkElement.HeightProperty, PopsContainer.ActualHeight);
                         Base.Height = PopsContainer.ActualHeight;
@@ -1083,7 +1083,7 @@ namespace Syriren.Window
             {
                 if (RootPop != null && RootPop.Children.Contains(this))
                     RootPop.Children.Remove(this);
-                if (PopType.Check(_type, 8192))
+                if (PopType.Check(_type, PopType.Service))
                     TaskBar.RemoveService(this);
                 else
                     TaskBar.RemoveTask(this);
