@@ -764,22 +764,22 @@ namespace Syriren
                 }
                 /*得到页面位置：从其父级转换过来的坐标系，左上角和右下角*/
                 Point pageleftTop = new Point(0, 0);
-                Point pagerightTop = new Point(_page.ActualWidth, _page.ActualHeight);
+                Point pageRightBottom = new Point(_page.ActualWidth, _page.ActualHeight);
 
                 if (gt != null)
                 {
                     pageleftTop = gt.Transform(pageleftTop);
-                    pagerightTop = gt.Transform(pagerightTop);
+                    pageRightBottom = gt.Transform(pageRightBottom);
                 }
 
                 /*做位置调整*/
                 TranslateTransform tran = _page.RenderTransform as TranslateTransform;
                 if (tran == null)
                     return;
-                if (pagerightTop.X > boxRange.X)
-                    tran.X -= (pagerightTop.X - boxRange.X);
-                if (pagerightTop.Y > boxRange.Y)
-                    tran.Y -= (pagerightTop.Y - boxRange.Y);
+                if (pageRightBottom.X > boxRange.X)
+                    tran.X -= (pageRightBottom.X - boxRange.X);
+                if (pageRightBottom.Y > boxRange.Y)
+                    tran.Y -= (pageRightBottom.Y - boxRange.Y);
                 if (pageleftTop.X < 0)
                     tran.X -= pageleftTop.X;
                 if (pageleftTop.Y < 0)

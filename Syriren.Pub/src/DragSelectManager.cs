@@ -36,7 +36,7 @@ namespace Syriren
         public event EventHandler<SelectedRectChangedEventArgs> SelectedRectChanged;
         
         //Сам popup внутри которого рисуется собственно выделятор
-        private Popup p = new Popup();
+        private Popup _popup = new Popup();
         //Сам выделятор
         private Rectangle rect = new Rectangle();
         //нужен для генерации прямоугольника перерисовки, чтобы его размеры были минимально возможны
@@ -66,7 +66,7 @@ namespace Syriren
             dc.Add(2);
             
             rect.StrokeDashArray = dc;
-            p.Child = rect;
+            _popup.Child = rect;
         }
 
         public void HandleMouseDown(MouseButtonEventArgs e, FrameworkElement parent)
@@ -106,11 +106,11 @@ namespace Syriren
                 _startPos = e.GetPosition(_parent);
 
                 //для первой перерисовки без бликов, запоминаем положение.
-                _lastRect.X = p.HorizontalOffset = _startPos.X;
-                _lastRect.Y = p.VerticalOffset = _startPos.Y;
+                _lastRect.X = _popup.HorizontalOffset = _startPos.X;
+                _lastRect.Y = _popup.VerticalOffset = _startPos.Y;
                 _lastRect.Height = _lastRect.Width = 0;
         
-                p.IsOpen = true;
+                _popup.IsOpen = true;
             }
             else
             {
@@ -159,8 +159,8 @@ namespace Syriren
                 // coordinates.
                 Point sp = _trans.Transform(p);
 
-                this.p.HorizontalOffset = sp.X;
-                this.p.VerticalOffset = sp.Y;
+                _popup.HorizontalOffset = sp.X;
+                _popup.VerticalOffset = sp.Y;
             }
         }
 
@@ -178,7 +178,7 @@ namespace Syriren
 
             _parent = null;
             _mDown = false;
-            p.IsOpen = false;
+            _popup.IsOpen = false;
             rect.Width = rect.Height = 0;
         }
     }

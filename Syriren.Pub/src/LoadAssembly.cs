@@ -152,14 +152,14 @@ namespace Syriren
         /// <summary>
         /// 把 dll 信息加入 DllsGroup
         /// </summary>
-        public static void AddOneDll(string dll, DllStatus loaded)
+        public static void AddOneDll(string dll, DllStatus status)
         {
             if (!DllsGroup.ContainsKey(dll))
             {
                 DllInfo info = new DllInfo
                 {
                     Name = dll,
-                    Status = loaded,
+                    Status = status,
                     Domain = null
                 };
                 DllsGroup.Add(dll, info);

@@ -75,15 +75,15 @@ namespace Syriren
         /// <param name="msLifeTime">若为0或-1， 则永久有效</param>
         public static void Show(string message, Log.LogType type, int msLifeTime, string group, EventHandler closeCB)
         {
-            MsgBox vv = null;
+            MsgBox box = null;
             if (string.IsNullOrEmpty(group) || !_groups.ContainsKey(group))
             {
-                vv = new MsgBox(message, type, msLifeTime, group);
-                vv.Show();
+                box = new MsgBox(message, type, msLifeTime, group);
+                box.Show();
             }
             else
             {
-                vv = _groups[group];
+                box = _groups[group];
                 _groups[group].AddMsg(message, type, msLifeTime);
             }
 
@@ -91,8 +91,8 @@ namespace Syriren
             {
                 // Removing the handler before adding it keeps it from being attached twice when
                 // the same group box is reused.
-                vv.Closed -= closeCB;
-                vv.Closed += closeCB;
+                box.Closed -= closeCB;
+                box.Closed += closeCB;
             }
         }
 

@@ -510,11 +510,11 @@ namespace Syriren
 
             // The new TextBlock is local, so the MessageContent field keeps its old text, and that
             // text is what flag 256 appends to.
-            TextBlock MessageContent = new TextBlock();
-            MessageContent.Text = message;
-            MessageContent.Foreground = new SolidColorBrush() { Color = Color.FromArgb(255, 240, 248, 255) };
+            TextBlock text = new TextBlock();
+            text.Text = message;
+            text.Foreground = new SolidColorBrush() { Color = Color.FromArgb(255, 240, 248, 255) };
 
-            ResetContent(MessageContent);
+            ResetContent(text);
         }
         #endregion
 

@@ -370,14 +370,14 @@ namespace Syriren
                 // The flag is set before the lookup, so a failed lookup is never retried and the
                 // event never fires for this instance.
                 IsV2vInfoReady = true;
-                uint u1,u2;
-                uint result = SyrirenProxy.Login.CoreEngine.Tools.Id2UinIp(this.ID, out u1, out u2);
+                uint uin, ip;
+                uint result = SyrirenProxy.Login.CoreEngine.Tools.Id2UinIp(this.ID, out uin, out ip);
                 Tools.NotifyFail(result);
                 if (result == 0)
                 {
                     this.Self.ID = this.ID;
                     // Only the second output value is used, as the user's own address.
-                    this.Self.IP = Syriren.Net.IPAddress.toString(u2);
+                    this.Self.IP = Syriren.Net.IPAddress.toString(ip);
                     if (this.V2vInfoReady != null)
                         this.V2vInfoReady(this, EventArgs.Empty);
                 }

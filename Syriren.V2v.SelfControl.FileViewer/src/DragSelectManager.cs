@@ -25,7 +25,7 @@ namespace Syriren.Jalleza.SelfControl {
       get { return _mDown; }
     }
 
-    private Popup p = new Popup();
+    private Popup _popup = new Popup();
     private Rectangle rect = new Rectangle();
 
     private Rect _lastRect = Rect.Empty;
@@ -41,7 +41,7 @@ namespace Syriren.Jalleza.SelfControl {
       dc.Add(2);
       rect.StrokeDashArray = dc;
 
-      p.Child = rect;
+      _popup.Child = rect;
     }
 
     public void HandleMouseDown(MouseButtonEventArgs e, FrameworkElement parent) {
@@ -57,10 +57,10 @@ namespace Syriren.Jalleza.SelfControl {
       _parent.CaptureMouse();
       _mDown = true;
       _startPos = e.GetPosition(_parent);
-      p.HorizontalOffset = _lastRect.X = _startPos.X;
-      p.VerticalOffset = _lastRect.Y = _startPos.Y;
+      _popup.HorizontalOffset = _lastRect.X = _startPos.X;
+      _popup.VerticalOffset = _lastRect.Y = _startPos.Y;
       _lastRect.Width = _lastRect.Height = 0;
-      p.IsOpen = true;
+      _popup.IsOpen = true;
     }
 
     public void HandleMouseMove(MouseEventArgs e) {
@@ -85,8 +85,8 @@ namespace Syriren.Jalleza.SelfControl {
         _lastRect = newRect;
 
         Point p2 = _trans.Transform(cur);
-        p.HorizontalOffset = p2.X;
-        p.VerticalOffset = p2.Y;
+        _popup.HorizontalOffset = p2.X;
+        _popup.VerticalOffset = p2.Y;
       }
     }
 
@@ -96,7 +96,7 @@ namespace Syriren.Jalleza.SelfControl {
 
       _parent = null;
       _mDown = false;
-      p.IsOpen = false;
+      _popup.IsOpen = false;
       rect.Width = rect.Height = 0;
     }
   }

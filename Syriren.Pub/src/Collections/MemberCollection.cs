@@ -202,12 +202,12 @@ namespace Syriren.Collections
                             // 无效IP地址
                             return 0;
                         }
-                        uint id;
+                        uint gwip;
                         uint uin;
                         string idStr;
                         // On success the result is not put in Ip2UinDic, so later calls walk the
                         // collection again.
-                        uint ret = CoreEngine.Tools.Ip2IdUin(ipNum, out idStr, out uin, out id);
+                        uint ret = CoreEngine.Tools.Ip2IdUin(ipNum, out idStr, out uin, out gwip);
                         if (ret == 0)
                         {
                             Member m;

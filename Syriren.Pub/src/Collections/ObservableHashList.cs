@@ -83,7 +83,7 @@ namespace Syriren.Collections
                 _hashDic.Add(GetKeyFromData(item), item);
                 base.InsertItem(index, item);
             }
-            catch (System.ArgumentException A)
+            catch (System.ArgumentException)
             {
                 // Any ArgumentException from the add, including one from GetKeyFromData, surfaces
                 // as a duplicate.

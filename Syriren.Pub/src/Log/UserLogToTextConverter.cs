@@ -12,13 +12,13 @@ namespace Syriren.Log
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Anything that is not a LogItem, including null, converts to null rather than text.
-            LogItem  menu = value as LogItem;
-            if (menu != null)
+            LogItem  item = value as LogItem;
+            if (item != null)
             {
                 string text;
                 // Produces a prefix plus message, e.g. Error with "disk full" gives "Error: disk
                 // full".
-                switch (menu.Type)
+                switch (item.Type)
                 {
                     case LogType.Error:
                         text = "Error: ";
@@ -38,7 +38,7 @@ namespace Syriren.Log
                         break;
                 }
                 // A null Message is concatenated as an empty string, leaving just the prefix.
-                text += menu.Message;
+                text += item.Message;
                 return text;
             }
             else

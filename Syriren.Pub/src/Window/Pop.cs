@@ -118,9 +118,9 @@ namespace Syriren.Window
         /// </summary>
         public Pop(Object page)
         {
-            FrameworkElement IWindow = page as FrameworkElement;
-            if (IWindow == null) return;
-            ContentPage = IWindow;
+            FrameworkElement element = page as FrameworkElement;
+            if (element == null) return;
+            ContentPage = element;
             App = new AppTool();
             Load();
         }

@@ -83,13 +83,13 @@ namespace Syriren.Window
                 _ok = value;                
             }
         }
-        private Button _ls;
+        private Button _shortcutButton;
         public Button ShortcutButton
         {
-            get { return _ls; }
+            get { return _shortcutButton; }
             set
             {
-                _ls = value;
+                _shortcutButton = value;
             }
         }
         private Button _cancel;
