@@ -231,6 +231,15 @@ namespace Syriren.Tests.V2v
             return StandInHost.Run(() => ((ListBox)add.FindName("lstPeerList")).Items.Cast<Member>().Select(m => m.ID).ToArray());
         }
 
+        /// <summary>Picks the peers of the advanced view's row (from 0): the row's first cell is the "sendTo" column's,
+        /// and a click opens its PeerPicker.</summary>
+        private void PickRowPeers(int row, string peers)
+        {
+            _host.Command("click dgFileList/DataGridRow#" + (row + 1) + "/DataGridCell");
+            _host.Command("type dgFileList/txtPeer " + peers);
+            _host.Command("key dgFileList/txtPeer Enter");
+        }
+
         private string Folder(string name)
         {
             string folder = @"C:\" + name;
@@ -341,10 +350,7 @@ namespace Syriren.Tests.V2v
             string[] peers = { "bob", "carol" };
             for (int i = 0; i < 2; i++)
             {
-                // the row's first cell is the "sendTo" column's; a click opens its PeerPicker
-                _host.Command("click dgFileList/DataGridRow#" + (i + 1) + "/DataGridCell");
-                _host.Command("type dgFileList/txtPeer " + peers[i]);
-                _host.Command("key dgFileList/txtPeer Enter");
+                PickRowPeers(i, peers[i]);
                 Assert.Equal(new[] { peers[i] }, StandInHost.Run(() => items[i].Peers.Select(p => p.Peer.ID).ToArray()));
                 Assert.Null(StandInHost.Run(() => Descendants(grid).OfType<Syriren.Manage.MemberList.PeerPicker>().FirstOrDefault()));
             }
@@ -377,9 +383,7 @@ namespace Syriren.Tests.V2v
             string[] peers = { "bob;carol", "bob" };
             for (int i = 0; i < 2; i++)
             {
-                _host.Command("click dgFileList/DataGridRow#" + (i + 1) + "/DataGridCell");
-                _host.Command("type dgFileList/txtPeer " + peers[i]);
-                _host.Command("key dgFileList/txtPeer Enter");
+                PickRowPeers(i, peers[i]);
             }
             // the basic view shows one peer list for all files, so it would send the second file to carol too
             Click(add, "hybGoBasicView");
