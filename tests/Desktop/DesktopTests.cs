@@ -93,6 +93,10 @@ namespace Syriren.Tests.Desktop
                 StandInHost.Run(() => Cache.myInfo.state = UserStatus.Manage);
                 host.Command("SL.Call Logout");
                 Assert.Equal(UserStatus.UnLogin, StandInHost.Run(() => Cache.myInfo.state));
+                // while a sign-out waits for the page's answer, the page is still asked for the V2v port
+                Assert.Equal(4518, StandInHost.Run(() => { Syriren.Data.Ajax.Signout(null); return Syriren.Data.Ajax.GetV2vPort(null); }));
+                StandInHost.Drain();
+                Assert.Null(StandInHost.Run(() => Syriren.Data.Packet.Current));
 
                 Syriren.Desktop.Page page = StandInHost.Run(() => (Syriren.Desktop.Page)Application.Current.RootVisual);
                 host.Command("click FullButton");

@@ -117,8 +117,8 @@ namespace Syriren.Data
                 asynchronous = true;
             else
                 asynchronous = asyn;
-            // Enqueuing starts sending at once if nothing is in flight. In that case a synchronous
-            // script call has already finished when the constructor returns.
+            // Enqueuing starts sending at once if nothing is in flight. A synchronous script call
+            // has always finished when the constructor returns.
             Check(this);
 
         }
@@ -301,6 +301,16 @@ namespace Syriren.Data
         /// <param name="packet"></param>
         private static void Check(Packet packet)
         {
+            // A synchronous script call is made at once, beside the packet in flight, because its
+            // caller reads the result as soon as the constructor returns.
+            if (!packet.asynchronous && Current != null)
+            {
+                Packet inFlight = Current;
+                SendStart(packet);
+                Timer.Stop();
+                Current = inFlight;
+                return;
+            }
             List.Enqueue(packet);
             if (Current == null)
             {
