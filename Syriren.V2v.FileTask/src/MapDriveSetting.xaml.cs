@@ -171,10 +171,10 @@ namespace Syriren.V2v.FileTask
 
                         files.Add(new FileNode(name, resource[i].remoteName, flag, FileNodeType.FileNodePeer));
                     }
-                    files.Sort();
-
-                    callback(files, true, null);
                 }
+                files.Sort();
+
+                callback(files, true, null);
             }
             else
             {
@@ -506,7 +506,8 @@ namespace Syriren.V2v.FileTask
         {
             IsolatedStorageSettings localSettings = IsolatedStorageSettings.SiteSettings;
 
-            localSettings[AppSettingType.resource2UserPass] = resource2UserPass;
+            // Only the user names are stored; the passwords stay in memory for this session.
+            localSettings[AppSettingType.resource2UserPass] = resource2UserPass.ToDictionary(p => p.Key, p => new UserPass { Username = p.Value.Username, Password = string.Empty });
             try
             {
                 localSettings.Save();

@@ -520,6 +520,10 @@ namespace Syriren.Tests.V2v
             Click(Find<WinConnectResource>(), "bCancel");
             Connect(map, @"\\fileserver\media", "S", "media", "media123");
             Assert.Contains(@"S:\\fileserver\media", Mapped());
+            // the user name is remembered for the host, its password is not stored
+            string stored = File.ReadAllText(Path.Combine(_host.DataFolder, "isostore", "SiteSettings.xml"));
+            Assert.Contains(">media<", stored);
+            Assert.DoesNotContain("media123", stored);
             StandInHost.MouseDown(Resource(map, "media on fileserver (S:)"), new Point(), 1);
             Click(map, "bDisconnect");
             Assert.Contains(Strings.mapDriveF6, Messages());
