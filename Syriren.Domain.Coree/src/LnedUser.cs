@@ -408,7 +408,7 @@ namespace Syriren.Domain.Coree
                 uint[] _uins = null;
                 PackParser.parse(payload, br =>
                 {//[dwCountOfSessions][{dwUin,[session1,session2,...]}]
-                    // session: [index][status][ip][port][staticIp][staticPort]
+                    // session: [u32 index][u8 status][u32 ip][u16 port][u32 staticIp][u16 staticPort]
                     PackParser.parse(br, out _countOfSessions);
                     // every entry takes at least one byte of the payload
                     if (_countOfSessions > (uint)payload.Length)
@@ -416,8 +416,7 @@ namespace Syriren.Domain.Coree
                             "Count of sessions exceeds payload size");
                     _uins = new uint[_countOfSessions];
                     uint countOfSessions;
-                    // Only each uin is kept; the per-uin session count is read but the session
-                    // entries themselves are not parsed.
+                    // Only each uin is kept; its session entries are skipped.
                     for (int i = 0; i < _countOfSessions; i++)
                     {
                         // uin
@@ -425,6 +424,7 @@ namespace Syriren.Domain.Coree
 
                         // Sessions
                         PackParser.parse(br, out countOfSessions);
+                        br.BaseStream.Seek(countOfSessions * 17L, System.IO.SeekOrigin.Current);
                     }
                 });
                 uins = _uins;

@@ -302,7 +302,7 @@ namespace Syriren.Domain.Coree
         }
     }
 
-    /// <summary>The online list: [u32 n] n x ([u32 uin][u32 count of sessions]).</summary>
+    /// <summary>The online list: [u32 n] n x ([u32 uin][u32 count of sessions] sessions x [u32 index][u8 status][u32 ip][u16 port][u32 staticIp][u16 staticPort]).</summary>
     public class GetOnlinesAsyncArgs : AsyncArgs
     {
         public byte[] Result { get; private set; }

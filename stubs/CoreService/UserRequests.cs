@@ -105,15 +105,25 @@ namespace CoreService
             return null;
         }
 
-        /// <summary>[u32 n] n x ([u32 uin][u32 0 session records]); asked asynchronously (uiIndex from 0x8000) it
-        /// comes back as PT_URGENT with that uiIndex.</summary>
+        /// <summary>[u32 n] n x ([u32 uin][u32 count] count x session [u32 index][u8 status 1][u32 ip][u16 port 0][u32 0][u16 0]);
+        /// asked asynchronously (uiIndex from 0x8000) it comes back as PT_URGENT with that uiIndex.</summary>
         private uint? Onlines(BinaryReader br, BinaryWriter bw)
         {
             List<Account> online = Store.Members(Me.Group).Where(_server.IsOnline).ToList();
             PayloadPacker list = w =>
             {
                 PackParser.pack(w, (uint)online.Count);
-                foreach (Account a in online) { PackParser.pack(w, a.Uin); PackParser.pack(w, 0u); }
+                foreach (Account a in online)
+                {
+                    UserSession[] sessions = _server.Sessions.Where(x => x.Uin == a.Uin).ToArray();
+                    PackParser.pack(w, a.Uin);
+                    PackParser.pack(w, (uint)sessions.Length);
+                    foreach (UserSession x in sessions)
+                    {
+                        PackParser.pack(w, x.Index); PackParser.pack(w, (byte)1); PackParser.pack(w, a.IpValue);
+                        PackParser.pack(w, (ushort)0); PackParser.pack(w, 0u); PackParser.pack(w, (ushort)0);
+                    }
+                }
             };
             if (_request.uiIndex < 0x8000) { list(bw); return 0; }
             Push(PacketType.PT_URGENT, _request.uiIndex, list);

@@ -76,6 +76,18 @@ namespace Syriren.Tests.Manage
             }
         }
 
+        [Fact]
+        public void OnlineOnly_ShowsAMemberListedAfterTheSignedInOnesSession()
+        {
+            using (SignInService svc = new SignInService())
+            {
+                svc.Server.Store.FindId("bob").Online = true;
+                string output = svc.Host(HostProcess.NewData(), SignInService.SignInAlice.Concat(new[] {
+                    "click btMenu", "click btDisplayOnlineOnly", "tree itemMyGroup" }).ToArray());
+                Assert.Equal(new[] { "Administrator", "Alice", "Bob" }, Aliases(output, 0));
+            }
+        }
+
         /// <summary>The alias (first text) of each shown member item in the n-th printed tree of itemMyGroup.</summary>
         private static string[] Aliases(string output, int n)
         {
