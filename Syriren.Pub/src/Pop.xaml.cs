@@ -321,11 +321,8 @@ namespace Syriren
         {
             _popType = Type;
 
-            // Type 0 builds a hidden pop.
-            if (_popType == 0)
-            {
-                this.Visibility = Visibility.Collapsed;
-            }
+            // Type 0 builds a hidden pop; any other type shows it, also a reused one that was hidden.
+            this.Visibility = _popType == 0 ? Visibility.Collapsed : Visibility.Visible;
 
             // Flag 16 keeps the pop open, and a positive interval adds a timeout; without flag 16
             // the pop closes after 2 seconds.

@@ -106,6 +106,18 @@ namespace Syriren.Tests.Pub
         }
 
         [Fact]
+        public void Pop_AHiddenPopReusedForAMessageShowsIt()
+        {
+            Grid root = PubApp.LayoutRoot;
+            Syriren.Pop pop = StandInHost.Run(() => { Syriren.Pop.SetPopsWin(root); return new Syriren.Pop("pub-test-pop", 0, "hidden", 0, null, null); });
+            Assert.Equal(Visibility.Collapsed, StandInHost.Run(() => pop.Visibility));
+            StandInHost.Run(() => new Syriren.Pop("pub-test-pop", PopType.ButtonClose | PopType.Stay, "shown", 0, null, null));
+            Assert.Equal(Visibility.Visible, StandInHost.Run(() => pop.Visibility));
+            Assert.Equal("shown", StandInHost.Run(() => Named<TextBlock>(pop, "MessageContent").Text));
+            StandInHost.Run(() => pop.Close());
+        }
+
+        [Fact]
         public void LogPanel_ReceivesLogsAndFiltersThemByTypeAndLevel()
         {
             Assert.NotNull(PubApp.LayoutRoot);
